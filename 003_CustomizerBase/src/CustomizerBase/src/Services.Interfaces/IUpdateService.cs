@@ -1,0 +1,74 @@
+using customizerDriversLib.Dfu;
+using customizerDriversLib.Entry;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Customizer.Interfaces;
+
+public interface IUsbDriverService
+{
+    public static readonly Dictionary<string, List<DfuImageSpec>> FirmwareSpecs = new()
+    {
+        // only QMK
+        ["1.0"] = new()
+        {
+            new (main_addr: 0x800_0000, main_size:     0x1D_8000, main_id: 0x800_0234, number_of_images: 0x0100, main_type: DfuImageType.main)
+        },
+
+        // QMK + Tmk
+        ["1.1"] = new()
+        {
+            new(main_addr: 0x800_0000, main_size:     0x0000_2000, main_id: 0x800_0238, number_of_images: 0x0100, main_type: DfuImageType.qmk),
+            new(main_addr: 0x800_2000, main_size:     0x0002_6000, main_id: 0x800_2238, number_of_images: 0x0100, main_type: DfuImageType.tmk),
+            new(main_addr: 0x802_8000, main_size:     0x1D_8000, main_id: 0x802_8238, number_of_images: 0x0100, main_type: DfuImageType.main)
+        }
+    };
+
+    bool AnyDeviceBusy();
+
+    bool IsDfuUpdating();
+
+    void SetDfuUpdating(bool dfuUpdating);
+
+    bool IsStandardUpdating();
+
+    void SetStandardUpdating(bool standardUpdating);
+
+    DriverMain Driver { get; }
+
+    bool IsDeviceBusy(int deviceId);
+
+    void SetDeviceBusy(int deviceId, bool busy);
+
+    static List<List<int>> GetParameterBatches(int batchSize, IList<Generated.Parameter> parameters)
+    {
+        var result = new List<List<int>>();
+        var nonMatrixParams = parameters
+            .Where(parameter => parameter.Type != Generated.ParameterType.Matrix)
+            .Select(parameter => parameter.Id)
+            .ToList();
+
+        var matrixParams = parameters
+            .Where(parameter => parameter.Type == Generated.ParameterType.Matrix)
+            .Select(parameter => parameter.Id)
+            .ToList();
+
+
+        for (var i = 0; i < nonMatrixParams.Count; i += batchSize)
+        {
+            var start = i;
+            var count = batchSize;
+            if (start + batchSize > nonMatrixParams.Count)
+            {
+                count = nonMatrixParams.Count - start;
+            }
+
+            var batch = nonMatrixParams.Skip(start).Take(count).ToList();
+            result.Add(batch);
+        }
+
+        result.AddRange(matrixParams.Select(id => new List<int> {id}));
+
+        return result;
+    }
+}

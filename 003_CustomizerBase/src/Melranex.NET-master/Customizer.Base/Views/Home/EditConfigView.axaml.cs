@@ -1,0 +1,92 @@
+using System;
+
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Data;
+using Avalonia.Data.Converters;
+using Avalonia.Interactivity;
+using Avalonia.Layout;
+using Avalonia.Media;
+using Avalonia.Styling;
+using Customizer.Converters;
+using Customizer.ViewModels.Home;
+using FluentAvalonia.UI.Controls;
+
+namespace Customizer.Views.Home;
+
+public partial class EditConfigView : ViewBase<EditConfigViewModel>
+{
+    private static IconSource CreateIcon(Symbol symbol)
+    {
+        return new SymbolIconSource { Symbol = symbol };
+    }
+
+    private IconSource CreateColoredIcon(Symbol symbol, string brushKey)
+    {
+        var icon = new SymbolIconSource { Symbol = symbol };
+        icon.Bind(IconSource.ForegroundProperty, this.GetResourceObservable(brushKey));
+        return icon;
+    }
+
+    private IconSource[] CreateIcons()
+    {
+        return new[]
+        {
+            CreateIcon((Symbol)0xE76C),
+            CreateIcon((Symbol)0xE112),
+            CreateIcon((Symbol)0xE105),
+            CreateIcon((Symbol)0xE110),
+            CreateColoredIcon((Symbol)0xE73E, "SystemFillColorSuccessBrush"),
+            CreateColoredIcon((Symbol)0xF80A2, "SystemFillColorAttentionBrush"),
+            CreateColoredIcon((Symbol)0xE107, "SystemFillColorCriticalBrush"),
+            CreateColoredIcon((Symbol)0xE171, "SystemFillColorCriticalBrush"),
+        };
+    }
+
+    private static IValueConverter CreateIndexConverter()
+    {
+        return new GetIndexCollectionConverter();
+    }
+
+    private static IValueConverter CreateStatusIndicatorConverter()
+    {
+        return new DeviceStatusIndicatorConverter();
+    }
+
+    private Control BuildFirmwareVersionText()
+    {
+        var text = new TextBlock();
+        var binding = new Binding
+        {
+            Converter = this.FindResource("FirmwareVersionXStringConverter") as IValueConverter
+        };
+        text.Bind(TextBlock.TextProperty, binding);
+        return text;
+    }
+
+    private Control BuildEntryPanel()
+    {
+        var panel = new Panel();
+
+        var stack = new StackPanel
+        {
+            HorizontalAlignment = HorizontalAlignment.Left,
+            VerticalAlignment = VerticalAlignment.Center
+        };
+        panel.Children.Add(stack);
+
+        var title = new TextBlock();
+        title.Bind(TextBlock.TextProperty, new Binding("Name"));
+        stack.Children.Add(title);
+
+        var caption = new TextBlock();
+        caption.Bind(TextBlock.TextProperty, new Binding("Description"));
+        caption.Theme = this.FindResource("CaptionTextBlockStyle") as ControlTheme;
+        caption.Bind(TextBlock.ForegroundProperty, this.GetResourceObservable("AccentTextFillColorPrimaryBrush"));
+        caption.FontStyle = FontStyle.Italic;
+        caption.Bind(Visual.IsVisibleProperty, new Binding("Description.Length"));
+        stack.Children.Add(caption);
+
+        return panel;
+    }
+}

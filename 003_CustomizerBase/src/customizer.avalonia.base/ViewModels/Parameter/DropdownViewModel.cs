@@ -1,0 +1,96 @@
+using Customizer.Generated;
+using Customizer.Interfaces;
+using DynamicData.Binding;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using System;
+using System.Collections.ObjectModel;
+using System.Reactive.Disposables;
+using System.Reactive.Subjects;
+
+namespace Customizer.ViewModels.Parameter
+{
+    public sealed class DropdownViewModel : ParameterViewModelBase
+    {
+        private readonly Subject<int?> _setViewValueSubject;
+        private int[] _values;
+        private bool isRefreshing;
+        private bool valueUpdating;
+        private bool initialized;
+
+        public IObservable<int?> SetViewValue => _setViewValueSubject;
+
+        [Reactive]
+        public int ViewInputValue { get; set; }
+
+        [Reactive]
+        public string Header { get; private set; }
+
+        [Reactive]
+        public string Comment { get; private set; }
+
+        [Reactive]
+        public ObservableCollection<string> Items { get; private set; }
+
+        [Reactive]
+        public bool IsEnabled { get; private set; }
+
+        [Reactive]
+        public bool ShowIndicator { get; private set; }
+
+        [Reactive]
+        public string IndicatorMessage { get; private set; }
+
+        [Reactive]
+        public IndicatorIconType IndicatorIconType { get; private set; }
+
+        public DropdownViewModel(IProductHost host, string eventKey, string eventPropertyKey) : base(host, eventKey, eventPropertyKey)
+        {
+            _setViewValueSubject = new();
+            Items = new();
+            _values = Array.Empty<int>();
+
+            CtorInit();
+        }
+
+        public DropdownViewModel(IProductHost host, string key) : base(host, key)
+        {
+            _setViewValueSubject = new();
+            Items = new();
+            _values = Array.Empty<int>();
+
+            CtorInit();
+        }
+
+        private void CtorInit()
+        {
+            this.WhenActivated(d =>
+            {
+                initialized = false;
+                this.WhenAnyValue(x => x.ViewInputValue).Subscribe(x =>
+                {
+                    if (isRefreshing || valueUpdating || !initialized) return;
+                    valueUpdating = true;
+
+                    uint value = (uint)_values[x];
+                    var parameter = IsEvent ? Host.GetEventProperty(Key, PropertyKey) : Host.GetParameter(Key);
+                    if (parameter.ValidateRaw(Host.CurrentData, value, out double newScaled))
+                    {
+                        parameter.ValueScaled = newScaled;
+                    }
+
+                    valueUpdating = false;
+                    if (IsEvent)
+                    {
+                        Host.RequestRefresh();
+                    }
+                    else
+                    {
+                        Host.VerifyAndRefresh(parameter);
+                    }
+                }).DisposeWith(d);
+                initialized = true;
+            });
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+
+namespace customizerDriversLib.Protocol.Responses.Errors.Device
+{
+    public class OutOfRangeDeviceErrorResp : DeviceErrorResp
+    {
+        public OutOfRangeDeviceErrorResp(int? cmd, System.Collections.Generic.Dictionary<string, object> msg) : base(cmd, msg, -5)
+        {
+        }
+
+        public override ResponseError Error
+        {
+            get
+            {
+                return ResponseError.OutOfRangeDevice;
+            }
+        }
+
+        public override string Result
+        {
+            get
+            {
+                return string.Format("{{\"error\": {0}{1}}}",
+                                     Error.ToInt(),
+                                     CmdId.HasValue ? ", \"cmd\": " + CmdId.Value : "");
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.Text.Json.Serialization;
+using customizerDriversLib.Interop;
+using customizerDriversLib.Protocol.Responses.Errors;
+
+namespace customizerDriversLib.Protocol.Responses.Cbor.Factory
+{
+	public class WriteManufacturerInfoResp : CborResponse
+	{
+		private WriteManufacturerInfoResp(Dictionary<string,object> msg) : base(msg)
+		{
+
+		}
+
+		[JsonIgnore]
+		public override string Result => $"{{\"error\": {this.Error.ToInt()}, \"cmd\": {this.CmdId.Value}}}";
+
+		[JsonPropertyName("cmd")]
+		public int Cmd => this.CmdId.Value;
+
+		[JsonIgnore]
+		public override int? CmdId => 20;
+
+		public override string ToString()
+		{
+			return "WriteManufacturerInfoResp <raw: " + Utility.StrUtil.CborObjTreeToString( Message ) + ">";
+		}
+
+		public static IResponse Create( Dictionary<string, object> data )
+		{ 
+			return new WriteManufacturerInfoResp( data );
+		}
+	}
+}
