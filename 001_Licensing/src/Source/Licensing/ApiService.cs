@@ -18,6 +18,8 @@ public static class ApiService
 {
     private static HttpClient _client;
 
+    internal static Uri Address => new(Environment.GetEnvironmentVariable("CUSTOMIZER_LICENSE_API") ?? "https://api.licensing.example/");
+
     /// <summary>
     /// Initializer for the <see cref="ApiService"/> class
     /// </summary>
@@ -26,7 +28,7 @@ public static class ApiService
         _client?.Dispose();
         _client = new HttpClient
         {
-            BaseAddress = new Uri("https://api.licensing.example/")
+            BaseAddress = Address
         };
         _client.DefaultRequestHeaders.Accept.Clear();
         _client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
