@@ -232,7 +232,7 @@ namespace customizerDriversLib.Entry
                     CancellationToken token = default(CancellationToken);
                     lock (_lock)
                     {
-                        t = _devTasks.AddTask(accessLevel, password, command, token);
+                        t = _devTasks.AddTask(accessLevel, password, command, token, null);
                     }
                 }
             }

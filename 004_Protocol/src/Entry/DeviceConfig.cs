@@ -197,7 +197,7 @@ namespace customizerDriversLib.Entry
         /// <exception cref="ArgumentOutOfRangeException"></exception>
         public DeviceConfigBuilder SetLossOfComms(int lossOfCommsTimeout)
         {
-            if (_lossOfCommsTimeout < 1000)
+            if (lossOfCommsTimeout < 1000)
             {
                 throw new ArgumentOutOfRangeException(
                     paramName: nameof(lossOfCommsTimeout),

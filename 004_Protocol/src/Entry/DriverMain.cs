@@ -64,10 +64,10 @@ namespace customizerDriversLib.Entry
             }
             _deviceChangeObservable = _factory.Start();
 
-            _deviceChangeObservable.Subscribe(r => DeviceUpdate(r));
             _stCubeProg = new StCubeProg();
 
             _channel = Channel.CreateUnbounded<IObservable<DeviceEvent>>();
+            _deviceChangeObservable.Subscribe(r => DeviceUpdate(r));
 
             //Device events are added to a single device observable thus they
             //are replayed to subscribers.

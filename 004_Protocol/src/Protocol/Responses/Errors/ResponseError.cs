@@ -14,6 +14,7 @@ namespace customizerDriversLib.Protocol.Responses.Errors
         DeviceDoesNotExist = 4004,
         DeviceNotPresent = 5001,
         DeviceNotReady = 6001,
+        NotAuthenticated = 6002,
         ReadDatabaseFormat = 2105,
         ElevateAccessRequestFormat = 208,
         ElevateAccessChallengeFormat = 209,

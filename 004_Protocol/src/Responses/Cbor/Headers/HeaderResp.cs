@@ -162,9 +162,9 @@ namespace customizerDriversLib.Protocol.Responses.Cbor.Headers
 
 			if ( dataDict.TryGetValue( "compileTime", out Object compileTimeVal ) )
 			{
-				if ( compileTimeVal is int iVal )
+				if ( compileTimeVal is int or uint )
 				{
-					response.CompileTime = iVal;
+					response.CompileTime = unchecked( (int)Convert.ToInt64( compileTimeVal ) );
 				}
 			}
 
@@ -178,9 +178,9 @@ namespace customizerDriversLib.Protocol.Responses.Cbor.Headers
 
 			if ( dataDict.TryGetValue( "git status", out Object gitStatusVal ) )
 			{
-				if ( gitStatusVal is int iVal )
+				if ( gitStatusVal is int or uint )
 				{
-					response.GitStatus = iVal;
+					response.GitStatus = Convert.ToInt32( gitStatusVal );
 				}
 			}
 

@@ -1,0 +1,14 @@
+namespace customizerDriversLib.Entry
+{
+    public enum DeviceStatus
+    {
+        UnAvailable,
+        Ready,
+        InUse,
+        Updating,
+        Bootloader,
+        DeviceFound,
+        Opened,
+        Closed
+    }
+}

@@ -1,0 +1,10 @@
+namespace customizerDriversLib.Protocol.Responses
+{
+    public enum ResponseType
+    {
+        ASCII,
+        CBOR,
+        error,
+        connection
+    }
+}
