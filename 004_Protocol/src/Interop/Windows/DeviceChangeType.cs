@@ -1,0 +1,8 @@
+namespace customizerDriversLib.Interop.Windows
+{
+    public enum DeviceChangeType
+    {
+        Added,
+        Removed
+    }
+}
