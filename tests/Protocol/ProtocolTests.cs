@@ -42,6 +42,7 @@ public class ProtocolTests
         Assert.Equal(new[] { 5, 7 }, ((List<object>)request!["ids"]).Select(Convert.ToInt32));
         Assert.Equal(42u, Assert.IsType<UintVal>(read.Data[0]).Value);
         Assert.Equal("abc", Assert.IsType<StringVal>(read.Data[1]).Value);
+        Assert.Contains("{\"id\":5,\"data\":42}", read.Result);
         // The device was switched from ASCII to CBOR before the request.
         Assert.Contains("DIAG:CBOR", System.Text.Encoding.ASCII.GetString(buffer.Written[0]));
     }
