@@ -1,6 +1,6 @@
 namespace Generated;
 
-public static class VersionDataExtensions {
+public static partial class VersionDataExtensions {
     private static readonly Dictionary<string, Icon[]> _icons  = new(){
         
     };

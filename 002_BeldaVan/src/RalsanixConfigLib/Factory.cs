@@ -1,4 +1,4 @@
-using BeldaVan.Generated;
+using Generated;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -8,7 +8,7 @@ namespace BeldaVan
 {
     public static class Factory
     {
-        public static Product CreateProductInstance(Platform platform, ProductId id)
+        public static Product CreateProductInstance(this Platform platform, ProductId id)
         {
             return Resources.CreateProduct(platform, id);
         }
@@ -93,7 +93,7 @@ namespace BeldaVan
 
                             if (tapParameter != null)
                             {
-                                string lookupString = $"{(int)tapParameter.Type},{tapParameter.Id}";
+                                string lookupString = $"{(int)tapParameter.Type},{tapParameter.Id},";
 
                                 string tapConfig = configData.FirstOrDefault(x => x.StartsWith(lookupString), string.Empty);
 

@@ -5,7 +5,7 @@ using System.Text.Json.Serialization;
 
 namespace Generated;
 
-public class EventProperty : Parameter
+public partial class EventProperty : Parameter
 {
     [JsonConstructor]
     public EventProperty()

@@ -15,7 +15,7 @@ namespace Generated
 		/// <summary>
 		/// Formula: value * scale + offset.
 		/// </summary>
-		internal override bool Validate<TRaw, TScaled>(VersionData? data, Parameter? param, TRaw value, out TScaled? result)
+		internal override bool Validate<TRaw, TScaled>(VersionData? data, Parameter? param, TRaw value, out TScaled? result) where TScaled : default
 		{
 			var caller = nameof(DisplayTypeDropdownInput);
 
