@@ -4,7 +4,7 @@ public enum Platform { TgMini }
 
 public enum ProductId { Cp500, PririLio200 }
 
-public enum ParameterType { Bool, Int, Float, String, CborRadioMsg, Event }
+public enum ParameterType { Bool, Int, Float, String, CborRadioMsg, Event, Matrix }
 
 public enum ViewType
 {

@@ -89,17 +89,17 @@ public class Parameter
         _hasOriginal = true;
     }
 
-    /// <summary>The raw value the configuration was loaded with.</summary>
+    /// <summary>The scaled value the configuration was loaded with.</summary>
     public bool TryGetOriginalValue(out object? value)
     {
-        value = _originalValueRaw;
+        value = _hasOriginal ? ToScaled(_originalValueRaw) : null;
         return _hasOriginal;
     }
 
-    /// <summary>The raw value before the last change.</summary>
+    /// <summary>The scaled value before the last change.</summary>
     public bool TryGetLastValue(out object? value)
     {
-        value = _lastValueRaw;
+        value = _hasLast ? ToScaled(_lastValueRaw) : null;
         return _hasLast;
     }
 
