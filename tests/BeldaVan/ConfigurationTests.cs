@@ -31,6 +31,16 @@ public class ConfigurationTests
         Assert.Equal(new[] { ProductId.Cp500, ProductId.PririLio200 }, products.Select(x => x.Id));
         Assert.All(products, p => Assert.Equal(7, p.AvailableVersions.Length));
         Assert.Equal("1.3", products[0].AvailableVersions.Where(v => !v.IsPreRelease).Max()!.ToString());
+
+        // Every listed version of every product can be created with its defaults.
+        foreach (var lookup in products)
+        foreach (var version in lookup.AvailableVersions)
+        {
+            var product = lookup.Platform.CreateProductInstance(lookup.Id);
+            Assert.True(product.TrySetCurrentVersion(version));
+            product.LoadDefaults();
+            Assert.NotEmpty(product.GetMenus());
+        }
     }
 
     [Fact]
