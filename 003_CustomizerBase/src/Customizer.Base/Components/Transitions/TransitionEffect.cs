@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Animation;
 using Avalonia.Animation.Easings;
-using Avalonia.Media.Transformation;
+using Avalonia.Media;
 using Avalonia.Styling;
 
 namespace Customizer.Components.Transitions;
@@ -29,12 +29,12 @@ public class TransitionEffect
     {
         var (property, from, to) = Kind switch
         {
-            TransitionEffectKind.FadeIn => (Visual.OpacityProperty, 0d, (object)1d),
-            TransitionEffectKind.SlideInFromLeft => (Visual.RenderTransformProperty, Translate(-SlideDistance, 0), Translate(0, 0)),
-            TransitionEffectKind.SlideInFromRight => (Visual.RenderTransformProperty, Translate(SlideDistance, 0), Translate(0, 0)),
-            TransitionEffectKind.SlideInFromBottom => (Visual.RenderTransformProperty, Translate(0, SlideDistance), Translate(0, 0)),
-            TransitionEffectKind.SlideInFromTop => (Visual.RenderTransformProperty, Translate(0, -SlideDistance), Translate(0, 0)),
-            _ => ((AvaloniaProperty?)null, (object?)null, (object?)null)
+            TransitionEffectKind.FadeIn => (Visual.OpacityProperty, 0d, 1d),
+            TransitionEffectKind.SlideInFromLeft => (TranslateTransform.XProperty, -SlideDistance, 0d),
+            TransitionEffectKind.SlideInFromRight => (TranslateTransform.XProperty, SlideDistance, 0d),
+            TransitionEffectKind.SlideInFromBottom => (TranslateTransform.YProperty, SlideDistance, 0d),
+            TransitionEffectKind.SlideInFromTop => (TranslateTransform.YProperty, -SlideDistance, 0d),
+            _ => ((AvaloniaProperty?)null, 0d, 0d)
         };
 
         if (property is null)
@@ -55,7 +55,4 @@ public class TransitionEffect
 
         return animation.RunAsync(target, cancellationToken);
     }
-
-    internal static TransformOperations Translate(double x, double y) =>
-        TransformOperations.Parse(FormattableString.Invariant($"translate({x}px, {y}px)"));
 }
