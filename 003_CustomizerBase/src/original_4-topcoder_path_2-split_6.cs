@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Subjects;
+using Customizer.Helpers;
 using Customizer.Interfaces;
 using customizerDriversLib.Entry;
+using ReactiveUI;
 using Splat;
 
 namespace Customizer.Services;
@@ -11,6 +14,22 @@ internal class UsbDriverService : IUsbDriverService, IEnableLogger
 {
     private bool _isDfuUpdating;
     private bool _isStandardUpdating;
+    private readonly Subject<DeviceEvent> _driverEvent = new();
+    private readonly Subject<bool> _busyObservable = new();
+
+    public UsbDriverService()
+    {
+        // Hand each device event to the subscribers and to the pages listening for UI updates.
+        Driver.DeviceStatusObs.Subscribe(deviceEvent =>
+        {
+            _driverEvent.OnNext(deviceEvent);
+            MessageBus.Current.SendMessage(deviceEvent, EventAggregatorHelper.UiUpdatedEventName);
+        });
+    }
+
+    public IObservable<DeviceEvent> DriverEvent => _driverEvent;
+
+    public IObservable<bool> BusyObservable => _busyObservable;
 
     public bool IsDfuUpdating()
     {
@@ -56,6 +75,8 @@ internal class UsbDriverService : IUsbDriverService, IEnableLogger
             else
                 _busyDevices.Remove(deviceId);
         }
+
+        _busyObservable.OnNext(AnyDeviceBusy());
     }
     public DriverMain Driver { get; private set; } = new(new DeviceConfigBuilder()
                                                          .Default()

@@ -1,9 +1,26 @@
 using customizerDriversLib.Dfu;
 using customizerDriversLib.Entry;
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace Customizer.Interfaces;
+
+/// <summary>
+/// Checks for new versions of the application and shows the update window.
+/// </summary>
+public interface IUpdateService
+{
+    /// <summary>
+    /// True while an update is available to show.
+    /// </summary>
+    IObservable<bool> ShowUpdateAvailable { get; }
+
+    Task CheckForUpdates();
+
+    void ShowUpdate();
+}
 
 public interface IUsbDriverService
 {
@@ -35,6 +52,16 @@ public interface IUsbDriverService
     void SetStandardUpdating(bool standardUpdating);
 
     DriverMain Driver { get; }
+
+    /// <summary>
+    /// Connection events of every device the driver sees.
+    /// </summary>
+    IObservable<DeviceEvent> DriverEvent { get; }
+
+    /// <summary>
+    /// Emits whenever a device becomes busy or free, with <see cref="AnyDeviceBusy"/>.
+    /// </summary>
+    IObservable<bool> BusyObservable { get; }
 
     bool IsDeviceBusy(int deviceId);
 

@@ -1,0 +1,13 @@
+namespace Customizer.Models
+{
+    /// <summary>
+    /// Where a start page tile leads.
+    /// </summary>
+    public enum RouteOption
+    {
+        New,
+        Open,
+        Import,
+        Update
+    }
+}
