@@ -1,0 +1,96 @@
+using System;
+using System.Linq;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using Avalonia.Controls;
+using Avalonia.Interactivity;
+using Customizer.ViewModels.Control;
+using Generated;
+using ReactiveUI;
+
+namespace Customizer.Views.Control;
+
+/// <summary>
+/// One AND statement of an event condition: variable, operator and the value or parameter it is compared with.
+/// </summary>
+public partial class JsonEditAndBlockView : ViewBase<JsonEditAndBlockViewModel>
+{
+    private bool _isSettingValue;
+
+    public JsonEditAndBlockView()
+    {
+        InitializeComponent();
+
+        this.WhenActivated(d =>
+        {
+            ViewModel!.WhenAnyValue(x => x.CompareValueType, x => x.CompareValueViewType)
+                .ObserveOn(ViewModel.MainThreadScheduler)
+                .Subscribe(_ => UpdateValueInputs())
+                .DisposeWith(d);
+
+            ViewModel.SetViewValue
+                .ObserveOn(ViewModel.MainThreadScheduler)
+                .Subscribe(ShowValue)
+                .DisposeWith(d);
+
+            ShowValue(ViewModel.CompareValueNumber);
+
+            ValueInput.ValueChanged += ValueInputOnValueChanged;
+            ValueDropdown.SelectionChanged += ValueDropdownOnSelectionChanged;
+            Disposable.Create(() =>
+            {
+                ValueInput.ValueChanged -= ValueInputOnValueChanged;
+                ValueDropdown.SelectionChanged -= ValueDropdownOnSelectionChanged;
+            }).DisposeWith(d);
+        });
+    }
+
+    private bool IsDropdown => ViewModel?.CompareValueViewType is ViewType.DropdownList or ViewType.DropdownListUnit
+        or ViewType.EngineSelector or ViewType.Toggle;
+
+    /// <summary>
+    /// The first compare value type is a value, the others a parameter.
+    /// </summary>
+    private bool IsValue => ViewModel?.CompareValueTypes is not { Count: > 0 } types
+                            || ViewModel.CompareValueType?.Value == types[0].Value;
+
+    private void UpdateValueInputs()
+    {
+        ValueInput.IsVisible = IsValue && !IsDropdown;
+        ValueDropdown.IsVisible = IsValue && IsDropdown;
+        UnitText.IsVisible = IsValue && !IsDropdown;
+        CompareParameterBox.IsVisible = !IsValue;
+        ShowValue(ViewModel?.CompareValueNumber);
+    }
+
+    private void ShowValue(decimal? value)
+    {
+        _isSettingValue = true;
+        ValueInput.Value = value;
+        ValueDropdown.SelectedIndex = value is null || ViewModel?.CompareValueDropdownValues is not { } values
+            ? -1
+            : Array.IndexOf(values, decimal.ToInt32(value.Value));
+        _isSettingValue = false;
+    }
+
+    private void ValueInputOnValueChanged(object? sender, NumericUpDownValueChangedEventArgs e)
+    {
+        if (!_isSettingValue)
+            ViewModel?.ValidateAndSetViewValue(e.NewValue);
+    }
+
+    private void ValueDropdownOnSelectionChanged(object? sender, SelectionChangedEventArgs e)
+    {
+        if (_isSettingValue || ValueDropdown.SelectedIndex < 0 || ViewModel?.CompareValueDropdownValues is not { } values)
+            return;
+
+        ViewModel.ValidateAndSetViewValue(values.ElementAtOrDefault(ValueDropdown.SelectedIndex));
+    }
+
+    // The command is created with the view model, so the click takes the current one.
+    private void RemoveButton_OnClick(object? sender, RoutedEventArgs e)
+    {
+        if (ViewModel?.RemoveCommand is { } command && command.CanExecute(null))
+            command.Execute(null);
+    }
+}
