@@ -45,8 +45,10 @@ public partial class JsonEditAndBlockView : ViewBase<JsonEditAndBlockViewModel>
         });
     }
 
-    private bool IsDropdown => ViewModel?.CompareValueViewType is ViewType.DropdownList or ViewType.DropdownListUnit
-        or ViewType.EngineSelector or ViewType.Toggle;
+    /// <summary>
+    /// Every compare value view type but the transducer's (and none, a plain number) picks from a list.
+    /// </summary>
+    private bool IsDropdown => ViewModel?.CompareValueViewType is { } viewType && viewType != ViewType.TransducerUpDown;
 
     /// <summary>
     /// The first compare value type is a value, the others a parameter.
