@@ -53,16 +53,16 @@ public partial class MainWindow : AppWindow, IEnableLogger
                     this.Log().Info("Saving account data...");
                     if (_isLoggedIn)
                     {
-                        await Helpers.SaveData(false);
+                        await Licensing.Helpers.SaveData(false);
                     }
                     else
                     {
                         this.Log().Info("Clearing account cache...");
-                        Helpers.CleanCache();
-                        await Helpers.SaveData(true);
-                        Helpers.ForgetCurrentUser();
+                        Licensing.Helpers.CleanCache();
+                        await Licensing.Helpers.SaveData(true);
+                        Licensing.Helpers.ForgetCurrentUser();
                     }
-                    Helpers.Dispose();
+                    Licensing.Helpers.Dispose();
 
                     this.Log().Info("Account data saved, closing application...");
                     Close();

@@ -16,6 +16,8 @@ using Splat;
 
 namespace Customizer.ViewModels;
 
+using Helpers = Licensing.Helpers; // Customizer.Helpers would hide Licensing.Helpers here
+
 public sealed class MainViewModel : RoutingViewModelBase
 {
     #region Private Members

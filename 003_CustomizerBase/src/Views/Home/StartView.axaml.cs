@@ -1,6 +1,5 @@
 using System;
 using System.Reactive;
-using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Customizer.Models;
 using Customizer.ViewModels.Home;
@@ -22,7 +21,7 @@ public partial class StartView : ViewBase<StartViewModel>
 
     private void RouteButton_OnClick(object? sender, RoutedEventArgs e)
     {
-        if ((sender as Control)?.DataContext is RouteOptionModel route)
+        if ((sender as Avalonia.Controls.Control)?.DataContext is RouteOptionModel route)
             ViewModel?.RouteCommand?.Execute(route).Subscribe();
     }
 
@@ -43,7 +42,7 @@ public partial class StartView : ViewBase<StartViewModel>
 
     private static void Execute(object? sender, ReactiveCommand<StorageFileModel, Unit>? command)
     {
-        if ((sender as Control)?.DataContext is StorageFileModel file)
+        if ((sender as Avalonia.Controls.Control)?.DataContext is StorageFileModel file)
             command?.Execute(file).Subscribe();
     }
 }

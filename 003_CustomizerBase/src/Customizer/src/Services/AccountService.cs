@@ -84,7 +84,7 @@ public class AccountService : IEnableLogger
     /// </summary>
     public async Task<bool> Init()
     {
-        if (Helpers.ActiveUserModel is not { } user)
+        if (Licensing.Helpers.ActiveUserModel is not { } user)
             return false;
 
         try
@@ -93,7 +93,7 @@ public class AccountService : IEnableLogger
             if (freshUser is null)
                 return false;
 
-            Helpers.ActiveUserModel = freshUser;
+            Licensing.Helpers.ActiveUserModel = freshUser;
             CurrentUserAttributes = await _cognito.GetUserAttributes() ?? new Dictionary<string, string>();
             return true;
         }
@@ -121,7 +121,7 @@ public class AccountService : IEnableLogger
             return false;
         }
 
-        Helpers.ActiveUserModel = user;
+        Licensing.Helpers.ActiveUserModel = user;
         CurrentUserAttributes = await _cognito.GetUserAttributes() ?? new Dictionary<string, string>();
         SetIsOffline(false);
         return true;
@@ -146,13 +146,13 @@ public class AccountService : IEnableLogger
     /// <returns>False when the server could not be asked.</returns>
     public async Task<bool> RefreshActiveLicense()
     {
-        if (Helpers.ActiveUserModel is not { } user)
+        if (Licensing.Helpers.ActiveUserModel is not { } user)
             return false;
 
         try
         {
-            Helpers.ActiveSystemModel.License = await ApiService.GetAsync(user);
-            Helpers.ActiveSystemModel.LastOnlineEpoch = await Helpers.GetNetworkUTCEpochTime();
+            Licensing.Helpers.ActiveSystemModel.License = await ApiService.GetAsync(user);
+            Licensing.Helpers.ActiveSystemModel.LastOnlineEpoch = await Licensing.Helpers.GetNetworkUTCEpochTime();
             SetIsOffline(false);
             return true;
         }
@@ -160,7 +160,7 @@ public class AccountService : IEnableLogger
         {
             // The server answered: this user has no licence for the simulator.
             this.Log().Warn(e, "The licence server refused the licence request.");
-            Helpers.ActiveSystemModel.License = null;
+            Licensing.Helpers.ActiveSystemModel.License = null;
             SetIsOffline(false);
             return true;
         }
@@ -178,7 +178,7 @@ public class AccountService : IEnableLogger
     /// </summary>
     public void RefreshLicenseStatuses(long epochTime)
     {
-        var license = Helpers.ActiveSystemModel.License;
+        var license = Licensing.Helpers.ActiveSystemModel.License;
 
         LicenseState state;
         if (!AccountData.IsLoggedIn)
