@@ -31,7 +31,11 @@ public class FileService : IFileService, IEnableLogger
     public FileService(TopLevel topLevel)
     {
         _topLevel = topLevel;
-        AppFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Customizer");
+        // Documents/Customizer, as the logs; where there is no documents folder, the home folder.
+        var documents = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+        if (string.IsNullOrEmpty(documents))
+            documents = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+        AppFolderPath = Path.Combine(documents, "Customizer");
     }
 
     public string AppFolderPath { get; }
