@@ -16,3 +16,4 @@ namespace Customizer.Ui { }
 namespace Customizer.Bindings { }
 namespace Customizer.Models.Parameter { }
 namespace CustomizerDriver { }
+namespace MiddleWare { }
