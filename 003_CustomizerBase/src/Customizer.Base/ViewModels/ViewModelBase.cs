@@ -1,6 +1,5 @@
 using System.Reactive;
 using System.Reactive.Concurrency;
-using System.Reactive.Disposables;
 using Customizer.ViewModels.Account;
 using Customizer.ViewModels.Control;
 using FluentAvalonia.UI.Controls;
@@ -30,12 +29,6 @@ public class ViewModelBase : ReactiveObject, IActivatableViewModel, IEnableLogge
         _name = string.IsNullOrWhiteSpace(name) ? GetType().Name : name;
         MainThreadScheduler = mainThreadScheduler ?? RxApp.MainThreadScheduler;
         TaskPoolScheduler = taskPoolScheduler ?? RxApp.TaskpoolScheduler;
-
-        this.WhenActivated(d =>
-        {
-            this.Log().Debug("[+] " + ActivatedLog);
-            Disposable.Create(() => this.Log().Debug("[-] " + DeactivatedLog)).DisposeWith(d);
-        });
     }
 
     public ViewModelActivator Activator { get; } = new();
@@ -64,7 +57,13 @@ public class ViewModelBase : ReactiveObject, IActivatableViewModel, IEnableLogge
     /// </summary>
     public Interaction<string, bool> OpenBrowser { get; } = new();
 
+    /// <summary>
+    /// Logged by the view when it activates ("View Model" becomes "View").
+    /// </summary>
     public string ActivatedLog => $"{_name} View Model activated";
 
+    /// <summary>
+    /// Logged by the view when it deactivates.
+    /// </summary>
     public string DeactivatedLog => $"{_name} View Model deactivated";
 }
