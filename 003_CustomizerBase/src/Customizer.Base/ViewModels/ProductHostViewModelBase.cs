@@ -36,11 +36,11 @@ public class ProductHostViewModelBase : RoutingViewModelBase, IProductHost
 
     public IObservable<System.Reactive.Unit> RefreshRequested => _refreshRequested;
 
-    public Generated.Parameter GetParameter(string key) => Product.GetParameter(key);
+    public global::Generated.Parameter GetParameter(string key) => Product.GetParameter(key);
 
     public Event GetEvent(string key) => CurrentData.Events.First(x => x.Key == key);
 
-    public Generated.Parameter GetEventProperty(string eventKey, string propertyKey) =>
+    public global::Generated.Parameter GetEventProperty(string eventKey, string propertyKey) =>
         GetEvent(eventKey).Properties!.First(x => x.Key == propertyKey);
 
     public string GetResource(string key) => Product.GetResource(Language, key);
@@ -50,7 +50,7 @@ public class ProductHostViewModelBase : RoutingViewModelBase, IProductHost
     /// <summary>
     /// The unit a parameter is shown in: the unit chosen by its display unit parameter, else its own unit.
     /// </summary>
-    public Unit? GetDisplayUnit(Generated.Parameter parameter)
+    public Unit? GetDisplayUnit(global::Generated.Parameter parameter)
     {
         if (parameter.DisplayUnitKey is not null)
         {
@@ -66,18 +66,18 @@ public class ProductHostViewModelBase : RoutingViewModelBase, IProductHost
         return null;
     }
 
-    public string TryGetDisplayUnitString(Generated.Parameter parameter)
+    public string TryGetDisplayUnitString(global::Generated.Parameter parameter)
     {
         var unit = GetDisplayUnit(parameter);
         return unit?.AbbreviationKey is null ? string.Empty : GetResource(unit.AbbreviationKey);
     }
 
-    public void CalcDisplayIncrementAndPrecision(Generated.Parameter parameter, out double increment, out int precision) =>
+    public void CalcDisplayIncrementAndPrecision(global::Generated.Parameter parameter, out double increment, out int precision) =>
         Product.CalcDisplayIncrementAndPrecision(parameter, out increment, out precision);
 
-    public double? ConvertForDisplay(Generated.Parameter parameter, double value) => Product.ConvertForDisplay(parameter, value);
+    public double? ConvertForDisplay(global::Generated.Parameter parameter, double value) => Product.ConvertForDisplay(parameter, value);
 
-    public double? ConvertToDefaultUnit(Generated.Parameter parameter, double value) => Product.ConvertToDefaultUnit(parameter, value);
+    public double? ConvertToDefaultUnit(global::Generated.Parameter parameter, double value) => Product.ConvertToDefaultUnit(parameter, value);
 
     /// <summary>
     /// Converts a value from one unit to another with the product's unit conversions.
@@ -109,7 +109,7 @@ public class ProductHostViewModelBase : RoutingViewModelBase, IProductHost
     /// <summary>
     /// Runs the parameter's validators on the current data, then refreshes the parameter view models.
     /// </summary>
-    public void VerifyAndRefresh(Generated.Parameter parameter)
+    public void VerifyAndRefresh(global::Generated.Parameter parameter)
     {
         if (parameter.Validators is { } validators)
         {
