@@ -30,6 +30,12 @@ public class ModuleWeaver : BaseModuleWeaver
                     continue;
                 }
 
+                if (!IsReactiveObject(type))
+                {
+                    WriteError($"[Reactive] needs a class that implements ReactiveUI.IReactiveObject: {type.FullName}.{property.Name}", property.GetMethod);
+                    continue;
+                }
+
                 raiseAndSet ??= FindRaiseAndSetIfChanged();
 
                 // For a generic class the field is taken through the generic instance type.
@@ -64,6 +70,14 @@ public class ModuleWeaver : BaseModuleWeaver
                 body.OptimizeMacros();
             }
         }
+    }
+
+    static bool IsReactiveObject(TypeDefinition type)
+    {
+        for (var current = type; current != null; current = current.BaseType?.Resolve())
+            if (current.Interfaces.Any(i => i.InterfaceType.FullName == "ReactiveUI.IReactiveObject"))
+                return true;
+        return false;
     }
 
     MethodReference FindRaiseAndSetIfChanged()
