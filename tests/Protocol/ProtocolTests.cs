@@ -19,6 +19,7 @@ using Xunit;
 
 namespace Customizer.Tests.Protocol;
 
+[Collection("Serial ports setting")]
 public class ProtocolTests
 {
     [Fact]
