@@ -8,11 +8,22 @@ using Xunit;
 namespace Customizer.Tests.Devices;
 
 /// <summary>
+/// The tests that set CUSTOMIZER_SERIAL_PORTS run one at a time, and the device tests share one DriverMain (which
+/// watches that setting from its start on, as the app's one does).
+/// </summary>
+[CollectionDefinition(DeviceEnvironment.Collection)]
+public class SerialPortsSettingCollection : ICollectionFixture<DeviceEnvironment>
+{
+}
+
+/// <summary>
 /// One DriverMain for the device tests, as the app has one; each test attaches a controller stand-in
 /// (stubs/ControllerDevice, a child process on a pseudo-terminal) named in CUSTOMIZER_SERIAL_PORTS.
 /// </summary>
 public sealed class DeviceEnvironment
 {
+    public const string Collection = "Serial ports setting";
+
     public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
 
     public DeviceEnvironment()

@@ -13,11 +13,10 @@ namespace Customizer.Tests.Devices;
 
 /// <summary>
 /// End to end through DriverMain, SerialPortBuffer and a pseudo-terminal against the controller stand-in, with the
-/// commands the app's Import/Export view models build. Shares a collection with the protocol tests, which also set
-/// CUSTOMIZER_SERIAL_PORTS.
+/// commands the app's Import/Export view models build.
 /// </summary>
-[Collection("Serial ports setting")]
-public class DeviceTests : IClassFixture<DeviceEnvironment>
+[Collection(DeviceEnvironment.Collection)]
+public class DeviceTests
 {
     // The access level and password the app asks every command with.
     private const int Access = 8646;

@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Customizer.Tests.Protocol;
 
-[Collection("Serial ports setting")]
+[Collection(Customizer.Tests.Devices.DeviceEnvironment.Collection)]
 public class ProtocolTests
 {
     [Fact]
