@@ -1,9 +1,12 @@
 using System.Formats.Cbor;
 using System.Reactive.Threading.Tasks;
 using System.Text;
+using System.Text.Json;
 using customizerDriversLib.Dfu;
+using customizerDriversLib.Entry.Commands;
 using customizerDriversLib.Entry.Commands.Ascii;
 using customizerDriversLib.Protocol.Responses;
+using customizerDriversLib.Protocol.Responses.Cbor.Headers;
 using Xunit;
 
 namespace Customizer.Tests.Devices;
@@ -106,6 +109,24 @@ public class DfuTests
             Assert.True(failed);
             Assert.False(Directory.Exists(controller.DfuDir) && Directory.EnumerateFiles(controller.DfuDir, "*.dfu").Any());
             Assert.Equal("1.3.0", await FirmwareVersion(controller));
+        }
+        finally
+        {
+            await _env.Detach(controller);
+        }
+    }
+
+    [Fact]
+    public async Task RecoveryBootloaderHeader_ResultGivesTheVersionTheUpdateComparesWith()
+    {
+        var controller = await _env.Attach("PririLio200", "1.3");
+        try
+        {
+            var header = await _env.Driver.ExecuteCommand(controller.DeviceId, Access, Access, new ReadRecoveryBootloaderCmd())
+                .WaitAsync(DeviceEnvironment.Timeout);
+
+            Assert.IsType<RecoveryBootloaderHeaderResp>(header);
+            Assert.Equal("1.0.0", JsonDocument.Parse(header.Result).RootElement.GetProperty("version").GetString());
         }
         finally
         {

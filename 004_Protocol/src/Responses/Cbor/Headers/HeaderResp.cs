@@ -89,7 +89,7 @@ namespace customizerDriversLib.Protocol.Responses.Cbor.Headers
 
 		[JsonPropertyName("gitStatus")]
 		[JsonPropertyOrder(9)]
-		[JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
+		[JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
 		public int GitStatus
 		{
 			get => this._gitStatus;
