@@ -82,8 +82,8 @@ public class DfuTests
             var image = MakeImage(controller.Folder, 0, "1.3.1");
             var programmer = _env.Driver.GetProgrammer(_env.Driver.GetLink(controller.DeviceId, Access, Access));
 
-            var failed = await programmer.Program(Specs, image, new[] { DfuImageType.Application }, new Progress<double>(), CancellationToken.None)
-                .ToTask().WaitAsync(TimeSpan.FromSeconds(60));
+            var failed = await programmer.Program(Specs, image, new[] { DfuImageType.Application }, new Progress<double>(), TestContext.Current.CancellationToken)
+                .ToTask(TestContext.Current.CancellationToken).WaitAsync(TimeSpan.FromSeconds(60));
 
             Assert.False(failed);
             Assert.Equal("1.3.1", await FirmwareVersion(controller));
@@ -103,8 +103,8 @@ public class DfuTests
             var image = MakeImage(controller.Folder, 5, "1.3.1");
             var programmer = _env.Driver.GetProgrammer(_env.Driver.GetLink(controller.DeviceId, Access, Access));
 
-            var failed = await programmer.Program(Specs, image, new[] { DfuImageType.Application }, new Progress<double>(), CancellationToken.None)
-                .ToTask().WaitAsync(TimeSpan.FromSeconds(60));
+            var failed = await programmer.Program(Specs, image, new[] { DfuImageType.Application }, new Progress<double>(), TestContext.Current.CancellationToken)
+                .ToTask(TestContext.Current.CancellationToken).WaitAsync(TimeSpan.FromSeconds(60));
 
             Assert.True(failed);
             Assert.False(Directory.Exists(controller.DfuDir) && Directory.EnumerateFiles(controller.DfuDir, "*.dfu").Any());
@@ -123,7 +123,7 @@ public class DfuTests
         try
         {
             var header = await _env.Driver.ExecuteCommand(controller.DeviceId, Access, Access, new ReadRecoveryBootloaderCmd())
-                .WaitAsync(DeviceEnvironment.Timeout);
+                .WaitAsync(DeviceEnvironment.Timeout, TestContext.Current.CancellationToken);
 
             Assert.IsType<RecoveryBootloaderHeaderResp>(header);
             Assert.Equal("1.0.0", JsonDocument.Parse(header.Result).RootElement.GetProperty("version").GetString());
