@@ -83,7 +83,7 @@ public class DfuTests
             var programmer = _env.Driver.GetProgrammer(_env.Driver.GetLink(controller.DeviceId, Access, Access));
 
             var failed = await programmer.Program(Specs, image, new[] { DfuImageType.Application }, new Progress<double>(), TestContext.Current.CancellationToken)
-                .ToTask(TestContext.Current.CancellationToken).WaitAsync(TimeSpan.FromSeconds(60));
+                .ToTask().WaitAsync(TimeSpan.FromSeconds(60), TestContext.Current.CancellationToken);
 
             Assert.False(failed);
             Assert.Equal("1.3.1", await FirmwareVersion(controller));
@@ -104,7 +104,7 @@ public class DfuTests
             var programmer = _env.Driver.GetProgrammer(_env.Driver.GetLink(controller.DeviceId, Access, Access));
 
             var failed = await programmer.Program(Specs, image, new[] { DfuImageType.Application }, new Progress<double>(), TestContext.Current.CancellationToken)
-                .ToTask(TestContext.Current.CancellationToken).WaitAsync(TimeSpan.FromSeconds(60));
+                .ToTask().WaitAsync(TimeSpan.FromSeconds(60), TestContext.Current.CancellationToken);
 
             Assert.True(failed);
             Assert.False(Directory.Exists(controller.DfuDir) && Directory.EnumerateFiles(controller.DfuDir, "*.dfu").Any());
