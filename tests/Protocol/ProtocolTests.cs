@@ -19,6 +19,7 @@ using Xunit;
 
 namespace Customizer.Tests.Protocol;
 
+[Collection(Customizer.Tests.Devices.DeviceEnvironment.Collection)]
 public class ProtocolTests
 {
     [Fact]
