@@ -14,6 +14,7 @@ namespace Customizer.Views.Home;
 
 public partial class ExportConfigView : ViewBase<ExportConfigViewModel>
 {
+#if false // Avalonia's name generator declares these fields
     internal CommandBarButton BackButton;
 
     internal InfoBar ExportInfoBar;
@@ -25,6 +26,7 @@ public partial class ExportConfigView : ViewBase<ExportConfigViewModel>
     internal ItemsControl ProductItemsControl;
 
     internal Grid NoDevicesGrid;
+#endif
 
     public ExportConfigView()
     {

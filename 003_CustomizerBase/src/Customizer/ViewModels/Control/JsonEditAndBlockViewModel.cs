@@ -51,7 +51,7 @@ namespace Customizer.ViewModels.Control
 
         public int[] CompareValueDropdownValues { get; private set; }
 
-        public Parameter _compareValueTargetParameter { get; private set; }
+        public Generated.Parameter _compareValueTargetParameter { get; private set; }
         
         
         //used for transducers
@@ -67,7 +67,7 @@ namespace Customizer.ViewModels.Control
         
 
 
-        private void SetupDisplayType(Parameter target, out decimal? defaultValue)
+        private void SetupDisplayType(Generated.Parameter target, out decimal? defaultValue)
         {
             if (target == null)
             {
@@ -322,7 +322,7 @@ namespace Customizer.ViewModels.Control
 
         private void UpdateTarget(AddressData variable, bool setDefault = true)
         {
-            Parameter? targetParameter = null;
+            Generated.Parameter? targetParameter = null;
             
             if (variable.Type == AddressDataType.Event)
             {

@@ -367,7 +367,7 @@ namespace Customizer.ViewModels.Simulator
         /// Validates a device-supplied RPM range value (NV_RPM_MIN/IDLE/RUN/MAX) and stores it in
         /// parameter.ValueScaled. Returns false when the raw value is rejected.
         /// </summary>
-        private bool UpdateRpmRangeValue(Parameter parameter, uint rawValue)
+        private bool UpdateRpmRangeValue(Generated.Parameter parameter, uint rawValue)
         {
             if (!parameter.ValidateRaw(_product!.Versions[_product.CurrentVersion], rawValue, out var result))
             {

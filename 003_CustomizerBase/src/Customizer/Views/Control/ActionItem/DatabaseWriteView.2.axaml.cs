@@ -115,6 +115,7 @@ public partial class DatabaseWriteView : ViewBase<DatabaseWriteViewModel>
         }
     }
 
+#if false // Avalonia's name generator writes InitializeComponent and the fields
     public void InitializeComponent(bool loadXaml = true)
     {
         if (loadXaml)
@@ -143,4 +144,5 @@ public partial class DatabaseWriteView : ViewBase<DatabaseWriteViewModel>
         VariableSearchDialog = this.FindNameScope()?.Find<TaskDialog>("VariableSearchDialog");
         SearchBox = this.FindNameScope()?.Find<AutoCompleteBox>("SearchBox");
     }
+#endif
 }

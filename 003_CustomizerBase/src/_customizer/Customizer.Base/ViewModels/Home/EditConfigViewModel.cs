@@ -109,7 +109,7 @@ public sealed partial class EditConfigViewModel : ProductHostViewModelBase
         return searchModels;
     }
     
-    private string[] GetSearchTerms(Parameter paramRef, string[] addedTerms, out string content)
+    private string[] GetSearchTerms(Generated.Parameter paramRef, string[] addedTerms, out string content)
     {
         var terms = new List<string>(addedTerms);
 
