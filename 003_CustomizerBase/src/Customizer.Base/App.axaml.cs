@@ -119,8 +119,7 @@ public partial class App : Application
             var loggerConfig = new LoggerConfiguration().MinimumLevel.Verbose();
             loggerConfig.WriteTo.Sink(BufferedLogSink);
 
-            // Disk (file) log sink, Windows only
-            if (OperatingSystem.IsWindows())
+            // Disk (file) log sink
             {
                 try
                 {
@@ -147,8 +146,7 @@ public partial class App : Application
             Splat.Locator.CurrentMutable.UseSerilogFullLogger(logger);
             Splat.Locator.CurrentMutable.RegisterConstant<IUpdateService>(new UpdateService());
 
-            // Only register desktop services on Windows
-            if (OperatingSystem.IsWindows())
+            // Register desktop services
             {
                 Splat.Locator.CurrentMutable.RegisterConstant<AccountService>(new AccountService());
                 Splat.Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService());
