@@ -22,7 +22,7 @@ namespace Customizer.ViewModels.Control
 
         public string CloseText { get; set; } = "Ok";
 
-        public ContentDialogButton DefaultButton { get; set; }
+        public FAContentDialogButton DefaultButton { get; set; }
 
         public string Title { get; }
 

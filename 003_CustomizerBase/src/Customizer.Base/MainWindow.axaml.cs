@@ -14,7 +14,7 @@ using Splat;
 
 namespace Customizer;
 
-public partial class MainWindow : AppWindow, IEnableLogger
+public partial class MainWindow : FAAppWindow, IEnableLogger
 {
     private AccountService? _accountService;
     private bool _isLoggedIn;

@@ -12,12 +12,12 @@ namespace Customizer.Extensions;
 public static class TaskDialogExtensions
 {
     public static readonly StyledProperty<double> DialogMinWidthProperty =
-       AvaloniaProperty.Register<TaskDialog, double>(
+       AvaloniaProperty.Register<FATaskDialog, double>(
            nameof(DialogMinWidthProperty),
            defaultValue: 585);
 
     public static readonly StyledProperty<double> DialogMaxWidthProperty =
-        AvaloniaProperty.Register<TaskDialog, double>(
+        AvaloniaProperty.Register<FATaskDialog, double>(
             nameof(DialogMaxWidthProperty),
             defaultValue: 1024);
 }

@@ -25,7 +25,7 @@ public partial class HomeView : ViewBase<HomeViewModel>
                     .DisposeWith(d);
 
             Observable
-                .FromEventPattern<FluentAvalonia.UI.Controls.TabViewTabCloseRequestedEventArgs>(TabCtrl, nameof(TabCtrl.TabCloseRequested))
+                .FromEventPattern<FluentAvalonia.UI.Controls.FATabViewTabCloseRequestedEventArgs>(TabCtrl, nameof(TabCtrl.TabCloseRequested))
                 .Select(x => x.EventArgs)
                 .Subscribe(x =>
                 {

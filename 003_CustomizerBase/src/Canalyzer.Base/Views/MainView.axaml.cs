@@ -25,7 +25,7 @@ namespace Customizer.Views
             this.InitializeComponent();
             this._accountService = Locator.Current.GetService<AccountService>()!;
 
-            this.NavView.SelectedItem = this.NavView.MenuItems.Cast<object>().First(x => (x as NavigationViewItem)?.Tag as string == "home");
+            this.NavView.SelectedItem = this.NavView.MenuItems.Cast<object>().First(x => (x as FANavigationViewItem)?.Tag as string == "home");
 
             this.WhenActivated(d =>
             {
@@ -75,10 +75,10 @@ namespace Customizer.Views
                 // Nav
 
                 Observable.FromEventPattern(NavView, nameof(NavView.SelectionChanged))
-                    .Select(x => x.EventArgs as NavigationViewSelectionChangedEventArgs)
+                    .Select(x => x.EventArgs as FANavigationViewSelectionChangedEventArgs)
                     .Subscribe(x =>
                     {
-                        if (x?.SelectedItem is NavigationViewItem item)
+                        if (x?.SelectedItem is FANavigationViewItem item)
                         {
                             switch ((item.Tag as string)!)
                             {
@@ -108,7 +108,7 @@ namespace Customizer.Views
                     .ObserveOn(RxApp.MainThreadScheduler)
                     .Subscribe(_ =>
                     {
-                        NavView.SelectedItem = NavView.MenuItems.Cast<object>().First(x => (x as NavigationViewItem)?.Tag as string == "simulator");
+                        NavView.SelectedItem = NavView.MenuItems.Cast<object>().First(x => (x as FANavigationViewItem)?.Tag as string == "simulator");
                     })
                     .DisposeWith(d);
             });

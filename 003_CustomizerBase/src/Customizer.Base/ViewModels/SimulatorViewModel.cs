@@ -144,7 +144,7 @@ namespace Customizer.ViewModels
             {
                 new(SimulatorMenuType.Engine, "Engine")
                 {
-                    Icon = new FontIcon
+                    Icon = new FAFontIcon
                     {
                         Glyph = "\uEC4A",
                         FontFamily = _symbolFontFamily,
@@ -153,11 +153,11 @@ namespace Customizer.ViewModels
                 },
                 new(SimulatorMenuType.Tier4, "Tier 4")
                 {
-                    Icon = new IconSourceElement { IconSource = Application.Current.ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark ? _whiteT4IconSource : _blackT4IconSource },
+                    Icon = new FAIconSourceElement { IconSource = Application.Current.ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark ? _whiteT4IconSource : _blackT4IconSource },
                 },
                 new(SimulatorMenuType.Throttle, "Throttle Chart")
                 {
-                    Icon = new FontIcon
+                    Icon = new FAFontIcon
                     {
                         Glyph = "\uE9D2",
                         FontFamily = _symbolFontFamily,
@@ -166,7 +166,7 @@ namespace Customizer.ViewModels
                 },
                 new(SimulatorMenuType.Transducers, "Transducers / Floats")
                 {
-                    Icon = new IconSourceElement { IconSource = Application.Current.ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark ? _whiteAutostartIcon : _blackAutostartIcon },
+                    Icon = new FAIconSourceElement { IconSource = Application.Current.ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark ? _whiteAutostartIcon : _blackAutostartIcon },
                 },
             };
 
@@ -177,9 +177,9 @@ namespace Customizer.ViewModels
                 Application.Current.GetObservable(Application.ActualThemeVariantProperty)
                 .Subscribe(x =>
                 {
-                    NavigationItems.First(a => a.Type == SimulatorMenuType.Tier4).Icon = new IconSourceElement
+                    NavigationItems.First(a => a.Type == SimulatorMenuType.Tier4).Icon = new FAIconSourceElement
                     { IconSource = Application.Current.ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark ? _whiteT4IconSource : _blackT4IconSource };
-                    NavigationItems.First(b => b.Type == SimulatorMenuType.Transducers).Icon = new IconSourceElement
+                    NavigationItems.First(b => b.Type == SimulatorMenuType.Transducers).Icon = new FAIconSourceElement
                     { IconSource = Application.Current.ActualThemeVariant == Avalonia.Styling.ThemeVariant.Dark ? _whiteAutostartIcon : _blackAutostartIcon };
                 })
                 .DisposeWith(disposables);
@@ -600,10 +600,10 @@ namespace Customizer.ViewModels
         }
 
         private FontFamily _symbolFontFamily;
-        private IconSource _whiteT4IconSource;
-        private IconSource _blackT4IconSource;
-        private IconSource _whiteAutostartIcon;
-        private IconSource _blackAutostartIcon;
+        private FAIconSource _whiteT4IconSource;
+        private FAIconSource _blackT4IconSource;
+        private FAIconSource _whiteAutostartIcon;
+        private FAIconSource _blackAutostartIcon;
 
         private IconSource GetIconSourceForAsset(string uri)
         {
@@ -613,7 +613,7 @@ namespace Customizer.ViewModels
             if (isSvg)
             {
                 var svgIcon = SvgSource.LoadFromStream(AssetLoader.Open(finalUri));
-                return new ImageIconSource
+                return new FAImageIconSource
                 {
                     Source = new SvgImage
                     {
@@ -623,7 +623,7 @@ namespace Customizer.ViewModels
             }
             else
             {
-                return new BitmapIconSource
+                return new FABitmapIconSource
                 {
                     UriSource = finalUri
                 };

@@ -25,12 +25,12 @@ public sealed class HomeViewModel : RoutingViewModelBase
     {
         if (!string.IsNullOrEmpty(App.OpenWithFile))
         {
-            TabItems = new ObservableCollection<TabItemModel> { new("Home", App.OpenWithFile) { Icon = new SymbolIconSource { Symbol = Symbol.Home } } };
+            TabItems = new ObservableCollection<TabItemModel> { new("Home", App.OpenWithFile) { Icon = new FASymbolIconSource { Symbol = FASymbol.Home } } };
             App.OpenWithFile = string.Empty;
         }
         else
         {
-            TabItems = new ObservableCollection<TabItemModel> { new("Home") { Icon = new SymbolIconSource { Symbol = Symbol.Home } } };
+            TabItems = new ObservableCollection<TabItemModel> { new("Home") { Icon = new FASymbolIconSource { Symbol = FASymbol.Home } } };
         }
 
         SelectedItem = TabItems.Last();
@@ -46,7 +46,7 @@ public sealed class HomeViewModel : RoutingViewModelBase
             {
                 var model = new TabItemModel("Home")
                 {
-                    Icon = new SymbolIconSource { Symbol = Symbol.Home }
+                    Icon = new FASymbolIconSource { Symbol = FASymbol.Home }
                 };
 
                 TabItems.Add(model);
@@ -63,7 +63,7 @@ public sealed class HomeViewModel : RoutingViewModelBase
                     {
                         var model = new TabItemModel("Home", openingFilePath)
                         {
-                            Icon = new SymbolIconSource { Symbol = Symbol.Home }
+                            Icon = new FASymbolIconSource { Symbol = FASymbol.Home }
                         };
 
                         TabItems.Add(model);

@@ -217,7 +217,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         }
 
         // Get the datacontext of the sender
-        var senderContext = ((SettingsExpander)sender).DataContext as MenuItemModel;
+        var senderContext = ((FASettingsExpander)sender).DataContext as MenuItemModel;
         var expandMenuItem = (TreeViewItem?)TestTreeView.TreeContainerFromItem(TestTreeView.SelectedItem!);
         
         // Open the selected menu item
@@ -265,7 +265,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         }
 
         var topLevel = TopLevel.GetTopLevel(this);
-        var navView = topLevel!.FindDescendantOfType<NavigationView>(includeSelf: false)!;
+        var navView = topLevel!.FindDescendantOfType<FANavigationView>(includeSelf: false)!;
         navView.IsEnabled = false;
         AddedExpander.IsExpanded = false;
         RemovedExpander.IsExpanded = false;
@@ -276,7 +276,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         ResetExpander.IsEnabled = ViewModel.ResetTransformCollection.Count > 0;
         UnchangedExpander.IsEnabled = ViewModel.UnchangedTransformCollection.Count > 0;
         var result = ((await
-            TaskDialog.ShowAsync(true)) as TaskDialogStandardResult?).GetValueOrDefault();
+            TaskDialog.ShowAsync(true)) as FATaskDialogStandardResult?).GetValueOrDefault();
         ViewModel.NotifyEvaluateVersionChange(result);
         navView.IsEnabled = true;
     }

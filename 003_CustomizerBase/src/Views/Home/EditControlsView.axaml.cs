@@ -9,7 +9,7 @@ using Customizer.ViewModels;
 namespace Customizer.Views.Home;
 public class EditControlsView : ViewBase<EditControlsViewModel>
 {
-    internal ItemsRepeater HostRepeater;
+    internal FluentAvalonia.UI.Controls.FAItemsRepeater HostRepeater;
 
     public EditControlsView()
     {
@@ -27,6 +27,6 @@ public class EditControlsView : ViewBase<EditControlsViewModel>
         {
             AvaloniaXamlLoader.Load(this);
         }
-        HostRepeater = this.FindNameScope()?.Find<ItemsRepeater>("HostRepeater");
+        HostRepeater = this.FindNameScope()?.Find<FluentAvalonia.UI.Controls.FAItemsRepeater>("HostRepeater");
     }
 }

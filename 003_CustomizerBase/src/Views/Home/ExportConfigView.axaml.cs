@@ -57,7 +57,7 @@ public partial class ExportConfigView : ViewBase<ExportConfigViewModel>
                 view => view.ExportInfoBar.Message).DisposeWith(d);
             this.OneWayBind(ViewModel, vm => vm.ExportSucceeded,
                 view => view.ExportInfoBar.Severity,
-                succeeded => succeeded ? InfoBarSeverity.Success : InfoBarSeverity.Error)
+                succeeded => succeeded ? FAInfoBarSeverity.Success : FAInfoBarSeverity.Error)
                 .DisposeWith(d);
             this.Bind(ViewModel, vm => vm.ExportInfoOpen,
                 view => view.ExportInfoBar.IsOpen).DisposeWith(d);
@@ -68,7 +68,7 @@ public partial class ExportConfigView : ViewBase<ExportConfigViewModel>
     {
         if (sender == null) return;
         
-        if (sender is SettingsExpander settingsExpander && 
+        if (sender is FASettingsExpander settingsExpander && 
             settingsExpander.DataContext is ExportSelectionModel exportSelection)
         {
             ViewModel?.ProductSelected(exportSelection);

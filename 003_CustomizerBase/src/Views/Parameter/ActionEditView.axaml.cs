@@ -66,7 +66,7 @@ public partial class ActionEditView : ViewBase<ActionEditViewModel>
                 .DisposeWith(d);
 
             Observable.FromEventPattern(TaskDialog, "Closing").ObserveOn(RxApp.MainThreadScheduler)
-                .Select(x => x.EventArgs as TaskDialogClosingEventArgs)
+                .Select(x => x.EventArgs as FATaskDialogClosingEventArgs)
                 .Subscribe(x =>
                 {
                     if(x?.Result is "Ok" && (!TaskDialog.Buttons[0].IsEnabled || !ViewModel.Sections.All(item => !item.IsLoading))) x.Cancel = true;
@@ -107,7 +107,7 @@ public partial class ActionEditView : ViewBase<ActionEditViewModel>
         if(ViewModel is null) return;
         ViewModel.OnRefresh();
         var topLevel = TopLevel.GetTopLevel(this);
-        var navView = topLevel.FindDescendantOfType<NavigationView>();
+        var navView = topLevel.FindDescendantOfType<FANavigationView>();
         navView.IsEnabled = false;
         var result = await TaskDialog.ShowAsync(true) as string;
         if (result is "Ok")

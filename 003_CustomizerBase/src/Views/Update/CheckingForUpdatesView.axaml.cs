@@ -6,7 +6,7 @@ using System;
 
 namespace Customizer.Views.Update
 {
-    public partial class CheckingForUpdatesView : AppWindow, ICheckingForUpdates
+    public partial class CheckingForUpdatesView : FAAppWindow, ICheckingForUpdates
     {
         public CheckingForUpdatesView()
         {

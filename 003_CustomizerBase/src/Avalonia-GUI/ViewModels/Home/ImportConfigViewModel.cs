@@ -49,7 +49,7 @@ public sealed class ImportConfigViewModel : RoutingViewModelBase
             Tab.Progress = 0.0;
             Tab.CanClose = true;
             Tab.DisplayMode = TabDisplayMode.TitleOnly;
-            Tab.Icon = new SymbolIconSource { Symbol = Symbol.Read };
+            Tab.Icon = new FASymbolIconSource { Symbol = FASymbol.Read };
             Tab.ShowInfoBadge = false;
         }
 

@@ -13,9 +13,9 @@ namespace Customizer.Views.Home;
 
 public class ImportConfigView : ViewBase<ImportConfigViewModel>
 {
-	internal CommandBarButton BackButton;
+	internal FACommandBarButton BackButton;
 
-	internal InfoBar ImportInfoBar;
+	internal FAInfoBar ImportInfoBar;
 
 	internal Button CancelButton;
 
@@ -65,7 +65,7 @@ public class ImportConfigView : ViewBase<ImportConfigViewModel>
 					base.ViewModel,
 					vm => vm.ImportSucceeded,
 					view => view.ImportInfoBar.Severity,
-					succeeded => succeeded ? InfoBarSeverity.Success : InfoBarSeverity.Error)
+					succeeded => succeeded ? FAInfoBarSeverity.Success : FAInfoBarSeverity.Error)
 				.DisposeWith(d);
 
 			this.Bind(base.ViewModel, vm => vm.ImportInfoOpen, view => view.ImportInfoBar.IsOpen)
@@ -75,7 +75,7 @@ public class ImportConfigView : ViewBase<ImportConfigViewModel>
 
 	private void ImportProductOnClick(object sender, RoutedEventArgs e)
 	{
-		if (sender is not SettingsExpander settingsExpander)
+		if (sender is not FASettingsExpander settingsExpander)
 			return;
 
 		if (settingsExpander.DataContext is not ImportSelectionModel importSelectionModel)
@@ -89,8 +89,8 @@ public class ImportConfigView : ViewBase<ImportConfigViewModel>
 		if (loadXaml)
 			AvaloniaXamlLoader.Load(this);
 
-		BackButton = this.FindNameScope()?.Find<CommandBarButton>("BackButton");
-		ImportInfoBar = this.FindNameScope()?.Find<InfoBar>("ImportInfoBar");
+		BackButton = this.FindNameScope()?.Find<FACommandBarButton>("BackButton");
+		ImportInfoBar = this.FindNameScope()?.Find<FAInfoBar>("ImportInfoBar");
 		CancelButton = this.FindNameScope()?.Find<Button>("CancelButton");
 		ContentScrollView = this.FindNameScope()?.Find<ScrollViewer>("ContentScrollView");
 		ProductItemsControl = this.FindNameScope()?.Find<ItemsControl>("ProductItemsControl");

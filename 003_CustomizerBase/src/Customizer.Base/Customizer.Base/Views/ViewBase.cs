@@ -34,13 +34,13 @@ public class ViewBase<TViewModel> : ReactiveUserControl<TViewModel>, IEnableLogg
 			ViewModel?.RequestPin.RegisterHandler(async interaction =>
 			{
 				PinRequestViewModel vm = interaction.Input;
-				ContentDialog dialog = new()
+				FAContentDialog dialog = new()
 				{
 					Title = "Pin Request",
 					PrimaryButtonText = vm.SubmitText,
 					SecondaryButtonText = string.Empty,
 					CloseButtonText = vm.CancelText,
-					DefaultButton = ContentDialogButton.Primary,
+					DefaultButton = FAContentDialogButton.Primary,
 					Focusable = true
 				};
 				
@@ -56,7 +56,7 @@ public class ViewBase<TViewModel> : ReactiveUserControl<TViewModel>, IEnableLogg
 				
 				dialog.Opened += DialogOnOpened;
 				
-				ContentDialogResult result = await dialog.ShowAsync();
+				FAContentDialogResult result = await dialog.ShowAsync();
 				
 				// Remove event handler.
 				dialog.Opened -= DialogOnOpened;
@@ -69,7 +69,7 @@ public class ViewBase<TViewModel> : ReactiveUserControl<TViewModel>, IEnableLogg
 				LoginViewModel vm = interaction.Input;
 				if (Avalonia.Application.Current!.ApplicationLifetime is IClassicDesktopStyleApplicationLifetime { MainWindow: { } mainWindow })
 				{
-					AppWindow newWindow = new()
+					FAAppWindow newWindow = new()
 					{
 						ShowAsDialog = true,
 						WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -95,7 +95,7 @@ public class ViewBase<TViewModel> : ReactiveUserControl<TViewModel>, IEnableLogg
 			ViewModel?.ShowAlert.RegisterHandler(async interaction =>
 			{
 				AlertViewModel vm = interaction.Input;
-				ContentDialog dialog = new()
+				FAContentDialog dialog = new()
 				{
 					Title = vm.Title,
 					Content = vm.Content,
@@ -108,7 +108,7 @@ public class ViewBase<TViewModel> : ReactiveUserControl<TViewModel>, IEnableLogg
 				
 				dialog.Opened += DialogOnOpened;
 				
-				ContentDialogResult result = await dialog.ShowAsync();
+				FAContentDialogResult result = await dialog.ShowAsync();
 				
 				// Remove event handler.
 				dialog.Opened -= DialogOnOpened;
@@ -167,13 +167,13 @@ public class ViewBase<TViewModel> : ReactiveUserControl<TViewModel>, IEnableLogg
 		});
 	}
 
-	private async void DialogOnOpened(ContentDialog sender, EventArgs args)
+	private async void DialogOnOpened(FAContentDialog sender, EventArgs args)
 	{
 		string focusTarget = sender.DefaultButton switch
 		{
-			ContentDialogButton.Primary when sender.IsPrimaryButtonEnabled && !string.IsNullOrWhiteSpace(sender.PrimaryButtonText) => "PrimaryButton",
-			ContentDialogButton.Secondary when sender.IsSecondaryButtonEnabled && !string.IsNullOrWhiteSpace(sender.SecondaryButtonText) => "SecondaryButton",
-			ContentDialogButton.Close when !string.IsNullOrWhiteSpace(sender.CloseButtonText) => "CloseButton",
+			FAContentDialogButton.Primary when sender.IsPrimaryButtonEnabled && !string.IsNullOrWhiteSpace(sender.PrimaryButtonText) => "PrimaryButton",
+			FAContentDialogButton.Secondary when sender.IsSecondaryButtonEnabled && !string.IsNullOrWhiteSpace(sender.SecondaryButtonText) => "SecondaryButton",
+			FAContentDialogButton.Close when !string.IsNullOrWhiteSpace(sender.CloseButtonText) => "CloseButton",
 			_ => string.Empty
 		};
 		int ticks = 0;

@@ -51,11 +51,11 @@ namespace Customizer.ViewModels.Control
         [Reactive]
         public PinAccessLevel? AccessLevel { get; set; }
 
-        public PinResponse GetResponse(ContentDialogResult result)
+        public PinResponse GetResponse(FAContentDialogResult result)
         {
             var ax = AccessLevel is null ? 0 : Convert.ToInt32(AccessLevel.Value);
             var ps = !Password.HasValue ? 0 : decimal.ToInt32(Password.Value);
-            return new PinResponse(ax, ps, result == ContentDialogResult.None);
+            return new PinResponse(ax, ps, result == FAContentDialogResult.None);
         }
     }
 }

@@ -64,7 +64,7 @@ public sealed partial class ExportConfigViewModel : ProductHostViewModelBase
             Tab.Progress = 0;
             Tab.CanClose = true;
             Tab.DisplayMode = TabDisplayMode.TitleAndDescription;
-            Tab.Icon = new SymbolIconSource() { Symbol = Symbol.ViewAll };
+            Tab.Icon = new FASymbolIconSource() { Symbol = FASymbol.ViewAll };
             Tab.ShowInfoBadge = false;
         }
 

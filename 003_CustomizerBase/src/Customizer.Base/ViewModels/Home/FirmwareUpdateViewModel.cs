@@ -97,7 +97,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
             Tab.Progress = 0;
             Tab.CanClose = true;
             Tab.DisplayMode = TabDisplayMode.TitleOnly;
-            Tab.Icon = new SymbolIconSource { Symbol = (Symbol)FirmwareUpdateGlyph };
+            Tab.Icon = new FASymbolIconSource { Symbol = (FASymbol)FirmwareUpdateGlyph };
             Tab.ShowInfoBadge = false;
         }
 
@@ -235,7 +235,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                         Tab.Progress = 0;
                         Tab.CanClose = true;
                         Tab.DisplayMode = TabDisplayMode.TitleOnly;
-                        Tab.Icon = new SymbolIconSource { Symbol = (Symbol)FirmwareUpdateGlyph };
+                        Tab.Icon = new FASymbolIconSource { Symbol = (FASymbol)FirmwareUpdateGlyph };
                         Tab.ShowInfoBadge = false;
                     }
                     IsCancelling = false;
@@ -410,7 +410,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                                                        })
                                                    .ObserveOn(MainThreadScheduler);
 
-                if (confirmation == ContentDialogResult.None)
+                if (confirmation == FAContentDialogResult.None)
                 {
                     success = false;
                 }
@@ -765,10 +765,10 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                                                    {
                                                        CloseText = "Cancel",
                                                        PrimaryText = "OK",
-                                                       DefaultButton = ContentDialogButton.Close
+                                                       DefaultButton = FAContentDialogButton.Close
                                                    });
 
-        if (userConfirmation == ContentDialogResult.None)
+        if (userConfirmation == FAContentDialogResult.None)
         {
             _driverService.SetDfuUpdating(false);
 
@@ -856,7 +856,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                         Tab.Progress = 0;
                         Tab.CanClose = true;
                         Tab.DisplayMode = TabDisplayMode.TitleOnly;
-                        Tab.Icon = new SymbolIconSource { Symbol = (Symbol)FirmwareUpdateGlyph };
+                        Tab.Icon = new FASymbolIconSource { Symbol = (FASymbol)FirmwareUpdateGlyph };
                         Tab.ShowInfoBadge = false;
                     }
                     IsCancelling = false;
@@ -1001,7 +1001,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                                                                  })
                                                              .ObserveOn(MainThreadScheduler);
 
-                    if (confirmationResult == ContentDialogResult.None)
+                    if (confirmationResult == FAContentDialogResult.None)
                     {
                         success = false;
                     }

@@ -271,7 +271,7 @@ public partial class LoginView : ViewBase<LoginViewModel>
             VerticalAlignment = VerticalAlignment.Center,
             HorizontalAlignment = HorizontalAlignment.Center,
             Margin = new Thickness(10),
-            Child = Named(new IconSourceElement(), "MessageSlideIcon")
+            Child = Named(new FAIconSourceElement(), "MessageSlideIcon")
         });
         messagePanel.Children.Add(Named(new TextBlock
         {

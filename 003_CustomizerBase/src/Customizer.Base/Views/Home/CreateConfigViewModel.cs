@@ -17,7 +17,7 @@ namespace Customizer.ViewModels.Home;
 public class ProductSelectionModel
 {
     /// <inheritdoc />
-    public ProductSelectionModel(IconSource? icon, string name, string comment, Generated.IProduct target, Generated.FirmwareVersion version)
+    public ProductSelectionModel(FAIconSource? icon, string name, string comment, Generated.IProduct target, Generated.FirmwareVersion version)
     {
         this.Icon = icon;
         this.Name = name;
@@ -27,7 +27,7 @@ public class ProductSelectionModel
     }
 
     /// <summary>Icon</summary>
-    public IconSource? Icon { get; }
+    public FAIconSource? Icon { get; }
 
     /// <summary>Name</summary>
     public string Name { get; }
@@ -75,7 +75,7 @@ public sealed class CreateConfigViewModel : RoutingViewModelBase
 
             var comment = string.Empty;
 
-            IconSource? icon = null;
+            FAIconSource? icon = null;
 
             // Latest version (normal)
             var version = p.AvailableVersions.Max() !;
@@ -112,7 +112,7 @@ public sealed class CreateConfigViewModel : RoutingViewModelBase
                 this.Tab.Progress = 0;
                 this.Tab.CanClose = false;
                 this.Tab.DisplayMode = TabDisplayMode.TitleOnly;
-                this.Tab.Icon = new SymbolIconSource { Symbol = Symbol.Home };
+                this.Tab.Icon = new FASymbolIconSource { Symbol = FASymbol.Home };
                 this.Tab.ShowInfoBadge = false;
             }
             else
@@ -123,7 +123,7 @@ public sealed class CreateConfigViewModel : RoutingViewModelBase
                 this.Tab.Progress = 0;
                 this.Tab.CanClose = true;
                 this.Tab.DisplayMode = TabDisplayMode.TitleAndDescription;
-                this.Tab.Icon = new SymbolIconSource { Symbol = Symbol.Home };
+                this.Tab.Icon = new FASymbolIconSource { Symbol = FASymbol.Home };
                 this.Tab.ShowInfoBadge = false;
             }
         }

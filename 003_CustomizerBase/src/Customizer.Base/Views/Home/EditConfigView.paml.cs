@@ -29,9 +29,9 @@ namespace Customizer.Views.Home;
 
 public partial class EditConfigView : ViewBase<EditConfigViewModel>
 {
-    internal CommandBarButton BackButton;
-    internal CommandBarButton SaveButton;
-    internal CommandBarButton ExportButton;
+    internal FACommandBarButton BackButton;
+    internal FACommandBarButton SaveButton;
+    internal FACommandBarButton ExportButton;
     internal ComboBox VersionBox;
     internal AutoCompleteBox SearchBox;
     internal Button TestToggleButton;
@@ -46,14 +46,14 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
     internal ItemsControl MenuItemsControl;
     internal TextBlock SettingsLabel;
     internal ViewModelViewHost TestViewHost;
-    internal TaskDialog TaskDialog;
-    internal SettingsExpander UnchangedExpander;
+    internal FATaskDialog TaskDialog;
+    internal FASettingsExpander UnchangedExpander;
     internal DataGrid UnchangedDataGrid;
-    internal SettingsExpander ResetExpander;
+    internal FASettingsExpander ResetExpander;
     internal DataGrid ResetDataGrid;
-    internal SettingsExpander RemovedExpander;
+    internal FASettingsExpander RemovedExpander;
     internal DataGrid RemovedDataGrid;
-    internal SettingsExpander AddedExpander;
+    internal FASettingsExpander AddedExpander;
     internal DataGrid AddedDataGrid;
 
     private void InitializeComponent()
@@ -88,30 +88,30 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(10, GridUnitType.Star) });
         pageGrid.Children.Add(headerGrid);
 
-        var commandBar = new CommandBar
+        var commandBar = new FACommandBar
         {
             MinWidth = 150,
             HorizontalAlignment = HorizontalAlignment.Left,
-            DefaultLabelPosition = CommandBarDefaultLabelPosition.Right,
+            DefaultLabelPosition = FACommandBarDefaultLabelPosition.Right,
             IsSticky = false
         };
         headerGrid.Children.Add(commandBar);
 
-        BackButton = new CommandBarButton { Name = "BackButton", Label = "Back" };
+        BackButton = new FACommandBarButton { Name = "BackButton", Label = "Back" };
         nameScope.Register("BackButton", BackButton);
-        BackButton.IconSource = LookupResource("BackIcon") as IconSource;
+        BackButton.IconSource = LookupResource("BackIcon") as FAIconSource;
         commandBar.PrimaryCommands.Add(BackButton);
 
-        commandBar.PrimaryCommands.Add(new CommandBarSeparator());
+        commandBar.PrimaryCommands.Add(new FACommandBarSeparator());
 
-        SaveButton = new CommandBarButton { Name = "SaveButton", Label = "Save" };
+        SaveButton = new FACommandBarButton { Name = "SaveButton", Label = "Save" };
         nameScope.Register("SaveButton", SaveButton);
-        SaveButton.IconSource = LookupResource("SaveIcon") as IconSource;
+        SaveButton.IconSource = LookupResource("SaveIcon") as FAIconSource;
         commandBar.PrimaryCommands.Add(SaveButton);
 
-        ExportButton = new CommandBarButton { Name = "ExportButton", Label = "Write" };
+        ExportButton = new FACommandBarButton { Name = "ExportButton", Label = "Write" };
         nameScope.Register("ExportButton", ExportButton);
-        ExportButton.IconSource = LookupResource("ExportIcon") as IconSource;
+        ExportButton.IconSource = LookupResource("ExportIcon") as FAIconSource;
         commandBar.PrimaryCommands.Add(ExportButton);
 
         var searchDock = new DockPanel
@@ -279,7 +279,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         contentStack.Children.Add(TestViewHost);
 
         // Version change confirmation dialog
-        TaskDialog = new TaskDialog { Name = "TaskDialog" };
+        TaskDialog = new FATaskDialog { Name = "TaskDialog" };
         nameScope.Register("TaskDialog", TaskDialog);
         KeyboardNavigation.SetTabNavigation(TaskDialog, KeyboardNavigationMode.Once);
         TaskDialogExtensions.SetDialogMinWidth(TaskDialog, 600);
@@ -290,19 +290,19 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         var dialogStack = new StackPanel { Spacing = 5 };
         TaskDialog.Content = dialogStack;
 
-        dialogStack.Children.Add(new InfoBar
+        dialogStack.Children.Add(new FAInfoBar
         {
-            Severity = InfoBarSeverity.Informational,
+            Severity = FAInfoBarSeverity.Informational,
             IsOpen = true,
             IsClosable = false,
             Message = "Please note that after transferring to another version, any settings that have been removed or reset will not restore their values if you choose to change the version back to the current version."
         });
 
-        UnchangedExpander = new SettingsExpander { Name = "UnchangedExpander" };
+        UnchangedExpander = new FASettingsExpander { Name = "UnchangedExpander" };
         nameScope.Register("UnchangedExpander", UnchangedExpander);
         UnchangedExpander.Header = "Unchanged Settings";
         UnchangedExpander.Description = "Settings which will transfer to the target version successfully.";
-        UnchangedExpander.IconSource = LookupResource("UnchangedIcon") as IconSource;
+        UnchangedExpander.IconSource = LookupResource("UnchangedIcon") as FAIconSource;
         dialogStack.Children.Add(UnchangedExpander);
 
         UnchangedDataGrid = new DataGrid { Name = "UnchangedDataGrid" };
@@ -314,11 +314,11 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         AddTextColumn(UnchangedDataGrid, "Value", "Value", 2);
         UnchangedExpander.Items.Add(UnchangedDataGrid);
 
-        ResetExpander = new SettingsExpander { Name = "ResetExpander" };
+        ResetExpander = new FASettingsExpander { Name = "ResetExpander" };
         nameScope.Register("ResetExpander", ResetExpander);
         ResetExpander.Header = "Reset Settings";
         ResetExpander.Description = "Settings that will be set to their default value for the target version.";
-        ResetExpander.IconSource = LookupResource("ResetIcon") as IconSource;
+        ResetExpander.IconSource = LookupResource("ResetIcon") as FAIconSource;
         dialogStack.Children.Add(ResetExpander);
 
         ResetDataGrid = new DataGrid { Name = "ResetDataGrid" };
@@ -331,11 +331,11 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         AddTextColumn(ResetDataGrid, "New Value", "NewValue", 2);
         ResetExpander.Items.Add(ResetDataGrid);
 
-        RemovedExpander = new SettingsExpander { Name = "RemovedExpander" };
+        RemovedExpander = new FASettingsExpander { Name = "RemovedExpander" };
         nameScope.Register("RemovedExpander", RemovedExpander);
         RemovedExpander.Header = "Removed Settings";
         RemovedExpander.Description = "Settings that do not exist in the target version and will be completely removed.";
-        RemovedExpander.IconSource = LookupResource("RemovedIcon") as IconSource;
+        RemovedExpander.IconSource = LookupResource("RemovedIcon") as FAIconSource;
         dialogStack.Children.Add(RemovedExpander);
 
         RemovedDataGrid = new DataGrid { Name = "RemovedDataGrid" };
@@ -346,11 +346,11 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         AddTextColumn(RemovedDataGrid, "Name", "Name", 1);
         RemovedExpander.Items.Add(RemovedDataGrid);
 
-        AddedExpander = new SettingsExpander { Name = "AddedExpander" };
+        AddedExpander = new FASettingsExpander { Name = "AddedExpander" };
         nameScope.Register("AddedExpander", AddedExpander);
         AddedExpander.Header = "Added Settings";
         AddedExpander.Description = "New settings that exist in the target version.";
-        AddedExpander.IconSource = LookupResource("AddedIcon") as IconSource;
+        AddedExpander.IconSource = LookupResource("AddedIcon") as FAIconSource;
         dialogStack.Children.Add(AddedExpander);
 
         AddedDataGrid = new DataGrid { Name = "AddedDataGrid" };
@@ -361,8 +361,8 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         AddTextColumn(AddedDataGrid, "Name", "Name", 1);
         AddedExpander.Items.Add(AddedDataGrid);
 
-        TaskDialog.Buttons.Add(new TaskDialogButton { Text = "OK", DialogResult = TaskDialogStandardResult.OK });
-        TaskDialog.Buttons.Add(new TaskDialogButton { DialogResult = TaskDialogStandardResult.Cancel, Text = "Cancel" });
+        TaskDialog.Buttons.Add(new FATaskDialogButton { Text = "OK", DialogResult = FATaskDialogStandardResult.OK });
+        TaskDialog.Buttons.Add(new FATaskDialogButton { DialogResult = FATaskDialogStandardResult.Cancel, Text = "Cancel" });
 
         NameScope.SetNameScope(this, nameScope);
         nameScope.Complete();

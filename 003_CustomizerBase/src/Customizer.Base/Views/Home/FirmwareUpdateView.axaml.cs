@@ -50,8 +50,8 @@ public partial class FirmwareUpdateView : ViewBase<FirmwareUpdateViewModel>
             this
                 .OneWayBind(ViewModel, vm => vm.UpdateSucceeded, view => view.UpdateInfoBar.Severity,
                     succeeded => succeeded
-                        ? FluentAvalonia.UI.Controls.InfoBarSeverity.Success
-                        : FluentAvalonia.UI.Controls.InfoBarSeverity.Error)
+                        ? FluentAvalonia.UI.Controls.FAInfoBarSeverity.Success
+                        : FluentAvalonia.UI.Controls.FAInfoBarSeverity.Error)
                 .DisposeWith(d);
 
             this.Bind(ViewModel, vm => vm.UpdateInfoOpen, view => view.UpdateInfoBar.IsOpen)
@@ -64,7 +64,7 @@ public partial class FirmwareUpdateView : ViewBase<FirmwareUpdateViewModel>
         if (sender == null)
             return;
 
-        if (sender is FluentAvalonia.UI.Controls.MenuFlyoutItem { DataContext: FirmwareUpdateMenuItem update })
+        if (sender is FluentAvalonia.UI.Controls.FAMenuFlyoutItem { DataContext: FirmwareUpdateMenuItem update })
             ViewModel?.UpdateInvoke(update);
     }
 }

@@ -22,7 +22,7 @@ namespace Customizer.Views.Parameter;
 public class EngineDropdownView : ViewBase<EngineDropdownViewModel>
 {
     #region insider
-    internal SettingsExpander Root;
+    internal FASettingsExpander Root;
     internal ComboBox ComboBox;
     #endregion
 
@@ -81,7 +81,7 @@ public class EngineDropdownView : ViewBase<EngineDropdownViewModel>
         {
             AvaloniaXamlLoader.Load(this);
         }
-        Root = this.FindNameScope()?.Find<FluentAvalonia.UI.Controls.SettingsExpander>("Root");
+        Root = this.FindNameScope()?.Find<FluentAvalonia.UI.Controls.FASettingsExpander>("Root");
         ComboBox = this.FindNameScope()?.Find<Avalonia.Controls.ComboBox>("ComboBox");
     }
 }

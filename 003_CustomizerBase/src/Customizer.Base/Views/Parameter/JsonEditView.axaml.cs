@@ -202,7 +202,7 @@ public partial class JsonEditView : ViewBase<JsonEditViewModel>
 			Observable
 				.FromEventPattern(TaskDialog, nameof(TaskDialog.Closing))
 				.ObserveOn(ViewModel.MainThreadScheduler)
-				.Select(x => x.EventArgs as TaskDialogClosingEventArgs)
+				.Select(x => x.EventArgs as FATaskDialogClosingEventArgs)
 				.Subscribe(x =>
 				{
 					if (x?.Result is "Ok")
@@ -275,7 +275,7 @@ public partial class JsonEditView : ViewBase<JsonEditViewModel>
 		//Show the dialog in the middle of the parent
 		var topLevel = TopLevel.GetTopLevel(this);
 		//Disable the main window's navigation view
-		var navView = topLevel.FindDescendantOfType<NavigationView>();
+		var navView = topLevel.FindDescendantOfType<FANavigationView>();
 		navView!.IsEnabled = false;
 		var result = await TaskDialog.ShowAsync(true) as string;
 		if (result is "Ok" && ViewModel is not null)

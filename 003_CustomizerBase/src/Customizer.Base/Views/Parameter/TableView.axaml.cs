@@ -10,7 +10,7 @@ namespace Customizer.Views.Parameter;
 
 public class TableView : ViewBase<TableViewModel>
 {
-    internal SettingsExpander Root;
+    internal FASettingsExpander Root;
 
     public TableView()
     {
@@ -28,6 +28,6 @@ public class TableView : ViewBase<TableViewModel>
     public void InitializeComponent(bool loadXaml = true)
     {
         if (loadXaml) { AvaloniaXamlLoader.Load(this); }
-        Root = this.FindNameScope()?.Find<SettingsExpander>("Root");
+        Root = this.FindNameScope()?.Find<FASettingsExpander>("Root");
     }
 }

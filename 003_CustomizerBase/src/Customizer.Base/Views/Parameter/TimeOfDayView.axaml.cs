@@ -15,7 +15,7 @@ namespace Customizer.Views.Parameter;
 
 public class TimeOfDayView : ViewBase<TimeOfDayViewModel>
 {
-    internal SettingsExpander Root;
+    internal FASettingsExpander Root;
     internal TimePicker Input;
 
     public TimeOfDayView()
@@ -73,7 +73,7 @@ public class TimeOfDayView : ViewBase<TimeOfDayViewModel>
     public void InitializeComponent(bool loadXaml = true)
     {
         if (loadXaml) { AvaloniaXamlLoader.Load(this); }
-        Root = this.FindNameScope()?.Find<SettingsExpander>("Root");
+        Root = this.FindNameScope()?.Find<FASettingsExpander>("Root");
         Input = this.FindNameScope()?.Find<TimePicker>("Input");
     }
 }

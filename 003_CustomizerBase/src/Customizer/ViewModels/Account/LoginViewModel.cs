@@ -31,15 +31,15 @@ namespace Customizer.ViewModels.Account
         private MasterSlide _messageSlideAfterCloseIndex;
 
         // Icons to use when opening message slide
-        private static readonly FontIconSource _errorIconSource = new()
+        private static readonly FAFontIconSource _errorIconSource = new()
         {
             FontFamily = new("avares://FluentAvalonia/Fonts#Symbols"),
             Glyph = "\uE783",
             Foreground = new SolidColorBrush(Colors.Red)
         };
-        private static readonly SymbolIconSource _checkIconSource = new() 
+        private static readonly FASymbolIconSource _checkIconSource = new() 
         { 
-            Symbol = FluentAvalonia.UI.Controls.Symbol.Accept,
+            Symbol = FluentAvalonia.UI.Controls.FASymbol.Accept,
             Foreground = new SolidColorBrush(Colors.Green)
         };
 
@@ -94,7 +94,7 @@ namespace Customizer.ViewModels.Account
         /// Displays an icon with the message
         /// </summary>
         [Reactive]
-        public IconSource? MessageSlideIcon { get; private set; }
+        public FAIconSource? MessageSlideIcon { get; private set; }
 
         /// <summary>
         /// User account for creating account.

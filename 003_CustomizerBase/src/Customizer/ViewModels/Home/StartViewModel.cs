@@ -65,10 +65,10 @@ public sealed class StartViewModel : RoutingViewModelBase
 
         RouteOptions = new ObservableCollection<RouteOptionModel>
         {
-            new(RouteOption.New, "New", "Create a new configuration from scratch.", Symbol.Add),
-            new(RouteOption.Open, "Open", "Open an existing configuration to edit or write to a device.", Symbol.OpenFile),
-            new(RouteOption.Import, "Read", "Read a configuration from a connected device.", Symbol.Download),
-            new(RouteOption.Update, "Update", "Update the firmware on a connected device.", Symbol.Refresh),
+            new(RouteOption.New, "New", "Create a new configuration from scratch.", FASymbol.Add),
+            new(RouteOption.Open, "Open", "Open an existing configuration to edit or write to a device.", FASymbol.OpenFile),
+            new(RouteOption.Import, "Read", "Read a configuration from a connected device.", FASymbol.Download),
+            new(RouteOption.Update, "Update", "Update the firmware on a connected device.", FASymbol.Refresh),
         };
 
         RecentFiles = new ObservableCollection<StorageFileModel>();
@@ -86,7 +86,7 @@ public sealed class StartViewModel : RoutingViewModelBase
                 Tab.Description = string.Empty;
                 Tab.Progress = 0;
                 Tab.DisplayMode = TabDisplayMode.TitleOnly;
-                Tab.Icon = new SymbolIconSource { Symbol = Symbol.Home };
+                Tab.Icon = new FASymbolIconSource { Symbol = FASymbol.Home };
                 Tab.ShowInfoBadge = false;
 
                 Tab.BeforeClose = home =>

@@ -77,10 +77,10 @@ public partial class EntryView : ViewBase<EntryViewModel>
 
                 ViewModel
                     .WhenAnyValue(x => x.OkButtonText)
-                    .Subscribe(x => ((TaskDialogControl)TaskDialog.Buttons[0]).Text = x).DisposeWith(d);
+                    .Subscribe(x => ((FATaskDialogControl)TaskDialog.Buttons[0]).Text = x).DisposeWith(d);
                 ViewModel
                     .WhenAnyValue(x => x.CancelButtonText)
-                    .Subscribe(x => ((TaskDialogControl)TaskDialog.Buttons[1]).Text = x).DisposeWith(d);
+                    .Subscribe(x => ((FATaskDialogControl)TaskDialog.Buttons[1]).Text = x).DisposeWith(d);
 
                 // Show/Hide DataUnit
                 ViewModel
@@ -151,7 +151,7 @@ public partial class EntryView : ViewBase<EntryViewModel>
         TaskDialogText.Text = Input.Text;
         
         var topLevel = TopLevel.GetTopLevel(this);
-        var navView = topLevel.FindDescendantOfType<NavigationView>(false);
+        var navView = topLevel.FindDescendantOfType<FANavigationView>(false);
 
         navView.IsEnabled = false;
 

@@ -6,7 +6,7 @@ namespace Customizer.Views.Update;
 /// <summary>
 /// the update dialog
 /// </summary>
-public partial class MessageNotificationView : AppWindow
+public partial class MessageNotificationView : FAAppWindow
 {
     /// <summary>
     /// creates a new instance of the MessageNotificationView

@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 using Avalonia.Layout;
 using Avalonia.Threading;
 using ReactiveUI;
-using Symbol = FluentAvalonia.UI.Controls.Symbol;
+using Symbol = FluentAvalonia.UI.Controls.FASymbol;
 
 namespace Customizer.Models;
 
@@ -29,15 +29,15 @@ public class TabItemModel : ReactiveObject, ITabService, IDisposable
 
     [Reactive] public string Title { get; set; }
     [Reactive] public string Description { get; set; }
-    [Reactive] public IconSource Icon { get; set; }
+    [Reactive] public FAIconSource Icon { get; set; }
     [Reactive] public double Progress { get; set; }
     [Reactive] public TabDisplayMode DisplayMode { get; set; }
-    [Reactive] public InfoBadge Badge { get; private set; }
+    [Reactive] public FAInfoBadge Badge { get; private set; }
     [Reactive] public bool ShowInfoBadge { get; set; }
 
     public void SetInfoBadge(InfoBadgeKind kind, int? value = default)
     {
-        var badge = new InfoBadge(){VerticalAlignment = VerticalAlignment.Center, IsHitTestVisible = false};
+        var badge = new FAInfoBadge(){VerticalAlignment = VerticalAlignment.Center, IsHitTestVisible = false};
         var classes = kind switch
         {
             InfoBadgeKind.Attention => new[] { "Attention" },
@@ -84,9 +84,9 @@ public class TabItemModel : ReactiveObject, ITabService, IDisposable
         Progress = 0.0;
         CanClose = true;
 
-        Icon = new SymbolIconSource()
+        Icon = new FASymbolIconSource()
         {
-            Symbol = Symbol.Code
+            Symbol = FASymbol.Code
         };
 
         ShowInfoBadge = false;

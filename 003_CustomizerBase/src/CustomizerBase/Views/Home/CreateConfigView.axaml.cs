@@ -54,7 +54,7 @@ namespace Customizer.Views.Home
         {
             if (sender == null)
                 return;
-            if (sender is not SettingsExpander button)
+            if (sender is not FASettingsExpander button)
                 return;
             if (button.DataContext is not ProductSelectionModel selectionModel)
                 return;

@@ -72,7 +72,7 @@ namespace Customizer.Views.Account
         internal TextBlock ProgressSlideTextBlock;
 
         internal TransitionerSlide MasterMessageSlide;
-        internal FluentAvalonia.UI.Controls.IconSourceElement MessageSlideIcon;
+        internal FluentAvalonia.UI.Controls.FAIconSourceElement MessageSlideIcon;
         internal TextBlock MessageSlideTextBlock;
         internal Button MessageSlideOkButton;
 

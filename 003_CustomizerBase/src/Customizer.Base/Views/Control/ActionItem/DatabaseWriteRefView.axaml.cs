@@ -19,7 +19,7 @@ using FluentAvalonia.UI.Controls;
 using ReactiveUI;
 using Splat;
 using Customizer.Models;
-using TaskDialog = FluentAvalonia.UI.Controls.TaskDialog;
+using TaskDialog = FluentAvalonia.UI.Controls.FATaskDialog;
 
 namespace Customizer.Views.Control.ActionItem;
 
@@ -311,7 +311,7 @@ public partial class DatabaseWriteRefView : ViewBase<DatabaseWriteRefViewModel>
         }
         
         // Apply some additional styling patch
-        var findAncestorOfType = this.FindAncestorOfType<TaskDialog>()!;
+        var findAncestorOfType = this.FindAncestorOfType<FATaskDialog>()!;
         var parentBorder = findAncestorOfType.FindDescendantOfType<FABorder>();
         if (parentBorder != null)
         {

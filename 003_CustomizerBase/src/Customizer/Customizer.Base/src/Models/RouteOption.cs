@@ -18,7 +18,7 @@ namespace Customizer.Models
         [Reactive] public string Description { get; set; }
 
         // Reactive route options.
-        [Reactive] public Symbol Icon { get; set; }
+        [Reactive] public FASymbol Icon { get; set; }
 
         // Reactive route options.
         [Reactive] public RouteOption Route { get; set; }
@@ -28,7 +28,7 @@ namespace Customizer.Models
         public readonly Guid Id = Guid.NewGuid();
 
         // Create a new route option instance.
-        public RouteOptionModel(RouteOption route, string header, string description, Symbol icon)
+        public RouteOptionModel(RouteOption route, string header, string description, FASymbol icon)
         {
             Route = route;
             Header = header;

@@ -47,7 +47,7 @@ public partial class DatabaseWriteView : ViewBase<DatabaseWriteViewModel>
             ViewModel.SearchItems.First(x => x.TargetIndex == ViewModel.DatabaseIndex);
 
         // Hide parent TaskDialog border while the search dialog is shown
-        var dialog = this.FindAncestorOfType<TaskDialog>();
+        var dialog = this.FindAncestorOfType<FATaskDialog>();
         var parentBorder = dialog?.FindDescendantOfType<FABorder>();
         if (parentBorder != null) parentBorder.IsVisible = false;
 
@@ -123,25 +123,25 @@ public partial class DatabaseWriteView : ViewBase<DatabaseWriteViewModel>
             AvaloniaXamlLoader.Load(this);
         }
         MainGrid = this.FindNameScope()?.Find<Grid>("MainGrid");
-        VariableInfo = this.FindNameScope()?.Find<InfoBadge>("VariableInfo");
+        VariableInfo = this.FindNameScope()?.Find<FAInfoBadge>("VariableInfo");
         VariableTitle = this.FindNameScope()?.Find<TextBlock>("VariableTitle");
         VariableBoxWrapper = this.FindNameScope()?.Find<Grid>("VariableBoxWrapper");
         VariableBox = this.FindNameScope()?.Find<ComboBox>("VariableBox");
         VariableSearchButton = this.FindNameScope()?.Find<Button>("VariableSearchButton");
         InnerGrid = this.FindNameScope()?.Find<Grid>("InnerGrid");
-        CompareValInfo = this.FindNameScope()?.Find<InfoBadge>("CompareValInfo");
+        CompareValInfo = this.FindNameScope()?.Find<FAInfoBadge>("CompareValInfo");
         CompareValTitle = this.FindNameScope()?.Find<TextBlock>("CompareValTitle");
         CompareValueNumberGrid = this.FindNameScope()?.Find<Grid>("CompareValueNumberGrid");
         CompareValueNumberInput = this.FindNameScope()?.Find<NumericUpDown>("CompareValueNumberInput");
         CompareValueDropdownInput = this.FindNameScope()?.Find<ComboBox>("CompareValueDropdownInput");
         CompareValueNumberUnitBlock = this.FindNameScope()?.Find<TextBlock>("CompareValueNumberUnitBlock");
-        TtlInfo = this.FindNameScope()?.Find<InfoBadge>("TtlInfo");
+        TtlInfo = this.FindNameScope()?.Find<FAInfoBadge>("TtlInfo");
         TtlTitle = this.FindNameScope()?.Find<TextBlock>("TtlTitle");
         TtlInput = this.FindNameScope()?.Find<NumericUpDown>("TtlInput");
-        PriorityInfo = this.FindNameScope()?.Find<InfoBadge>("PriorityInfo");
+        PriorityInfo = this.FindNameScope()?.Find<FAInfoBadge>("PriorityInfo");
         PriorityTitle = this.FindNameScope()?.Find<TextBlock>("PriorityTitle");
         PriorityBox = this.FindNameScope()?.Find<ComboBox>("PriorityBox");
-        VariableSearchDialog = this.FindNameScope()?.Find<TaskDialog>("VariableSearchDialog");
+        VariableSearchDialog = this.FindNameScope()?.Find<FATaskDialog>("VariableSearchDialog");
         SearchBox = this.FindNameScope()?.Find<AutoCompleteBox>("SearchBox");
     }
 #endif

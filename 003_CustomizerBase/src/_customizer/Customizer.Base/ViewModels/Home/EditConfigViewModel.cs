@@ -182,9 +182,9 @@ public sealed partial class EditConfigViewModel : ProductHostViewModelBase
         });
     }
 
-    public void NotifyEvaluateVersionChange(TaskDialogStandardResult result)
+    public void NotifyEvaluateVersionChange(FATaskDialogStandardResult result)
     {
-        if (result == TaskDialogStandardResult.OK)
+        if (result == FATaskDialogStandardResult.OK)
         {
             SelectedMenu = null;
             NavigationItems.Clear();

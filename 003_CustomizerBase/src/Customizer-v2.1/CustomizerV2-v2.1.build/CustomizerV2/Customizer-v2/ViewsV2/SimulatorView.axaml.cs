@@ -205,8 +205,8 @@ public class SimulatorView: ViewBase<SimulatorViewModel>
         });
     }
 
-    private static SymbolIconSource StopSymbol = new SymbolIconSource{ Symbol = Symbol.Stop };
-    private static SymbolIconSource StartSymbol = new SymbolIconSource{ Symbol = Symbol.Play };
+    private static FASymbolIconSource StopSymbol = new FASymbolIconSource{ Symbol = FASymbol.Stop };
+    private static FASymbolIconSource StartSymbol = new FASymbolIconSource{ Symbol = FASymbol.Play };
 
     /// <summary>
     /// https://github.com/AvaloniaUI/Avalonia/issues/12095
@@ -295,15 +295,15 @@ public class SimulatorView: ViewBase<SimulatorViewModel>
         EngineSimulator = this.FindNameScope()?.Find<ViewBase<SimulatorViewModel>>("EngineSimulator");
         RootHeaderPanel = this.FindNameScope()?.Find<Grid>("RootHeaderPanel");
         HeaderUniformGrid = this.FindNameScope()?.Find<UniformGrid>("HeaderUniformGrid");
-        ToggleStartStopButton = this.FindNameScope()?.Find<CommandBarToggleButton>("ToggleStartStopButton");
+        ToggleStartStopButton = this.FindNameScope()?.Find<FACommandBarToggleButton>("ToggleStartStopButton");
         DeviceComboBox = this.FindNameScope()?.Find<ComboBox>("DeviceComboBox");
         DeviceStateTextBlock = this.FindNameScope()?.Find<TextBlock>("DeviceStateTextBlock");
-        SignInBar = this.FindNameScope()?.Find<InfoBar>("SignInBar");
-        LicenseMissingBar = this.FindNameScope()?.Find<InfoBar>("LicenseMissingBar");
+        SignInBar = this.FindNameScope()?.Find<FAInfoBar>("SignInBar");
+        LicenseMissingBar = this.FindNameScope()?.Find<FAInfoBar>("LicenseMissingBar");
         LicenseMissingBarContact = this.FindNameScope()?.Find<Button>("LicenseMissingBarContact");
         LicenseMissingBarLicenseState = this.FindNameScope()?.Find<TextBlock>("LicenseMissingBarLicenseState");
         LicenseMissingBarAction = this.FindNameScope()?.Find<Button>("LicenseMissingBarAction");
-        LicenseExpiringBar = this.FindNameScope()?.Find<InfoBar>("LicenseExpiringBar");
+        LicenseExpiringBar = this.FindNameScope()?.Find<FAInfoBar>("LicenseExpiringBar");
         LicenseExpiringBarContact = this.FindNameScope()?.Find<Button>("LicenseExpiringBarContact");
         TestToggleButton = this.FindNameScope()?.Find<Button>("TestToggleButton");
         TestSplitView = this.FindNameScope()?.Find<SplitView>("TestSplitView");
@@ -322,15 +322,15 @@ public class SimulatorView: ViewBase<SimulatorViewModel>
     internal ViewBase<SimulatorViewModel>? EngineSimulator;
     internal Grid? RootHeaderPanel;
     internal UniformGrid? HeaderUniformGrid;
-    internal CommandBarToggleButton? ToggleStartStopButton;
+    internal FACommandBarToggleButton? ToggleStartStopButton;
     internal ComboBox? DeviceComboBox;
     internal TextBlock? DeviceStateTextBlock;
-    internal InfoBar? SignInBar;
-    internal InfoBar? LicenseMissingBar;
+    internal FAInfoBar? SignInBar;
+    internal FAInfoBar? LicenseMissingBar;
     internal Button? LicenseMissingBarContact;
     internal TextBlock? LicenseMissingBarLicenseState;
     internal Button? LicenseMissingBarAction;
-    internal InfoBar? LicenseExpiringBar;
+    internal FAInfoBar? LicenseExpiringBar;
     internal Button? LicenseExpiringBarContact;
     internal Button? TestToggleButton;
     internal SplitView? TestSplitView;

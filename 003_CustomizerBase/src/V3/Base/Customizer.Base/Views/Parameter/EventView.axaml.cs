@@ -8,7 +8,7 @@ namespace Customizer.Views.Parameter
 {
   public class EventView : ViewBase<ViewModels.Parameter.EventViewModel>
   {
-    internal FluentAvalonia.UI.Controls.SettingsExpander Root;
+    internal FluentAvalonia.UI.Controls.FASettingsExpander Root;
 
     public EventView()
     {
@@ -42,7 +42,7 @@ namespace Customizer.Views.Parameter
         AvaloniaXamlLoader.Load(this);
       }
 
-      Root = this.FindNameScope()?.Find<FluentAvalonia.UI.Controls.SettingsExpander>("Root");
+      Root = this.FindNameScope()?.Find<FluentAvalonia.UI.Controls.FASettingsExpander>("Root");
     }
   }
 }
