@@ -12,7 +12,7 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Text.Json;
 using System.Windows.Input;
-using Customizer.Generated;
+using Generated;
 using Customizer.Interfaces;
 using Customizer.ViewModels.Control.ActionItem;
 

@@ -18,7 +18,7 @@ using System.Reactive.Subjects;
 using System.Text.Json;
 using System.Threading;
 using System.Windows.Input;
-using Customizer.Generated;
+using Generated;
 using Customizer.Interfaces;
 using Customizer.ViewModels.Control.ActionItem;
 using Customizer.ViewModels.Parameter;

@@ -31,6 +31,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Net.Http;
 using System.Reactive;
+using Unit = System.Reactive.Unit;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -605,7 +606,7 @@ namespace Customizer.ViewModels
         private FAIconSource _whiteAutostartIcon;
         private FAIconSource _blackAutostartIcon;
 
-        private IconSource GetIconSourceForAsset(string uri)
+        private FAIconSource GetIconSourceForAsset(string uri)
         {
             var isSvg = uri.EndsWith("svg", StringComparison.OrdinalIgnoreCase);
             var finalUri = new Uri(uri);

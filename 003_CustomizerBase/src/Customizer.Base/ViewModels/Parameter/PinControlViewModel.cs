@@ -1,7 +1,7 @@
 using System;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;
-using Customizer.Generated;
+using Generated;
 using Customizer.Interfaces;
 using Customizer.ViewModels.Parameter.Base;
 using ReactiveUI;

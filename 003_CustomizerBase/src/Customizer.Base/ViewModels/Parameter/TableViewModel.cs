@@ -4,7 +4,7 @@ using System.Reactive.Concurrency;
 using System.Reactive.Subjects;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using Customizer.Generated;
+using Generated;
 using Customizer.Interfaces;
 using Customizer.ViewModels.Parameter.Base;
 using ReactiveUI.Fody.Helpers;

@@ -168,7 +168,7 @@ public partial class EngineView : ViewBase<EngineViewModel>
 
     
     
-    private void RpmGaugeOnMeasuring(IChartView<SkiaSharpDrawingContext> chart)
+    private void RpmGaugeOnMeasuring(IChartView chart)
     {
         var size = chart.ControlSize;
         var margin = chart.DrawMargin ?? new Margin(0);

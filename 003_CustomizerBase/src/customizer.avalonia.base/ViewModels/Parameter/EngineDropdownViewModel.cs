@@ -1,5 +1,5 @@
 using Customizer.Enums;
-using Customizer.Generated;
+using Generated;
 using Customizer.Interfaces;
 using DynamicData.Binding;
 using ReactiveUI;

@@ -1,4 +1,4 @@
-using Customizer.Generated;
+using Generated;
 using Customizer.Interfaces;
 using DynamicData.Binding;
 using ReactiveUI;

@@ -132,7 +132,7 @@ namespace Customizer.ViewModels.Simulator
         public IEnumerable<ISeries>? RpmGaugeSeries { get; set; }
 
         [Reactive]
-        public IEnumerable<VisualElement<SkiaSharpDrawingContext>>? RpmGaugeVisualElements { get; set; }
+        public IEnumerable<VisualElement>? RpmGaugeVisualElements { get; set; }
 
         [Reactive]
         public NeedleVisual? RpmGaugeNeedle { get; set; }
@@ -309,7 +309,7 @@ namespace Customizer.ViewModels.Simulator
             var fill = ((SolidColorBrush)Application.Current!.FindResource(themeVariant, "TextFillColorPrimaryBrush")!).Color.ToSKColor(); ;
             GaugeTitle!.Paint = new SolidColorPaint(fill);
 
-            RpmGaugeVisualElements = new VisualElement<SkiaSharpDrawingContext>[]
+            RpmGaugeVisualElements = new VisualElement[]
             {
                 new AngularTicksVisual
                 {
