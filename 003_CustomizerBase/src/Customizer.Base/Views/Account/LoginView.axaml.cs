@@ -17,6 +17,7 @@ using System.Reactive;
 using static Customizer.ViewModels.Account.LoginViewModel;
 
 namespace Customizer.Views.Account;
+using Control = Avalonia.Controls.Control;
 public partial class LoginView : ViewBase<LoginViewModel>
 {
     private void InitializeLayout()

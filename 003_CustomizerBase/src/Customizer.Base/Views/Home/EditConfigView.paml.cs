@@ -195,7 +195,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         {
             DataType = typeof(MenuItemModel),
             ItemsSource = new Binding("Items"),
-            Content = (Func<IServiceProvider, object>)(_ => new TemplateResult<Control>(BuildMenuTreeItem(), new NameScope()))
+            Content = (Func<IServiceProvider, object>)(_ => new TemplateResult<Avalonia.Controls.Control>(BuildMenuTreeItem(), new NameScope()))
         };
         TestSplitView.Pane = TestTreeView;
 

@@ -30,11 +30,11 @@ public partial class EngineView : ViewBase<EngineViewModel>
         
         this.WhenActivated(d =>
         {
-            OilPressSlider.OneWayBind(ViewModel, vm => vm.OilPressure.Enabled, view => view.OilPressSlider.IsEnabled).DisposeWith(d);
-            OilPressureExpander.OneWayBind(ViewModel, vm => vm.OilPressure.Header, view => view.OilPressureExpander.Header).DisposeWith(d);
-            OilPressSlider.Bind(ViewModel, vm => vm.OilPressure.Value, view => view.OilPressSlider.Value).DisposeWith(d);
-            OilPressSlider.OneWayBind(ViewModel, vm => vm.OilPressure.Minimum, view => view.OilPressSlider.Minimum).DisposeWith(d);
-            OilPressSlider.OneWayBind(ViewModel, vm => vm.OilPressure.Maximum, view => view.OilPressSlider.Maximum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilPressure.Enabled, view => view.OilPressSlider.IsEnabled).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilPressure.Header, view => view.OilPressureExpander.Header).DisposeWith(d);
+            this.Bind(ViewModel, vm => vm.OilPressure.Value, view => view.OilPressSlider.Value).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilPressure.Minimum, view => view.OilPressSlider.Minimum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilPressure.Maximum, view => view.OilPressSlider.Maximum).DisposeWith(d);
             ViewModel.WhenAnyValue(x => x.OilPressure.Increment).Subscribe(x =>
             {
                 OilPressSlider.SmallChange = x;
@@ -45,11 +45,11 @@ public partial class EngineView : ViewBase<EngineViewModel>
                 .Subscribe(x => OilPressValueBlock.Text = $"{x.Item1.ToString($"F{x.Item3}")}{(string.IsNullOrWhiteSpace(x.Item2) ? "" : $" {x.Item2}")}")
                 .DisposeWith(d);
 
-            EngineHoursSlider.OneWayBind(ViewModel, vm => vm.EngineHours.Enabled, view => view.EngineHoursSlider.IsEnabled).DisposeWith(d);
-            EngineHoursExpander.OneWayBind(ViewModel, vm => vm.EngineHours.Header, view => view.EngineHoursExpander.Header).DisposeWith(d);
-            EngineHoursSlider.Bind(ViewModel, vm => vm.EngineHours.Value, view => view.EngineHoursSlider.Value).DisposeWith(d);
-            EngineHoursSlider.OneWayBind(ViewModel, vm => vm.EngineHours.Minimum, view => view.EngineHoursSlider.Minimum).DisposeWith(d);
-            EngineHoursSlider.OneWayBind(ViewModel, vm => vm.EngineHours.Maximum, view => view.EngineHoursSlider.Maximum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.EngineHours.Enabled, view => view.EngineHoursSlider.IsEnabled).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.EngineHours.Header, view => view.EngineHoursExpander.Header).DisposeWith(d);
+            this.Bind(ViewModel, vm => vm.EngineHours.Value, view => view.EngineHoursSlider.Value).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.EngineHours.Minimum, view => view.EngineHoursSlider.Minimum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.EngineHours.Maximum, view => view.EngineHoursSlider.Maximum).DisposeWith(d);
             ViewModel.WhenAnyValue(x => x.EngineHours.Increment).Subscribe(x =>
             {
                 EngineHoursSlider.SmallChange = x;
@@ -60,11 +60,11 @@ public partial class EngineView : ViewBase<EngineViewModel>
                 .Subscribe(x => EngineHoursValueBlock.Text = $"{x.Item1.ToString($"F{x.Item3}")}{(string.IsNullOrWhiteSpace(x.Item2) ? "" : $" {x.Item2}")}")
                 .DisposeWith(d);
             
-            OilLevelSlider.OneWayBind(ViewModel, vm => vm.OilLevel.Enabled, view => view.OilLevelSlider.IsEnabled).DisposeWith(d);
-            OilLevelExpander.OneWayBind(ViewModel, vm => vm.OilLevel.Header, view => view.OilLevelExpander.Header).DisposeWith(d);
-            OilLevelSlider.Bind(ViewModel, vm => vm.OilLevel.Value, view => view.OilLevelSlider.Value).DisposeWith(d);
-            OilLevelSlider.OneWayBind(ViewModel, vm => vm.OilLevel.Minimum, view => view.OilLevelSlider.Minimum).DisposeWith(d);
-            OilLevelSlider.OneWayBind(ViewModel, vm => vm.OilLevel.Maximum, view => view.OilLevelSlider.Maximum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilLevel.Enabled, view => view.OilLevelSlider.IsEnabled).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilLevel.Header, view => view.OilLevelExpander.Header).DisposeWith(d);
+            this.Bind(ViewModel, vm => vm.OilLevel.Value, view => view.OilLevelSlider.Value).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilLevel.Minimum, view => view.OilLevelSlider.Minimum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilLevel.Maximum, view => view.OilLevelSlider.Maximum).DisposeWith(d);
             ViewModel.WhenAnyValue(x => x.OilLevel.Increment).Subscribe(x =>
             {
                 OilLevelSlider.SmallChange = x;
@@ -75,11 +75,11 @@ public partial class EngineView : ViewBase<EngineViewModel>
                 .Subscribe(x => OilLevelValueBlock.Text = $"{x.Item1.ToString($"F{x.Item3}")}{(string.IsNullOrWhiteSpace(x.Item2) ? "" : $" {x.Item2}")}")
                 .DisposeWith(d);
             
-            OilTempSlider.OneWayBind(ViewModel, vm => vm.OilTemp.Enabled, view => view.OilTempSlider.IsEnabled).DisposeWith(d);
-            OilTempExpander.OneWayBind(ViewModel, vm => vm.OilTemp.Header, view => view.OilTempExpander.Header).DisposeWith(d);
-            OilTempSlider.Bind(ViewModel, vm => vm.OilTemp.Value, view => view.OilTempSlider.Value).DisposeWith(d);
-            OilTempSlider.OneWayBind(ViewModel, vm => vm.OilTemp.Minimum, view => view.OilTempSlider.Minimum).DisposeWith(d);
-            OilTempSlider.OneWayBind(ViewModel, vm => vm.OilTemp.Maximum, view => view.OilTempSlider.Maximum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilTemp.Enabled, view => view.OilTempSlider.IsEnabled).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilTemp.Header, view => view.OilTempExpander.Header).DisposeWith(d);
+            this.Bind(ViewModel, vm => vm.OilTemp.Value, view => view.OilTempSlider.Value).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilTemp.Minimum, view => view.OilTempSlider.Minimum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.OilTemp.Maximum, view => view.OilTempSlider.Maximum).DisposeWith(d);
             ViewModel.WhenAnyValue(x => x.OilTemp.Increment).Subscribe(x =>
             {
                 OilTempSlider.SmallChange = x;
@@ -90,11 +90,11 @@ public partial class EngineView : ViewBase<EngineViewModel>
                 .Subscribe(x => OilTempValueBlock.Text = $"{x.Item1.ToString($"F{x.Item3}")}{(string.IsNullOrWhiteSpace(x.Item2) ? "" : $" {x.Item2}")}")
                 .DisposeWith(d);
             
-            CoolantPressureSlider.OneWayBind(ViewModel, vm => vm.CoolantPressure.Enabled, view => view.CoolantPressureSlider.IsEnabled).DisposeWith(d);
-            CoolantPressureExpander.OneWayBind(ViewModel, vm => vm.CoolantPressure.Header, view => view.CoolantPressureExpander.Header).DisposeWith(d);
-            CoolantPressureSlider.Bind(ViewModel, vm => vm.CoolantPressure.Value, view => view.CoolantPressureSlider.Value).DisposeWith(d);
-            CoolantPressureSlider.OneWayBind(ViewModel, vm => vm.CoolantPressure.Minimum, view => view.CoolantPressureSlider.Minimum).DisposeWith(d);
-            CoolantPressureSlider.OneWayBind(ViewModel, vm => vm.CoolantPressure.Maximum, view => view.CoolantPressureSlider.Maximum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantPressure.Enabled, view => view.CoolantPressureSlider.IsEnabled).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantPressure.Header, view => view.CoolantPressureExpander.Header).DisposeWith(d);
+            this.Bind(ViewModel, vm => vm.CoolantPressure.Value, view => view.CoolantPressureSlider.Value).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantPressure.Minimum, view => view.CoolantPressureSlider.Minimum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantPressure.Maximum, view => view.CoolantPressureSlider.Maximum).DisposeWith(d);
             ViewModel.WhenAnyValue(x => x.CoolantPressure.Increment).Subscribe(x =>
             {
                 CoolantPressureSlider.SmallChange = x;
@@ -105,11 +105,11 @@ public partial class EngineView : ViewBase<EngineViewModel>
                 .Subscribe(x => CoolantPressureValueBlock.Text = $"{x.Item1.ToString($"F{x.Item3}")}{(string.IsNullOrWhiteSpace(x.Item2) ? "" : $" {x.Item2}")}")
                 .DisposeWith(d);
             
-            CoolantLevelSlider.OneWayBind(ViewModel, vm => vm.CoolantLevel.Enabled, view => view.CoolantLevelSlider.IsEnabled).DisposeWith(d);
-            CoolantLevelExpander.OneWayBind(ViewModel, vm => vm.CoolantLevel.Header, view => view.CoolantLevelExpander.Header).DisposeWith(d);
-            CoolantLevelSlider.Bind(ViewModel, vm => vm.CoolantLevel.Value, view => view.CoolantLevelSlider.Value).DisposeWith(d);
-            CoolantLevelSlider.OneWayBind(ViewModel, vm => vm.CoolantLevel.Minimum, view => view.CoolantLevelSlider.Minimum).DisposeWith(d);
-            CoolantLevelSlider.OneWayBind(ViewModel, vm => vm.CoolantLevel.Maximum, view => view.CoolantLevelSlider.Maximum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantLevel.Enabled, view => view.CoolantLevelSlider.IsEnabled).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantLevel.Header, view => view.CoolantLevelExpander.Header).DisposeWith(d);
+            this.Bind(ViewModel, vm => vm.CoolantLevel.Value, view => view.CoolantLevelSlider.Value).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantLevel.Minimum, view => view.CoolantLevelSlider.Minimum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantLevel.Maximum, view => view.CoolantLevelSlider.Maximum).DisposeWith(d);
             ViewModel.WhenAnyValue(x => x.CoolantLevel.Increment).Subscribe(x =>
             {
                 CoolantLevelSlider.SmallChange = x;
@@ -120,11 +120,11 @@ public partial class EngineView : ViewBase<EngineViewModel>
                 .Subscribe(x => CoolantLevelValueBlock.Text = $"{x.Item1.ToString($"F{x.Item3}")}{(string.IsNullOrWhiteSpace(x.Item2) ? "" : $" {x.Item2}")}")
                 .DisposeWith(d);
             
-            CoolantTempSlider.OneWayBind(ViewModel, vm => vm.CoolantTemp.Enabled, view => view.CoolantTempSlider.IsEnabled).DisposeWith(d);
-            CoolantTempExpander.OneWayBind(ViewModel, vm => vm.CoolantTemp.Header, view => view.CoolantTempExpander.Header).DisposeWith(d);
-            CoolantTempSlider.Bind(ViewModel, vm => vm.CoolantTemp.Value, view => view.CoolantTempSlider.Value).DisposeWith(d);
-            CoolantTempSlider.OneWayBind(ViewModel, vm => vm.CoolantTemp.Minimum, view => view.CoolantTempSlider.Minimum).DisposeWith(d);
-            CoolantTempSlider.OneWayBind(ViewModel, vm => vm.CoolantTemp.Maximum, view => view.CoolantTempSlider.Maximum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantTemp.Enabled, view => view.CoolantTempSlider.IsEnabled).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantTemp.Header, view => view.CoolantTempExpander.Header).DisposeWith(d);
+            this.Bind(ViewModel, vm => vm.CoolantTemp.Value, view => view.CoolantTempSlider.Value).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantTemp.Minimum, view => view.CoolantTempSlider.Minimum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.CoolantTemp.Maximum, view => view.CoolantTempSlider.Maximum).DisposeWith(d);
             ViewModel.WhenAnyValue(x => x.CoolantTemp.Increment).Subscribe(x =>
             {
                 CoolantTempSlider.SmallChange = x;
@@ -135,11 +135,11 @@ public partial class EngineView : ViewBase<EngineViewModel>
                 .Subscribe(x => CoolantTempValueBlock.Text = $"{x.Item1.ToString($"F{x.Item3}")}{(string.IsNullOrWhiteSpace(x.Item2) ? "" : $" {x.Item2}")}")
                 .DisposeWith(d);
             
-            FuelLevelSlider.OneWayBind(ViewModel, vm => vm.FuelLevel.Enabled, view => view.FuelLevelSlider.IsEnabled).DisposeWith(d);
-            FuelLevelExpander.OneWayBind(ViewModel, vm => vm.FuelLevel.Header, view => view.FuelLevelExpander.Header).DisposeWith(d);
-            FuelLevelSlider.Bind(ViewModel, vm => vm.FuelLevel.Value, view => view.FuelLevelSlider.Value).DisposeWith(d);
-            FuelLevelSlider.OneWayBind(ViewModel, vm => vm.FuelLevel.Minimum, view => view.FuelLevelSlider.Minimum).DisposeWith(d);
-            FuelLevelSlider.OneWayBind(ViewModel, vm => vm.FuelLevel.Maximum, view => view.FuelLevelSlider.Maximum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.FuelLevel.Enabled, view => view.FuelLevelSlider.IsEnabled).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.FuelLevel.Header, view => view.FuelLevelExpander.Header).DisposeWith(d);
+            this.Bind(ViewModel, vm => vm.FuelLevel.Value, view => view.FuelLevelSlider.Value).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.FuelLevel.Minimum, view => view.FuelLevelSlider.Minimum).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.FuelLevel.Maximum, view => view.FuelLevelSlider.Maximum).DisposeWith(d);
             ViewModel.WhenAnyValue(x => x.FuelLevel.Increment).Subscribe(x =>
             {
                 FuelLevelSlider.SmallChange = x;

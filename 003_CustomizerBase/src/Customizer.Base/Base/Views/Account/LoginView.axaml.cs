@@ -86,5 +86,15 @@ namespace Customizer.Views.Account
         internal TextBlock ForgotPasswordConfirmNewPasswordValidation;
         internal Button ForgotPasswordSlideCancel;
         internal Button ForgotPasswordSubmit;
+
+        // Builds the page (InitializeLayout) and fills the fields above from its name scope.
+        private void InitializeComponent()
+        {
+            InitializeLayout();
+            var scope = NameScope.GetNameScope(this);
+            foreach (var field in typeof(LoginView).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                if (scope?.Find(field.Name) is { } element && field.FieldType.IsInstanceOfType(element))
+                    field.SetValue(this, element);
+        }
     }
 }

@@ -312,7 +312,7 @@ public partial class DatabaseWriteRefView : ViewBase<DatabaseWriteRefViewModel>
         
         // Apply some additional styling patch
         var findAncestorOfType = this.FindAncestorOfType<FATaskDialog>()!;
-        var parentBorder = findAncestorOfType.FindDescendantOfType<FABorder>();
+        var parentBorder = findAncestorOfType.FindDescendantOfType<Border>();
         if (parentBorder != null)
         {
             parentBorder.IsVisible = false;

@@ -48,7 +48,7 @@ public partial class DatabaseWriteView : ViewBase<DatabaseWriteViewModel>
 
         // Hide parent TaskDialog border while the search dialog is shown
         var dialog = this.FindAncestorOfType<FATaskDialog>();
-        var parentBorder = dialog?.FindDescendantOfType<FABorder>();
+        var parentBorder = dialog?.FindDescendantOfType<Border>();
         if (parentBorder != null) parentBorder.IsVisible = false;
 
         // show variable selection dialog
