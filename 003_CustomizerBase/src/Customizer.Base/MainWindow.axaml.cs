@@ -26,7 +26,6 @@ public partial class MainWindow : FAAppWindow, IEnableLogger
 
         InitializeComponent();
         TitleBar.ExtendsContentIntoTitleBar = true;
-        TitleBar.TitleBarHitTestType = TitleBarHitTestType.Complex;
         AttachDropBehavior();
 
         if (_accountService is { })
@@ -53,16 +52,16 @@ public partial class MainWindow : FAAppWindow, IEnableLogger
                     this.Log().Info("Saving account data...");
                     if (_isLoggedIn)
                     {
-                        await Helpers.SaveData(false);
+                        await Licensing.Helpers.SaveData(false);
                     }
                     else
                     {
                         this.Log().Info("Clearing account cache...");
-                        Helpers.CleanCache();
-                        await Helpers.SaveData(true);
-                        Helpers.ForgetCurrentUser();
+                        Licensing.Helpers.CleanCache();
+                        await Licensing.Helpers.SaveData(true);
+                        Licensing.Helpers.ForgetCurrentUser();
                     }
-                    Helpers.Dispose();
+                    Licensing.Helpers.Dispose();
 
                     this.Log().Info("Account data saved, closing application...");
                     Close();
@@ -89,10 +88,10 @@ public partial class MainWindow : FAAppWindow, IEnableLogger
     
     private void OnDrop(object? sender, DragEventArgs e)
     {
-        if (e.Data.Contains(DataFormats.Files))
+        if (e.DataTransfer.Contains(DataFormat.File))
         {
             e.Handled = true;
-            var files = e.Data.GetFiles();
+            var files = e.DataTransfer.TryGetFiles();
             if (files != null)
             {
                 foreach (var file in files)

@@ -15,6 +15,7 @@ using Customizer.ViewModels.Account;
 using Splat;
 
 namespace Customizer.ViewModels;
+using Helpers = Licensing.Helpers;
 
 public sealed class MainViewModel : RoutingViewModelBase
 {
