@@ -31,7 +31,7 @@ public partial class App : Application
     private static readonly Subject<string> _openTabForFileSubject = new();
     public static IObservable<string> OpenTabForFile => _openTabForFileSubject;
 
-    private static readonly ViewLocatorService ViewLocator = new();
+    private static readonly ViewLocatorService ViewLocator = new(null);
     public static string OpenWithFile { get; set; } = string.Empty;
     public static string LogsPath = string.Empty;
     public static readonly BufferedLogSink BufferedLogSink = new BufferedLogSink();
