@@ -15,7 +15,6 @@ using Customizer.ViewModels.Account;
 using Splat;
 
 namespace Customizer.ViewModels;
-using Helpers = Licensing.Helpers;
 
 public sealed class MainViewModel : RoutingViewModelBase
 {
