@@ -11,13 +11,18 @@ namespace Customizer.Extensions;
 /// </summary>
 public static class TaskDialogExtensions
 {
-    public static readonly StyledProperty<double> DialogMinWidthProperty =
-       AvaloniaProperty.Register<FATaskDialog, double>(
-           nameof(DialogMinWidthProperty),
+    public static readonly AttachedProperty<double> DialogMinWidthProperty =
+       AvaloniaProperty.RegisterAttached<FATaskDialog, double>(
+           nameof(DialogMinWidthProperty), typeof(TaskDialogExtensions),
            defaultValue: 585);
 
-    public static readonly StyledProperty<double> DialogMaxWidthProperty =
-        AvaloniaProperty.Register<FATaskDialog, double>(
-            nameof(DialogMaxWidthProperty),
+    public static readonly AttachedProperty<double> DialogMaxWidthProperty =
+        AvaloniaProperty.RegisterAttached<FATaskDialog, double>(
+            nameof(DialogMaxWidthProperty), typeof(TaskDialogExtensions),
             defaultValue: 1024);
+
+    public static double GetDialogMinWidth(FATaskDialog dialog) => dialog.GetValue(DialogMinWidthProperty);
+    public static void SetDialogMinWidth(FATaskDialog dialog, double value) => dialog.SetValue(DialogMinWidthProperty, value);
+    public static double GetDialogMaxWidth(FATaskDialog dialog) => dialog.GetValue(DialogMaxWidthProperty);
+    public static void SetDialogMaxWidth(FATaskDialog dialog, double value) => dialog.SetValue(DialogMaxWidthProperty, value);
 }

@@ -39,7 +39,7 @@ public sealed class HomeViewModel : RoutingViewModelBase
         {
             _canCloseTabs = this.WhenAnyValue(x => x.TabItems.Count)
                 .Select(x => x > 1)
-                .ToProperty(this, nameof(CanCloseTabs), true)
+                .ToProperty(this, nameof(CanCloseTabs), initialValue: true)
                 .DisposeWith(d);
 
             AddTabCommand = ReactiveCommand.Create(() =>

@@ -109,7 +109,7 @@ public sealed class StartViewModel : RoutingViewModelBase
 
                 UpdateCommand = ReactiveCommand.Create(() => {
                     _updateService.ShowUpdate();
-                }, this.WhenAnyValue(x => x.UpdateAvailable, available => available))
+                }, this.WhenAnyValue(x => x.UpdateAvailable, (bool available) => available))
                 .DisposeWith(d);
             }
 
