@@ -61,16 +61,16 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         var nameScope = new NameScope();
 
         var resources = (ResourceDictionary)Resources;
-        resources.AddDeferred("GoIcon", _ => CreateGoIcon());
-        resources.AddDeferred("BackIcon", _ => CreateBackIcon());
-        resources.AddDeferred("SaveIcon", _ => CreateSaveIcon());
-        resources.AddDeferred("ExportIcon", _ => CreateExportIcon());
-        resources.AddDeferred("UnchangedIcon", _ => CreateUnchangedIcon());
-        resources.AddDeferred("AddedIcon", _ => CreateAddedIcon());
-        resources.AddDeferred("RemovedIcon", _ => CreateRemovedIcon());
-        resources.AddDeferred("ResetIcon", _ => CreateResetIcon());
-        resources.AddDeferred("IndexCollectionConverter", _ => CreateIndexCollectionConverter());
-        resources.AddDeferred("DeviceStatusIndicatorConverter", _ => CreateDeviceStatusIndicatorConverter());
+        resources.AddDeferred("GoIcon", _ => CreateIcons()[0]);
+        resources.AddDeferred("BackIcon", _ => CreateIcons()[1]);
+        resources.AddDeferred("SaveIcon", _ => CreateIcons()[2]);
+        resources.AddDeferred("ExportIcon", _ => CreateIcons()[3]);
+        resources.AddDeferred("UnchangedIcon", _ => CreateIcons()[4]);
+        resources.AddDeferred("AddedIcon", _ => CreateIcons()[5]);
+        resources.AddDeferred("RemovedIcon", _ => CreateIcons()[6]);
+        resources.AddDeferred("ResetIcon", _ => CreateIcons()[7]);
+        resources.AddDeferred("IndexCollectionConverter", _ => CreateIndexConverter());
+        resources.AddDeferred("DeviceStatusIndicatorConverter", _ => CreateStatusIndicatorConverter());
 
         var rootGrid = new Grid();
         Content = rootGrid;
@@ -132,7 +132,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         VersionBox.Width = 200;
         VersionBox.HorizontalAlignment = HorizontalAlignment.Right;
         VersionBox.TabIndex = 2;
-        VersionBox.ItemTemplate = new FuncDataTemplate<FirmwareVersion>((_, _) => BuildVersionItem());
+        VersionBox.ItemTemplate = new FuncDataTemplate<FirmwareVersion>((_, _) => BuildFirmwareVersionText());
         searchDock.Children.Add(VersionBox);
 
         var searchBorder = new Border
@@ -153,7 +153,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         SearchBox.FilterMode = AutoCompleteFilterMode.None;
         SearchBox.TabIndex = 1;
         SearchBox.ValueMemberBinding = new Binding("Name");
-        SearchBox.ItemTemplate = new FuncDataTemplate<SearchItemModel>((_, _) => BuildSearchItem());
+        SearchBox.ItemTemplate = new FuncDataTemplate<SearchItemModel>((_, _) => BuildEntryPanel());
         searchBorder.Child = SearchBox;
 
         // Body: navigation pane and settings content
@@ -378,6 +378,40 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
     private static object CreateFadeInEffect()
     {
         return new TransitionEffectExtension { Kind = TransitionEffectKind.FadeIn }.ProvideValue(null);
+    }
+
+    private static Panel BuildTreeItemsPanel() => new StackPanel();
+
+    private static Panel BuildMenuItemsPanel() => new StackPanel { Spacing = 5 };
+
+    private Avalonia.Controls.Control BuildMenuTreeItem()
+    {
+        var text = new TextBlock { TextTrimming = Avalonia.Media.TextTrimming.CharacterEllipsis };
+        text.Bind(TextBlock.TextProperty, new Binding("Content"));
+        return text;
+    }
+
+    // A sub-menu of the selected menu: a clickable expander that opens it.
+    private Avalonia.Controls.Control BuildMenuItem()
+    {
+        var expander = new FASettingsExpander { IsClickEnabled = true, ActionIconSource = LookupResource("GoIcon") as FAIconSource };
+        expander.Bind(FASettingsExpander.HeaderProperty, new Binding("Content"));
+        expander.Click += MenuNavigationAction_OnClick;
+        return expander;
+    }
+
+    private void OnSelectedMenuChanged(MenuItemModel? x)
+    {
+        PaneContentMenuWrapper.IsVisible = false;
+        var count = x?.Children?.Count ?? 0;
+        MenuItemsControl.ItemsSource = x?.Children;
+        SettingsLabel.IsVisible = x?.Parameters?.Any() == true;
+        PaneContentMenuWrapper.IsVisible = count > 0;
+        if (x != null)
+        {
+            ExpandAndScrollTreeToItem(x);
+            Avalonia.Threading.Dispatcher.UIThread.Post(() => ContentScrollView.ScrollToHome(), Avalonia.Threading.DispatcherPriority.Background);
+        }
     }
 
     private static void AddTextColumn(DataGrid grid, string header, string path, double stars)

@@ -16,30 +16,30 @@ namespace Customizer.Views.Home;
 
 public partial class EditConfigView : ViewBase<EditConfigViewModel>
 {
-    private static IconSource CreateIcon(Symbol symbol)
+    private static FAIconSource CreateIcon(FASymbol symbol)
     {
-        return new SymbolIconSource { Symbol = symbol };
+        return new FASymbolIconSource { Symbol = symbol };
     }
 
-    private IconSource CreateColoredIcon(Symbol symbol, string brushKey)
+    private FAIconSource CreateColoredIcon(FASymbol symbol, string brushKey)
     {
-        var icon = new SymbolIconSource { Symbol = symbol };
-        icon.Bind(IconSource.ForegroundProperty, this.GetResourceObservable(brushKey));
+        var icon = new FASymbolIconSource { Symbol = symbol };
+        icon.Bind(FAIconSource.ForegroundProperty, this.GetResourceObservable(brushKey));
         return icon;
     }
 
-    private IconSource[] CreateIcons()
+    private FAIconSource[] CreateIcons()
     {
         return new[]
         {
-            CreateIcon((Symbol)0xE76C),
-            CreateIcon((Symbol)0xE112),
-            CreateIcon((Symbol)0xE105),
-            CreateIcon((Symbol)0xE110),
-            CreateColoredIcon((Symbol)0xE73E, "SystemFillColorSuccessBrush"),
-            CreateColoredIcon((Symbol)0xF80A2, "SystemFillColorAttentionBrush"),
-            CreateColoredIcon((Symbol)0xE107, "SystemFillColorCriticalBrush"),
-            CreateColoredIcon((Symbol)0xE171, "SystemFillColorCriticalBrush"),
+            CreateIcon((FASymbol)0xE76C),
+            CreateIcon((FASymbol)0xE112),
+            CreateIcon((FASymbol)0xE105),
+            CreateIcon((FASymbol)0xE110),
+            CreateColoredIcon((FASymbol)0xE73E, "SystemFillColorSuccessBrush"),
+            CreateColoredIcon((FASymbol)0xF80A2, "SystemFillColorAttentionBrush"),
+            CreateColoredIcon((FASymbol)0xE107, "SystemFillColorCriticalBrush"),
+            CreateColoredIcon((FASymbol)0xE171, "SystemFillColorCriticalBrush"),
         };
     }
 
