@@ -13,6 +13,7 @@ using Customizer.ViewModels.Home;
 using FluentAvalonia.UI.Controls;
 
 namespace Customizer.Views.Home;
+using Control = Avalonia.Controls.Control;
 
 public partial class EditConfigView : ViewBase<EditConfigViewModel>
 {
