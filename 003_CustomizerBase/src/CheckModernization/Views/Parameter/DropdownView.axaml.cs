@@ -50,7 +50,7 @@ public partial class DropdownView : ViewBase<DropdownViewModel>
                 .Subscribe(x =>
                 {
                     InfoIndicatorElement.IsVisible = x == Generated.IndicatorIconType.Info;
-                    WarnIndicatorElement.IsVisible = x == Generated.IndicatorIconType.Warninig;
+                    WarnIndicatorElement.IsVisible = x == Generated.IndicatorIconType.Warn;
                     ErrorIndicatorElement.IsVisible = x == Generated.IndicatorIconType.Error;
                 })
                 .DisposeWith(d);

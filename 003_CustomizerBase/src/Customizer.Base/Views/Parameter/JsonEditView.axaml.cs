@@ -37,13 +37,13 @@ public partial class JsonEditView : ViewBase<JsonEditViewModel>
             ViewModel.WhenAnyValue(x => x.EventType)
                 .Subscribe(x =>
                 {
-                    if (x == EventType.Up)
+                    if (x == EventType.SimpleCompareValue)
                     {
                         Root.IsVisible = false;
                         InputSignalRoot.IsVisible = false;
                         CompareValueRoot.IsVisible = true;
                     }
-                    else if (x == EventType.Down)
+                    else if (x == EventType.SimpleInputSignal)
                     {
                         Root.IsVisible = false;
                         CompareValueRoot.IsVisible = false;

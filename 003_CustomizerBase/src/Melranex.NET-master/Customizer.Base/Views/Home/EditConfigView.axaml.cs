@@ -44,7 +44,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         };
     }
 
-    private static IValueConverter CreateIndexConverter()
+    private static IMultiValueConverter CreateIndexConverter()
     {
         return new GetIndexCollectionConverter();
     }
