@@ -31,7 +31,7 @@ public partial class App : Application
     private static readonly Subject<string> _openTabForFileSubject = new();
     public static IObservable<string> OpenTabForFile => _openTabForFileSubject;
 
-    private static readonly ViewLocatorService ViewLocator = new();
+    private static readonly ViewLocatorService ViewLocator = new(null);
     public static string OpenWithFile { get; set; } = string.Empty;
     public static string LogsPath = string.Empty;
     public static readonly BufferedLogSink BufferedLogSink = new BufferedLogSink();
@@ -119,8 +119,7 @@ public partial class App : Application
             var loggerConfig = new LoggerConfiguration().MinimumLevel.Verbose();
             loggerConfig.WriteTo.Sink(BufferedLogSink);
 
-            // Disk (file) log sink, Windows only
-            if (OperatingSystem.IsWindows())
+            // Disk (file) log sink
             {
                 try
                 {
@@ -147,8 +146,7 @@ public partial class App : Application
             Splat.Locator.CurrentMutable.UseSerilogFullLogger(logger);
             Splat.Locator.CurrentMutable.RegisterConstant<IUpdateService>(new UpdateService());
 
-            // Only register desktop services on Windows
-            if (OperatingSystem.IsWindows())
+            // Register desktop services
             {
                 Splat.Locator.CurrentMutable.RegisterConstant<AccountService>(new AccountService());
                 Splat.Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService());

@@ -14,7 +14,7 @@ using Splat;
 
 namespace Customizer;
 
-public partial class MainWindow : AppWindow, IEnableLogger
+public partial class MainWindow : FAAppWindow, IEnableLogger
 {
     private AccountService? _accountService;
     private bool _isLoggedIn;
@@ -26,7 +26,6 @@ public partial class MainWindow : AppWindow, IEnableLogger
 
         InitializeComponent();
         TitleBar.ExtendsContentIntoTitleBar = true;
-        TitleBar.TitleBarHitTestType = TitleBarHitTestType.Complex;
         AttachDropBehavior();
 
         if (_accountService is { })
@@ -89,10 +88,10 @@ public partial class MainWindow : AppWindow, IEnableLogger
     
     private void OnDrop(object? sender, DragEventArgs e)
     {
-        if (e.Data.Contains(DataFormats.Files))
+        if (e.DataTransfer.Contains(DataFormat.File))
         {
             e.Handled = true;
-            var files = e.Data.GetFiles();
+            var files = e.DataTransfer.TryGetFiles();
             if (files != null)
             {
                 foreach (var file in files)

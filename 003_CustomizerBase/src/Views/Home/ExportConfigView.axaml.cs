@@ -14,6 +14,7 @@ namespace Customizer.Views.Home;
 
 public partial class ExportConfigView : ViewBase<ExportConfigViewModel>
 {
+#if false // Avalonia's name generator declares these fields
     internal CommandBarButton BackButton;
 
     internal InfoBar ExportInfoBar;
@@ -25,6 +26,7 @@ public partial class ExportConfigView : ViewBase<ExportConfigViewModel>
     internal ItemsControl ProductItemsControl;
 
     internal Grid NoDevicesGrid;
+#endif
 
     public ExportConfigView()
     {
@@ -55,7 +57,7 @@ public partial class ExportConfigView : ViewBase<ExportConfigViewModel>
                 view => view.ExportInfoBar.Message).DisposeWith(d);
             this.OneWayBind(ViewModel, vm => vm.ExportSucceeded,
                 view => view.ExportInfoBar.Severity,
-                succeeded => succeeded ? InfoBarSeverity.Success : InfoBarSeverity.Error)
+                succeeded => succeeded ? FAInfoBarSeverity.Success : FAInfoBarSeverity.Error)
                 .DisposeWith(d);
             this.Bind(ViewModel, vm => vm.ExportInfoOpen,
                 view => view.ExportInfoBar.IsOpen).DisposeWith(d);
@@ -66,7 +68,7 @@ public partial class ExportConfigView : ViewBase<ExportConfigViewModel>
     {
         if (sender == null) return;
         
-        if (sender is SettingsExpander settingsExpander && 
+        if (sender is FASettingsExpander settingsExpander && 
             settingsExpander.DataContext is ExportSelectionModel exportSelection)
         {
             ViewModel?.ProductSelected(exportSelection);

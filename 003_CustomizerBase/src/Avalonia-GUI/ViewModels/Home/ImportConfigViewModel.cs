@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
+using Unit = System.Reactive.Unit;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -49,7 +50,7 @@ public sealed class ImportConfigViewModel : RoutingViewModelBase
             Tab.Progress = 0.0;
             Tab.CanClose = true;
             Tab.DisplayMode = TabDisplayMode.TitleOnly;
-            Tab.Icon = new SymbolIconSource { Symbol = Symbol.Read };
+            Tab.Icon = new FASymbolIconSource { Symbol = FASymbol.Read };
             Tab.ShowInfoBadge = false;
         }
 

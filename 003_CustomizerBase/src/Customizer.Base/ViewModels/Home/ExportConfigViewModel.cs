@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
+using Unit = System.Reactive.Unit;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -64,7 +65,7 @@ public sealed partial class ExportConfigViewModel : ProductHostViewModelBase
             Tab.Progress = 0;
             Tab.CanClose = true;
             Tab.DisplayMode = TabDisplayMode.TitleAndDescription;
-            Tab.Icon = new SymbolIconSource() { Symbol = Symbol.ViewAll };
+            Tab.Icon = new FASymbolIconSource() { Symbol = FASymbol.ViewAll };
             Tab.ShowInfoBadge = false;
         }
 

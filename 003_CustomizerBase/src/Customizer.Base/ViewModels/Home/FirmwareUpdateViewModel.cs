@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reactive;
+using Unit = System.Reactive.Unit;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
@@ -97,7 +98,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
             Tab.Progress = 0;
             Tab.CanClose = true;
             Tab.DisplayMode = TabDisplayMode.TitleOnly;
-            Tab.Icon = new SymbolIconSource { Symbol = (Symbol)FirmwareUpdateGlyph };
+            Tab.Icon = new FASymbolIconSource { Symbol = (FASymbol)FirmwareUpdateGlyph };
             Tab.ShowInfoBadge = false;
         }
 
@@ -235,7 +236,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                         Tab.Progress = 0;
                         Tab.CanClose = true;
                         Tab.DisplayMode = TabDisplayMode.TitleOnly;
-                        Tab.Icon = new SymbolIconSource { Symbol = (Symbol)FirmwareUpdateGlyph };
+                        Tab.Icon = new FASymbolIconSource { Symbol = (FASymbol)FirmwareUpdateGlyph };
                         Tab.ShowInfoBadge = false;
                     }
                     IsCancelling = false;
@@ -410,7 +411,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                                                        })
                                                    .ObserveOn(MainThreadScheduler);
 
-                if (confirmation == ContentDialogResult.None)
+                if (confirmation == FAContentDialogResult.None)
                 {
                     success = false;
                 }
@@ -765,10 +766,10 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                                                    {
                                                        CloseText = "Cancel",
                                                        PrimaryText = "OK",
-                                                       DefaultButton = ContentDialogButton.Close
+                                                       DefaultButton = FAContentDialogButton.Close
                                                    });
 
-        if (userConfirmation == ContentDialogResult.None)
+        if (userConfirmation == FAContentDialogResult.None)
         {
             _driverService.SetDfuUpdating(false);
 
@@ -856,7 +857,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                         Tab.Progress = 0;
                         Tab.CanClose = true;
                         Tab.DisplayMode = TabDisplayMode.TitleOnly;
-                        Tab.Icon = new SymbolIconSource { Symbol = (Symbol)FirmwareUpdateGlyph };
+                        Tab.Icon = new FASymbolIconSource { Symbol = (FASymbol)FirmwareUpdateGlyph };
                         Tab.ShowInfoBadge = false;
                     }
                     IsCancelling = false;
@@ -1001,7 +1002,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                                                                  })
                                                              .ObserveOn(MainThreadScheduler);
 
-                    if (confirmationResult == ContentDialogResult.None)
+                    if (confirmationResult == FAContentDialogResult.None)
                     {
                         success = false;
                     }

@@ -17,6 +17,7 @@ using System.Reactive;
 using static Customizer.ViewModels.Account.LoginViewModel;
 
 namespace Customizer.Views.Account;
+using Control = Avalonia.Controls.Control;
 public partial class LoginView : ViewBase<LoginViewModel>
 {
     private void InitializeLayout()
@@ -271,7 +272,7 @@ public partial class LoginView : ViewBase<LoginViewModel>
             VerticalAlignment = VerticalAlignment.Center,
             HorizontalAlignment = HorizontalAlignment.Center,
             Margin = new Thickness(10),
-            Child = Named(new IconSourceElement(), "MessageSlideIcon")
+            Child = Named(new FAIconSourceElement(), "MessageSlideIcon")
         });
         messagePanel.Children.Add(Named(new TextBlock
         {

@@ -132,7 +132,7 @@ namespace Customizer.ViewModels.Simulator
         public IEnumerable<ISeries>? RpmGaugeSeries { get; set; }
 
         [Reactive]
-        public IEnumerable<VisualElement<SkiaSharpDrawingContext>>? RpmGaugeVisualElements { get; set; }
+        public IEnumerable<VisualElement>? RpmGaugeVisualElements { get; set; }
 
         [Reactive]
         public NeedleVisual? RpmGaugeNeedle { get; set; }
@@ -309,7 +309,7 @@ namespace Customizer.ViewModels.Simulator
             var fill = ((SolidColorBrush)Application.Current!.FindResource(themeVariant, "TextFillColorPrimaryBrush")!).Color.ToSKColor(); ;
             GaugeTitle!.Paint = new SolidColorPaint(fill);
 
-            RpmGaugeVisualElements = new VisualElement<SkiaSharpDrawingContext>[]
+            RpmGaugeVisualElements = new VisualElement[]
             {
                 new AngularTicksVisual
                 {
@@ -367,7 +367,7 @@ namespace Customizer.ViewModels.Simulator
         /// Validates a device-supplied RPM range value (NV_RPM_MIN/IDLE/RUN/MAX) and stores it in
         /// parameter.ValueScaled. Returns false when the raw value is rejected.
         /// </summary>
-        private bool UpdateRpmRangeValue(Parameter parameter, uint rawValue)
+        private bool UpdateRpmRangeValue(Generated.Parameter parameter, uint rawValue)
         {
             if (!parameter.ValidateRaw(_product!.Versions[_product.CurrentVersion], rawValue, out var result))
             {

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reactive;
+using Unit = System.Reactive.Unit;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -342,7 +343,7 @@ namespace Customizer.ViewModels.Simulator
                     GeometryStroke = null,
                     YToolTipLabelFormatter = (chartPoint) => $"{chartPoint.Model.Value} RPM",
                     DataPadding = new(0, 1),
-                    Stroke = new SolidColorPaint(new SKColor(0xe000_00ff), strokeThickness: 5),
+                    Stroke = new SolidColorPaint(new SKColor(0xe000_00ff), strokeWidth: 5),
                     Fill = new SolidColorPaint(new SKColor(0x1500_00ff)),
                     Mapping = Mapping,
                     ScalesXAt = 0,
@@ -358,7 +359,7 @@ namespace Customizer.ViewModels.Simulator
                     GeometryStroke = null,
                     YToolTipLabelFormatter = (chartPoint) => $"{chartPoint.Model.Value} RPM",
                     DataPadding = new(0, 1),
-                    Stroke = new SolidColorPaint(new SKColor(0xe0ff_0000), strokeThickness: 3),
+                    Stroke = new SolidColorPaint(new SKColor(0xe0ff_0000), strokeWidth: 3),
                     Fill = new SolidColorPaint(new SKColor(0x15ff_0000)),
                     Mapping = Mapping,
                     ScalesXAt = 0,
@@ -375,7 +376,7 @@ namespace Customizer.ViewModels.Simulator
                     YToolTipLabelFormatter = (chartPoint) => chartPoint.Model.State ?? "",
 
                     DataPadding = new(0, 1),
-                    Stroke = new SolidColorPaint(new SKColor(0xe000_ff00), strokeThickness: 1),
+                    Stroke = new SolidColorPaint(new SKColor(0xe000_ff00), strokeWidth: 1),
                     Fill = new SolidColorPaint(new SKColor(0xffaa_ffaa)),
                     Mapping = Mapping,
                     ScalesXAt = 0,
@@ -393,7 +394,7 @@ namespace Customizer.ViewModels.Simulator
                     GeometryFill = null,
                     GeometryStroke = null,
                     DataPadding = new(0, 1),
-                    Stroke = new SolidColorPaint(new SKColor(0xe000_00ff), strokeThickness: 3),
+                    Stroke = new SolidColorPaint(new SKColor(0xe000_00ff), strokeWidth: 3),
                     Fill = new SolidColorPaint(new SKColor(0x1500_00ff)),
                     Mapping = Mapping,
                     ScalesXAt = 0,
@@ -408,7 +409,7 @@ namespace Customizer.ViewModels.Simulator
                     GeometryFill = null,
                     GeometryStroke = null,
                     DataPadding = new(0, 1),
-                    Stroke = new SolidColorPaint(new SKColor(0xe0ff_0000), strokeThickness: 1),
+                    Stroke = new SolidColorPaint(new SKColor(0xe0ff_0000), strokeWidth: 1),
                     Fill = new SolidColorPaint(new SKColor(0x15ff_0000)),
                     Mapping = Mapping,
                     ScalesXAt = 0,
@@ -424,7 +425,7 @@ namespace Customizer.ViewModels.Simulator
                     GeometrySize = 10,
 
                     DataPadding = new(0, 1),
-                    Stroke = new SolidColorPaint(new SKColor(0xe000_ff00), strokeThickness: 1),
+                    Stroke = new SolidColorPaint(new SKColor(0xe000_ff00), strokeWidth: 1),
                     Fill = new SolidColorPaint(new SKColor(0xffaa_ffaa)),
                     Mapping = Mapping,
                     ScalesXAt = 0,
