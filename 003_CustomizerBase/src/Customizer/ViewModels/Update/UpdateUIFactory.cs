@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using NetSparkleUpdater.Interfaces;
 using Avalonia.Media.Imaging;
 using Customizer.Views.Update;
 using NetSparkleUpdater;
@@ -33,27 +35,30 @@ public class UpdateUIFactory : IUIFactory
 
     public string AdditionalReleaseNotesHeaderHTML { get; set; }
 
-    public ICheckingForUpdates ShowCheckingForUpdates(SparkleUpdater sparkle)
+    public ICheckingForUpdates CreateCheckingForUpdatesWindow()
     {
         var window = new CheckingForUpdatesView(_icon);
-        ((ICheckingForUpdates)window).Show();
         return window;
     }
 
-    public void ShowVersionIsUpToDate(SparkleUpdater sparkle) =>
+    public void ShowVersionIsUpToDate() =>
         ShowMessage("You have the latest version of Customizer.");
 
-    public void ShowVersionIsSkippedByUserRequest(SparkleUpdater sparkle) =>
+    public void ShowVersionIsSkippedByUserRequest() =>
         ShowMessage("You have chosen to skip this version.");
 
-    public void ShowCannotDownloadAppcast(SparkleUpdater sparkle, string? appcastUrl) =>
+    public void ShowCannotDownloadAppcast(string? appcastUrl) =>
         ShowMessage("Could not check for updates. Please try again later.");
 
-    public void ShowDownloadErrorMessage(SparkleUpdater sparkle, string message, string? appcastUrl) =>
+    public void ShowDownloadErrorMessage(string message, string? appcastUrl) =>
         ShowMessage($"The update could not be downloaded: {message}");
 
     public void ShowUnknownInstallerFormatMessage(SparkleUpdater sparkle, string downloadFileName) =>
         ShowMessage($"The update file {downloadFileName} cannot be installed.");
+
+    public IUpdateAvailable CreateUpdateAvailableWindow(List<AppCastItem> updates, ISignatureVerifier? signatureVerifier,
+                                                        string currentVersion, string appName, bool isUpdateAlreadyDownloaded) =>
+        throw new NotSupportedException("no update window yet");
 
     private void ShowMessage(string message)
     {

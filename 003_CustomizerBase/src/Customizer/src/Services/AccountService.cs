@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
+using Customizer.Models;
 using Licensing;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;

@@ -12,7 +12,6 @@ using Avalonia.Layout;
 using Avalonia.Markup.Xaml;
 using Avalonia.ReactiveUI;
 using Avalonia.Threading;
-using Customizer.Components.SplitViewTest.Views;
 using Customizer.Models;
 using Customizer.Services;
 using Customizer.Utils;
