@@ -9,7 +9,8 @@ public enum ParameterType { Bool, Int, Float, String, CborRadioMsg, Event, Matri
 public enum ViewType
 {
     Toggle, NumericUpDown, NumericUpDownCheckbox, Dropdown, UnitDropdown, Entry, PinControl, TransducerUpDown,
-    EngineDropdown, DropdownInput, CheckboxList, TimeOfDay, JsonEdit, ActionEdit, Event
+    EngineDropdown, DropdownInput, CheckboxList, TimeOfDay, JsonEdit, ActionEdit, Event,
+    Header, TextBlock, OptionList, Exists, ExistsCommon, ProcessToggle, Default
 }
 
 public enum ValueRangeType { Reference, ValueMap, MinMax, None }

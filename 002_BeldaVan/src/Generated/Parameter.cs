@@ -21,8 +21,8 @@ public class Parameter
     public ViewBase? DisplayType { get; set; }
 
     /// <summary>Raw limits and default.</summary>
-    public object? Min { get; set; }
-    public object? Max { get; set; }
+    public double Min { get; set; }
+    public double Max { get; set; } = double.MaxValue;
     public object? Default { get; set; }
 
     /// <summary>Scaled step.</summary>

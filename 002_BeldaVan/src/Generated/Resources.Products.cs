@@ -15,7 +15,7 @@ static internal partial class Resources {
         bool runtime = false, bool readOnly = false, bool cbor = false, int maxSize = 4, IValidator[]? validators = null) =>
         new() {
             Id = id, Key = key, NameKey = key, CommentKey = key + "_comment", Type = type, DisplayType = view, Default = def,
-            Min = min, Max = max, Scale = scale, Offset = offset, Increment = increment, Resolution = resolution, UnitKey = unit,
+            Min = Convert.ToDouble(min ?? 0), Max = max is null ? double.MaxValue : Convert.ToDouble(max), Scale = scale, Offset = offset, Increment = increment, Resolution = resolution, UnitKey = unit,
             DisplayUnitKey = displayUnit, IsRuntime = runtime, IsReadOnly = readOnly, IsCbor = cbor, MaxSize = maxSize, Validators = validators
         };
 
@@ -112,7 +112,7 @@ static internal partial class Resources {
     private static EventProperty Prop(int id, string key, ParameterType type, ViewBase view, object def, object? min = null, object? max = null, string? unit = null) =>
         new() {
             Id = id, Key = key, NameKey = key, CommentKey = key + "_comment", Type = type, DisplayType = view, Default = def,
-            Min = min, Max = max, UnitKey = unit, MaxSize = type == ParameterType.String ? 256 : 4
+            Min = Convert.ToDouble(min ?? 0), Max = max is null ? double.MaxValue : Convert.ToDouble(max), UnitKey = unit, MaxSize = type == ParameterType.String ? 256 : 4
         };
 
     private static DisplayTypeActionEdit ActionEdit() => new() {

@@ -438,7 +438,7 @@ namespace Customizer.ViewModels
 
                         var result = await _deviceLink!.ExecuteCommand(cmd);
 
-                        if (result.Error is not customizerDriversLib.Protocol.Responses.Errors.ResponseError.None)
+                        if (result.Error is not customizerDriversLib.Protocol.Responses.Errors.ResponseError.NoError)
                         {
                             msg.ShouldUpdate = true;
                             return;

@@ -241,13 +241,13 @@ public sealed class ImportConfigViewModel : RoutingViewModelBase
                 var enterCborResponse = await _driverService.Driver.ExecuteCommand(selectionModel.Device.DeviceId.Value, 8646,
                     8646, enterCborCmd);
                     
-                if (enterCborResponse.Error != ResponseError.None)
+                if (enterCborResponse.Error != ResponseError.NoError)
                 {
                     success = false;
                     error = $"Could not properly initialize the target device for reading the configuration. Error: {enterCborResponse.Error.ToString()}.";
                 }
                 
-                this.Log().Info($"enter (DIAG:CBOR) response: cmd={enterCborResponse.CmdId}, error={enterCborResponse.Error}, result={(enterCborResponse.Error == ResponseError.None ? enterCborResponse.Result.ToString() : "n/a")}");
+                this.Log().Info($"enter (DIAG:CBOR) response: cmd={enterCborResponse.CmdId}, error={enterCborResponse.Error}, result={(enterCborResponse.Error == ResponseError.NoError ? enterCborResponse.Result.ToString() : "n/a")}");
             }
             
             // Set Config Save Pending
@@ -283,9 +283,9 @@ public sealed class ImportConfigViewModel : RoutingViewModelBase
                     var response = await _driverService.Driver.ExecuteCommand(selectionModel.Device.DeviceId.Value, 8646,
                         8646, cmd);
 
-                    if (response.Error != ResponseError.None)
+                    if (response.Error != ResponseError.NoError)
                     {
-                        this.Log().Info($"Import IDs ({currParamData}): cmd={response.CmdId}, error={response.Error}, result={(response.Error == ResponseError.None ? response.Result.ToString() : "n/a")}");
+                        this.Log().Info($"Import IDs ({currParamData}): cmd={response.CmdId}, error={response.Error}, result={(response.Error == ResponseError.NoError ? response.Result.ToString() : "n/a")}");
 
                         // If we failed we should attempt to split the search and continue.
                         var splitIds = currParamData.Split(",", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
@@ -320,9 +320,9 @@ public sealed class ImportConfigViewModel : RoutingViewModelBase
 
                                 var parameter = product.Versions[product.CurrentVersion!].Parameters.First(param => param.Id == id);
 
-                                if (parameter.Type is ParameterType.UInt32 or ParameterType.Float)
+                                if (parameter.Type is ParameterType.Int or ParameterType.Float)
                                 {
-                                    if (parameter.Type == ParameterType.UInt32)
+                                    if (parameter.Type == ParameterType.Int)
                                     {
                                         if (!dataProp.TryGetUInt32(out var val))
                                         {

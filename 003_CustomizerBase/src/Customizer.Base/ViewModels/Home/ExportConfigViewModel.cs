@@ -249,8 +249,8 @@ public sealed partial class ExportConfigViewModel : ProductHostViewModelBase
 
                     switch (parameter.Type)
                     {
-                        case ParameterType.Uint8:
-                        case ParameterType.Uint16:
+                        case ParameterType.Int:
+                        case ParameterType.Float:
                             v = parameter.GetRawAsString();
                             break;
                         case null:
@@ -287,11 +287,11 @@ public sealed partial class ExportConfigViewModel : ProductHostViewModelBase
                     selectionModel.Device.DeviceId!.Value,
                     8646, 8646, finalCmd);
 
-                if (writeConfigResult.Error != ResponseError.None)
+                if (writeConfigResult.Error != ResponseError.NoError)
                 {
                     LogHost.Log(this)
                         .Info(
-                            $"Export Failure ({string.Join(",", exportIds)}): cmd={writeConfigResult.CmdId}, error={writeConfigResult.Error}, result={(writeConfigResult.Error == ResponseError.None ? writeConfigResult.Result.ToString() : "n/a")}");
+                            $"Export Failure ({string.Join(",", exportIds)}): cmd={writeConfigResult.CmdId}, error={writeConfigResult.Error}, result={(writeConfigResult.Error == ResponseError.NoError ? writeConfigResult.Result.ToString() : "n/a")}");
                     LogHost.Log(this).Info("Splitting batch request into single requests...");
                     
                     if (exportIds.Count > 1)

@@ -163,7 +163,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
             var failedFileRead = false;
             var failedWrongPlatform = false;
 
-            var deviceLink = _driverService.Driver.GetLink(selectionModel.Device.DeviceId.Value, 8646);
+            var deviceLink = _driverService.Driver.GetLink(selectionModel.Device.DeviceId.Value, null, 8646);
 
             string filePath;
 
@@ -357,7 +357,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
 
                     var response = await deviceLink.ExecuteCommand(command);
 
-                    if (response.Error == ResponseError.None)
+                    if (response.Error == ResponseError.NoError)
                     {
                         this.Log().Info("Read Recovery Header: " + response.Result);
 
@@ -912,7 +912,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                                            .Where(x => x != DfuImageType.ImgBase)
                                            .ToList();
                 
-                var programmer = _driverService.Driver.GetProgrammer();
+                var programmer = _driverService.Driver.GetProgrammer(deviceLink);
                 var dfuImage = hexFile.Find(DfuImageType.RecoveryBtl);
                 var includeBootloader = false;
 

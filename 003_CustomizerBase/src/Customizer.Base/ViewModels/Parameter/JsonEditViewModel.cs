@@ -24,7 +24,7 @@ namespace Customizer.ViewModels.Parameter
 {
     public sealed class JsonEditViewModel : ParameterViewModelBase
     {
-        private static readonly ParameterType[] AllowedTypes = { ParameterType.UInt, ParameterType.Float };
+        private static readonly ParameterType[] AllowedTypes = { ParameterType.Int, ParameterType.Float };
 
         private readonly Subject<decimal?> SetViewCompareValueSubject;
         private readonly Subject<int?> SetViewInputSignalValueSubject;
@@ -186,7 +186,7 @@ namespace Customizer.ViewModels.Parameter
                                 string valString;
                                 switch (inputSignalParam.Type)
                                 {
-                                    case ParameterType.UInt:
+                                    case ParameterType.Int:
                                         valString = ((uint)Convert.ChangeType(rawValue, typeof(uint)))
                                             .ToString(CultureInfo.InvariantCulture);
                                         break;

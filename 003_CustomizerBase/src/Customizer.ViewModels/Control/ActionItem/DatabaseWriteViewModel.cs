@@ -12,6 +12,7 @@ using System.Reactive.Subjects;
 using ReactiveUI.Validation.Helpers;
 using ReactiveUI.Validation.Contexts;
 using ReactiveUI;
+using static Generated.VersionDataExtensions;
 using ReactiveUI.Fody.Helpers;
 
 namespace Customizer.ViewModels.Control.ActionItem
@@ -192,7 +193,7 @@ namespace Customizer.ViewModels.Control.ActionItem
                         CompareValueViewType = Generated.ViewType.EngineDropdown;
                     }
                     break;
-                case Generated.ViewType.ToggleSwitch:
+                case Generated.ViewType.Toggle:
                     {
                         var typedViewBase = (Generated.DisplayTypeToggle)target.DisplayType;
 
@@ -225,7 +226,7 @@ namespace Customizer.ViewModels.Control.ActionItem
 
                         CompareValueDropdownItems = new ObservableCollection<Models.EventTemplateStringModel>(a);
                         CompareValueDropdownValues = rawValuesList.ToArray();
-                        CompareValueViewType = Generated.ViewType.ToggleSwitch;
+                        CompareValueViewType = Generated.ViewType.Toggle;
                     }
                     break;
                 case Generated.ViewType.TransducerUpDown:
@@ -368,7 +369,7 @@ namespace Customizer.ViewModels.Control.ActionItem
             {
                 switch (target.Type)
                 {
-                    case Generated.ParameterType.UInt32:
+                    case Generated.ParameterType.Int:
                         {
                             defaultValue = Convert.ToDecimal((double)Host.ConvertForDisplay(target, target.ToScaled(
                                 (uint)Convert.ChangeType((object)target.Default, typeof(uint)))));
@@ -564,7 +565,7 @@ namespace Customizer.ViewModels.Control.ActionItem
 
             switch (_valueTargetParameter.Type)
             {
-                case Generated.ParameterType.UInt32:
+                case Generated.ParameterType.Int:
                     var uVal = (uint)Convert.ChangeType(raw, typeof(uint));
                     outputString = uVal.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     break;

@@ -78,7 +78,7 @@ namespace Customizer.ViewModels.Control
 
             switch (target.DisplayType?.Type)
             {
-                case ViewType.DropdownList:
+                case ViewType.Dropdown:
                     var actualDisplayType1 = (DisplayTypeDropdown)target.DisplayType;
 
                     UnitString = Host.TryGetDisplayUnitString(target);
@@ -100,10 +100,10 @@ namespace Customizer.ViewModels.Control
 
                     CompareValueDropdownItems = new ObservableCollection<EventTemplateStringModel>(dropdownItems1);
                     CompareValueDropdownValues = dropdownValues1.ToArray();
-                    CompareValueViewType = ViewType.DropdownList;
+                    CompareValueViewType = ViewType.Dropdown;
                     break;
 
-                case ViewType.DropdownListUnit:
+                case ViewType.UnitDropdown:
                     var actualDisplayType2 = (DisplayTypeUnitDropdown)target.DisplayType;
                     
                     UnitString = Host.TryGetDisplayUnitString(target);
@@ -127,10 +127,10 @@ namespace Customizer.ViewModels.Control
 
                     CompareValueDropdownItems = new ObservableCollection<EventTemplateStringModel>(dropdownItems2);
                     CompareValueDropdownValues = dropdownValues2.ToArray();
-                    CompareValueViewType = ViewType.DropdownListUnit;
+                    CompareValueViewType = ViewType.UnitDropdown;
                     break;
                  
-                case ViewType.EngineSelector:
+                case ViewType.EngineDropdown:
                     var actualDisplayType3 = (DisplayTypeEngineDropdown)target.DisplayType;
                     
                     UnitString = Host.TryGetDisplayUnitString(target);
@@ -151,7 +151,7 @@ namespace Customizer.ViewModels.Control
 
                     CompareValueDropdownItems = new ObservableCollection<EventTemplateStringModel>(dropdownItems3);
                     CompareValueDropdownValues = dropdownValues3.ToArray();
-                    CompareValueViewType = ViewType.EngineSelector;
+                    CompareValueViewType = ViewType.EngineDropdown;
                     break;
 
                 case ViewType.Toggle:
@@ -261,7 +261,7 @@ namespace Customizer.ViewModels.Control
                     {
                         var targetMin = target.Min;
                         var targetMax = target.Max;
-                        if (target.DisplayType?.Type == ViewType.NumericUpDownWithCheckbox)
+                        if (target.DisplayType?.Type == ViewType.NumericUpDownCheckbox)
                         {
                             var actualDisplayType5 = (DisplayTypeNumericUpDownCheckbox)target.DisplayType;
                             if (actualDisplayType5.Value > targetMax)
@@ -304,7 +304,7 @@ namespace Customizer.ViewModels.Control
                     {
                         switch (target.Type)
                         {
-                            case ParameterType.Unsigned:
+                            case ParameterType.Int:
                                 defaultValue = Convert.ToDecimal(Host.ConvertForDisplay(target, target.ToScaled(Convert.ToUInt32(target.Default))));
                                 break;
                             
@@ -504,7 +504,7 @@ namespace Customizer.ViewModels.Control
 
                 switch (_compareValueTargetParameter.Type)
                 {
-                    case ParameterType.Unsigned:
+                    case ParameterType.Int:
                         var unsigned = Convert.ToUInt32(Convert.ChangeType(valueWithType, typeof(uint)));
                         statementValue = unsigned.ToString(CultureInfo.InvariantCulture);
                         break;

@@ -75,12 +75,12 @@ public sealed class EventViewModel : ParameterViewModelBase
                     case ViewType.Toggle:
                         list.Add(new ToggleViewModel(host, Key, item.Key));
                         break;
-                    case ViewType.JsonEditor:
+                    case ViewType.JsonEdit:
                         {
                             list.Add(new JsonEditViewModel(host, Key, item.Key));
                             break;
                         }
-                    case ViewType.Action:
+                    case ViewType.ActionEdit:
                         {
                             list.Add(new ActionEditViewModel(host, Key, item.Key));
                             break;

@@ -4,6 +4,7 @@ using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using ReactiveUI;
+using static Generated.VersionDataExtensions;
 using ReactiveUI.Fody.Helpers;
 using System.Reactive.Subjects;
 

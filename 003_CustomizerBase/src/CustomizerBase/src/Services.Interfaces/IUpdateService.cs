@@ -29,15 +29,15 @@ public interface IUsbDriverService
         // only QMK
         ["1.0"] = new()
         {
-            new (main_addr: 0x800_0000, main_size:     0x1D_8000, main_id: 0x800_0234, number_of_images: 0x0100, main_type: DfuImageType.main)
+            new(startAddress: 0x800_0000, size: 0x1D_8000, headerAddress: 0x800_0234, headerSize: 0x0100, type: DfuImageType.main)
         },
 
         // QMK + Tmk
         ["1.1"] = new()
         {
-            new(main_addr: 0x800_0000, main_size:     0x0000_2000, main_id: 0x800_0238, number_of_images: 0x0100, main_type: DfuImageType.qmk),
-            new(main_addr: 0x800_2000, main_size:     0x0002_6000, main_id: 0x800_2238, number_of_images: 0x0100, main_type: DfuImageType.tmk),
-            new(main_addr: 0x802_8000, main_size:     0x1D_8000, main_id: 0x802_8238, number_of_images: 0x0100, main_type: DfuImageType.main)
+            new(startAddress: 0x800_0000, size: 0x0000_2000, headerAddress: 0x800_0238, headerSize: 0x0100, type: DfuImageType.qmk),
+            new(startAddress: 0x800_2000, size: 0x0002_6000, headerAddress: 0x800_2238, headerSize: 0x0100, type: DfuImageType.tmk),
+            new(startAddress: 0x802_8000, size: 0x1D_8000, headerAddress: 0x802_8238, headerSize: 0x0100, type: DfuImageType.main)
         }
     };
 

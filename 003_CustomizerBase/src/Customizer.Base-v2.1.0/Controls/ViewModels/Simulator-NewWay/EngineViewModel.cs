@@ -409,7 +409,7 @@ namespace Customizer.ViewModels.Simulator
 
                         var response = await _deviceLink.ExecuteCommand(cmd);
 
-                        if (response.Error != customizerDriversLib.Protocol.Responses.Errors.ResponseError.NONE) return;
+                        if (response.Error != customizerDriversLib.Protocol.Responses.Errors.ResponseError.NoError) return;
 
                         var document = JsonDocument.Parse(response.Result);
                         if (!document.RootElement.TryGetProperty("data", out var data)) return;
@@ -513,7 +513,7 @@ namespace Customizer.ViewModels.Simulator
 
                         var response = await _deviceLink.ExecuteCommand(cmd);
 
-                        if (response.Error != customizerDriversLib.Protocol.Responses.Errors.ResponseError.NONE)
+                        if (response.Error != customizerDriversLib.Protocol.Responses.Errors.ResponseError.NoError)
                         {
                             msg.ShouldUpdate = true;
                             return;

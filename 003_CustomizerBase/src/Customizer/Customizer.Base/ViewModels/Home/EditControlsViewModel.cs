@@ -37,10 +37,10 @@ public sealed class EditControlsViewModel : RoutingViewModelBase
 
             switch (options.Type)
             {
-                case ViewType.EventButton:
+                case ViewType.Event:
                     controls.Add(new ViewModels.Parameter.EventViewModel(host, reference.Key));
                     break;
-                case ViewType.EntryParameter:
+                case ViewType.Entry:
                     controls.Add(new ViewModels.Parameter.EntryViewModel(host, reference.Key));
                     break;
                 case ViewType.NumericUpDown:
