@@ -206,9 +206,9 @@ namespace Customizer.ViewModels
                         if (IsSimulating)
                         {
                             // Stop simulating when the device disconnects.
-                            if (deviceEvent.Event.ConnectionStatus is customizerDriversLib.Protocol.Responses.Connections.ConnectionStatusType.Disconnected
-                                or customizerDriversLib.Protocol.Responses.Connections.ConnectionStatusType.Failed
-                                or customizerDriversLib.Protocol.Responses.Connections.ConnectionStatusType.Timeout
+                            if (deviceEvent.Event.ConnectionStatus is customizerDriversLib.Protocol.Responses.Connections.ConnectionStatusType.Detached
+                                or customizerDriversLib.Protocol.Responses.Connections.ConnectionStatusType.CommsLost
+                                or customizerDriversLib.Protocol.Responses.Connections.ConnectionStatusType.Terminate
                                 && SelectedDevice?.Device.DeviceId == deviceEvent.Info.DeviceId)
                             {
                                 SelectedDevice = null;
@@ -221,7 +221,7 @@ namespace Customizer.ViewModels
                         }
 
                         var deviceList = _usbService.Driver.GetAllInfoForDevices()
-                            .Where(x => x.Status is DeviceStatus.Closed or DeviceStatus.Opened
+                            .Where(x => x.Status is DeviceStatus.Ready or DeviceStatus.InUse
                                 && x.DeviceId is not null
                                 && x.Product is not null
                                 && Enum.IsDefined(typeof(ProductId), x.Product.Value))
@@ -408,11 +408,11 @@ namespace Customizer.ViewModels
                     })
                     .DisposeWith(disposables);
 
-                this.WhenAnyValue(x => x.PanelStateString)
+                SimulatorService.DataStore.WhenAnyValue(x => x.PanelStateString)
                     .Subscribe(x => { PanelStateString = x; })
                     .DisposeWith(disposables);
 
-                this.WhenAnyValue(x => x.PanelStateValue)
+                SimulatorService.DataStore.WhenAnyValue(x => x.PanelStateValue)
                     .Subscribe(x => { PanelStateValue = x; })
                     .DisposeWith(disposables);
             });

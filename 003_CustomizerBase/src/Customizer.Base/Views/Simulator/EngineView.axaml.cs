@@ -150,13 +150,13 @@ public partial class EngineView : ViewBase<EngineViewModel>
                 .Subscribe(x => FuelLevelValueBlock.Text = $"{x.Item1.ToString($"F{x.Item3}")}{(string.IsNullOrWhiteSpace(x.Item2) ? "" : $" {x.Item2}")}")
                 .DisposeWith(d);
             
-            RpmGauge.OneWayBind(ViewModel, vm => vm.RpmGaugeSeries, view => view.RpmGauge.Series).DisposeWith(d);
-            RpmGauge.OneWayBind(ViewModel, vm => vm.RpmGaugeVisualElements, view => view.RpmGauge.VisualElements).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.RpmGaugeSeries, view => view.RpmGauge.Series).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.RpmGaugeVisualElements, view => view.RpmGauge.VisualElements).DisposeWith(d);
             
-            RpmGauge.OneWayBind(ViewModel, vm => vm.MinGaugeValue, view => view.RpmGauge.MinValue).DisposeWith(d);
-            RpmGauge.OneWayBind(ViewModel, vm => vm.MaxGaugeValue, view => view.RpmGauge.MaxValue).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.MinGaugeValue, view => view.RpmGauge.MinValue).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.MaxGaugeValue, view => view.RpmGauge.MaxValue).DisposeWith(d);
             
-            RpmGauge.OneWayBind(ViewModel, vm => vm.GaugeTitle, view => view.RpmGauge.Title).DisposeWith(d);
+            this.OneWayBind(ViewModel, vm => vm.GaugeTitle, view => view.RpmGauge.Title).DisposeWith(d);
             RpmGauge.Measuring += RpmGaugeOnMeasuring;
             Disposable.Create(() =>
             {

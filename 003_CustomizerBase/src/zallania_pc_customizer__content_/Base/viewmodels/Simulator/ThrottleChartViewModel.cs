@@ -177,6 +177,11 @@ namespace Customizer.ViewModels.Simulator
         private static readonly long XMinZoomDelta = TimeSpan.FromSeconds(10).Ticks;
         private static readonly long XMinStep = TimeSpan.FromSeconds(10).Ticks;
 
+        public ThrottleChartViewModel(IObservable<Product> productObs, IObservable<(IDeviceLink?, bool)> deviceLinkObs)
+            : this(productObs, deviceLinkObs, RxApp.MainThreadScheduler, RxApp.TaskpoolScheduler, Splat.Locator.Current.GetService(typeof(ISimulatorService)) as ISimulatorService)
+        {
+        }
+
         private ThrottleChartViewModel(IObservable<Product> productObs,
                                        IObservable<(IDeviceLink?, bool)> deviceLinkObs,
                                        IScheduler mainThreadScheduler,
@@ -190,8 +195,10 @@ namespace Customizer.ViewModels.Simulator
             _stateValues = new ObservableCollection<ThrottleChartObservablePoint>();
 
             InitializeSeries();
+            InitializeAxes();
 
             _periodState = TimeSpan.FromSeconds(30);
+            MaximumChartPoints = _periodState / XAxisUnit;
 
             AutoScroll = true;
 
@@ -432,6 +439,30 @@ namespace Customizer.ViewModels.Simulator
                     ScalesYAt = 0,
                 }
             };
+        }
+
+        private void InitializeAxes()
+        {
+            MainXAxes = new Axis[]
+            {
+                new Axis
+                {
+                    Labeler = value => value < DateTime.MinValue.Ticks || value > DateTime.MaxValue.Ticks ? string.Empty : DateTimeFormatter(new DateTime((long)value)),
+                    UnitWidth = XAxisUnit.Ticks,
+                    MinStep = XMinStep,
+                    MinZoomDelta = XMinZoomDelta,
+                }
+            };
+
+            MainYAxes = new Axis[] { new Axis { MinLimit = 0 } };
+
+            SubXAxes = new Axis[] { new Axis { IsVisible = false } };
+
+            SubYAxes = new Axis[] { new Axis { IsVisible = false, MinLimit = 0 } };
+
+            Thumbs = new RectangularSection[] { new RectangularSection { Fill = new SolidColorPaint(new SKColor(0x6080_8080)) } };
+
+            Margin = new Margin(100, Margin.Auto, 50, Margin.Auto);
         }
 
         private static string DateTimeFormatter(DateTime time)
