@@ -14,7 +14,7 @@ internal class UsbDriverService : IUsbDriverService, IEnableLogger
 {
     private bool _isDfuUpdating;
     private bool _isStandardUpdating;
-    private readonly Subject<DeviceEvent> _driverEvent = new();
+    private readonly ReplaySubject<DeviceEvent> _driverEvent = new(1);
     private readonly Subject<bool> _busyObservable = new();
 
     public UsbDriverService()

@@ -4,7 +4,9 @@ namespace Customizer.Models
 {
     /// <summary>
     /// A message the simulator service sends to the device every <see cref="Interval"/> while
-    /// <see cref="ShouldUpdate"/> is set; the send action sets it again when it wants the next send.
+    /// <see cref="ShouldUpdate"/> is set. The first send is always due; after a send the next one is due
+    /// at once when the message updates automatically, else when the send action (or a value change) sets
+    /// <see cref="ShouldUpdate"/> again.
     /// </summary>
     public class SimulatorUsbMessage
     {
@@ -12,13 +14,14 @@ namespace Customizer.Models
         private readonly Action<SimulatorUsbMessage>? _reset;
 
         public SimulatorUsbMessage(string key, TimeSpan interval, Action<SimulatorUsbMessage> send,
-            Action<SimulatorUsbMessage>? reset = null, bool autoShouldUpdate = true)
+            Action<SimulatorUsbMessage>? reset = null, bool autoShouldUpdate = false)
         {
             Key = key;
             Interval = interval;
             _send = send;
             _reset = reset;
-            ShouldUpdate = autoShouldUpdate;
+            AutoShouldUpdate = autoShouldUpdate;
+            ShouldUpdate = true;
         }
 
         public Guid Id { get; } = Guid.NewGuid();
@@ -29,6 +32,11 @@ namespace Customizer.Models
         public string Key { get; }
 
         public TimeSpan Interval { get; }
+
+        /// <summary>
+        /// Whether each send leaves the next one due.
+        /// </summary>
+        public bool AutoShouldUpdate { get; }
 
         public DateTime LastSent { get; private set; } = DateTime.MinValue;
 
@@ -51,7 +59,7 @@ namespace Customizer.Models
             if (!ShouldUpdate || IsResetting)
                 return;
 
-            ShouldUpdate = false;
+            ShouldUpdate = AutoShouldUpdate;
             _send(this);
         }
 
