@@ -13,7 +13,7 @@ namespace Customizer.Models
         /// </summary>
         /// <param name="items"></param>
         /// <returns></returns>
-        public static IEnumerable<MenuNode> GetNodes(this IEnumerable<MenuItemModel> items)
+        public static IEnumerable<MenuItemModel> GetNodes(this IEnumerable<MenuItemModel> items)
         {
             var nodes = new Stack<MenuItemModel>(items);
 
