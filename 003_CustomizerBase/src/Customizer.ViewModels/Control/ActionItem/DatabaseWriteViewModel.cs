@@ -14,6 +14,7 @@ using ReactiveUI.Validation.Contexts;
 using ReactiveUI;
 using static Generated.VersionDataExtensions;
 using ReactiveUI.Fody.Helpers;
+using System.Reactive.Linq;
 
 namespace Customizer.ViewModels.Control.ActionItem
 {
@@ -99,6 +100,72 @@ namespace Customizer.ViewModels.Control.ActionItem
 
         public Generated.Parameter _valueTargetParameter { get; private set; }
         public Interfaces.IProductHost Host { get; }
+
+        public DatabaseWriteViewModel(Interfaces.IProductHost host, ActionEditItemViewModel parent, Generated.ActionEditType actionType, System.Text.Json.JsonElement data, int actionTypeKey)
+            : base(nameof(DatabaseWriteViewModel))
+        {
+            Host = host;
+            _parent = parent;
+            _actionTypeKey = actionTypeKey;
+
+            var allowedData = AddressLookupUtility
+                .GetAllowedData(Host.Product, Host.Product.CurrentVersion, Host.Language, actionType.Args.AllowedAddressTypes)
+                .Where(x => x.Type == AddressDataType.Parameter)
+                .ToArray();
+
+            SearchItems = UpdateSearchModels(allowedData).ToList();
+            DatabaseIdCollection = new ObservableCollection<AddressData>(allowedData);
+
+            var targetId = data.GetProperty("id").GetUInt32();
+            var targetAddress = DatabaseIdCollection.FirstOrDefault(x => x.Address == targetId);
+            DatabaseIndex = targetAddress != null ? DatabaseIdCollection.IndexOf(targetAddress) : 0;
+
+            // A stored action shows its value, a new one the default of its variable
+            UpdateForAddress(DatabaseIdCollection[DatabaseIndex], targetAddress == null);
+            if (targetAddress != null)
+            {
+                var scaled = (double)_valueTargetParameter.ToScaled(data.GetProperty("val").GetDouble());
+                var display = CompareValueViewType == Generated.ViewType.TransducerUpDown
+                    ? TransducerPercentToScaledUnit(scaled)
+                    : (double)Host.ConvertForDisplay(_valueTargetParameter, scaled);
+                ValidateAndSetViewValue(Convert.ToDecimal(display));
+            }
+
+            var priorityItems = new List<Models.EventTemplateStringModel>();
+            var priorityValues = new List<int>();
+            foreach (var prio in Host.Product.Versions[Host.Product.CurrentVersion].ValueMap()[actionType.Args.PriorityMap])
+            {
+                priorityItems.Add(new Models.EventTemplateStringModel(Host.GetResource(prio.Key)));
+                priorityValues.Add(Convert.ToInt32(prio.Value));
+            }
+
+            PriorityCollection = new ObservableCollection<Models.EventTemplateStringModel>(priorityItems);
+            _priorityValues = priorityValues.ToArray();
+            PriorityIndex = Math.Max(0, Array.IndexOf(_priorityValues, data.GetProperty("prio").GetInt32()));
+
+            TtlValue = data.GetProperty("ttl").GetUInt16();
+
+            VariableTitle = GetPropResource(actionType, "id", false);
+            VariableComment = GetPropResource(actionType, "id", true);
+            CompareTitle = GetPropResource(actionType, "val", false);
+            CompareComment = GetPropResource(actionType, "val", true);
+            TtlTitle = GetPropResource(actionType, "ttl", false);
+            TtlComment = GetPropResource(actionType, "ttl", true);
+            PriorityTitle = GetPropResource(actionType, "prio", false);
+            PriorityComment = GetPropResource(actionType, "prio", true);
+
+            // Another variable takes that variable's display type and default value
+            this.WhenAnyValue(x => x.DatabaseIndex)
+                .Skip(1)
+                .Where(x => x >= 0 && x < DatabaseIdCollection.Count)
+                .Subscribe(x => UpdateForAddress(DatabaseIdCollection[x]));
+        }
+
+        private string GetPropResource(Generated.ActionEditType actionType, string prop, bool comment)
+        {
+            var key = comment ? actionType.PropResources?[prop].CommentKey : actionType.PropResources?[prop].NameKey;
+            return key == null ? string.Empty : Host.GetResource(key);
+        }
 
         void SetupDisplayType(Generated.Parameter target, out decimal? defaultValue)
         {

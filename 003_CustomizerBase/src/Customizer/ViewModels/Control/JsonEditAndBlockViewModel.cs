@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Windows.Input;
 using Customizer.Interfaces;
@@ -66,6 +67,64 @@ namespace Customizer.ViewModels.Control
         private Unit _transDisplayUnit;
         
 
+
+        public JsonEditAndBlockViewModel(IProductHost host, JsonEditOrBlockViewModel parent, ConjunctStatement statement, AddressData[] availableAddresses)
+            : base(nameof(JsonEditAndBlockViewModel))
+        {
+            Host = host;
+            _parent = parent;
+
+            Variables = new ObservableCollection<AddressData>(availableAddresses);
+            SearchItems = UpdateSearchModels(availableAddresses).ToList();
+            Operators = new ObservableCollection<EventTemplateStringModel>(
+                ConditionalStatementOperator.SupportedOperators.Select(x => new EventTemplateStringModel(x.Value)));
+            CompareValueTypes = new ObservableCollection<EventTemplateStringModel>
+            {
+                new EventTemplateStringModel("Value"),
+                new EventTemplateStringModel("Parameter"),
+            };
+
+            var variable = Variables.FirstOrDefault(x => x.GetJsonValue() == statement.Variable);
+            VariableIndex = variable != null ? Variables.IndexOf(variable) : 0;
+            Operator = Operators.First(x => x.Value == statement.Operator.Value);
+            UpdateTarget(Variables[VariableIndex], false);
+
+            // The compare value is another variable, or a raw number of the variable
+            var compareVariable = Variables.FirstOrDefault(x => x.GetJsonValue() == statement.CompareValue);
+            if (compareVariable != null)
+            {
+                CompareValueType = CompareValueTypes[1];
+                CompareValueParameterIndex = Variables.IndexOf(compareVariable);
+                ValidateAndSetViewValue(null);
+            }
+            else
+            {
+                CompareValueType = CompareValueTypes[0];
+                if (double.TryParse(statement.CompareValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var raw))
+                {
+                    var scaled = (double)_compareValueTargetParameter.ToScaled(raw);
+                    var display = CompareValueViewType == ViewType.TransducerUpDown
+                        ? TransducerPercentToScaledUnit(scaled)
+                        : Host.ConvertForDisplay(_compareValueTargetParameter, scaled).Value;
+                    ValidateAndSetViewValue(Convert.ToDecimal(display));
+                }
+                else
+                {
+                    ValidateAndSetViewValue(null);
+                }
+            }
+
+            // Another variable takes that variable's display type and default value
+            this.WhenAnyValue(x => x.VariableIndex)
+                .Skip(1)
+                .Where(x => x >= 0 && x < Variables.Count)
+                .Subscribe(x => UpdateTarget(Variables[x]));
+
+            this.WhenActivated(d =>
+            {
+                RemoveCommand = ReactiveCommand.Create(() => _parent.RemoveAndStatement(this)).DisposeWith(d);
+            });
+        }
 
         private void SetupDisplayType(Generated.Parameter target, out decimal? defaultValue)
         {

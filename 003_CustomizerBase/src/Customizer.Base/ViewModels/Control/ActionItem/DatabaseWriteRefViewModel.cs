@@ -180,7 +180,7 @@ namespace Customizer.ViewModels.Control.ActionItem
         {
             return JsonSerializer.Serialize(new
             {
-                act = _actionTypeKey,
+                type = _actionTypeKey,
                 id = DatabaseIdCollection[DatabaseIndex].Address,
                 val = DatabaseIdCollection[CompareDatabaseIndex].Address,
                 ttl = TtlValue,

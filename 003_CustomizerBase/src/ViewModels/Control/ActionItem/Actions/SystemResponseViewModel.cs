@@ -76,7 +76,7 @@ public sealed class SystemResponseViewModel : ViewModelBase, IActionItemViewMode
     {
         var result = new
         {
-            action = _actionTypeKey,
+            type = _actionTypeKey,
             id = _shutdownBehaviorValues[ShutdownBehaviorIndex],
         };
 

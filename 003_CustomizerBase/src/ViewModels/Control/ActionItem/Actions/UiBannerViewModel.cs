@@ -92,7 +92,7 @@ public sealed class UiBannerViewModel : ViewModelBase, IActionItemViewModel
     {
         var result = new
         {
-            action = _actionTypeKey,
+            type = _actionTypeKey,
             msgType = _messageTypeValues[MessageTypeIndex],
             val = Value,
         };

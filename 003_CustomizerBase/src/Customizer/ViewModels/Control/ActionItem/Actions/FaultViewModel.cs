@@ -110,7 +110,7 @@ public sealed class FaultViewModel : ViewModelBase, IActionItemViewModel
     {
         var result = new
         {
-            action = _actionTypeKey,
+            type = _actionTypeKey,
             spn = Convert.ToUInt32(SpnValue!.Value),
             fmi = Convert.ToByte(FmiValue!.Value),
             led = _ledStateValues[LedStateIndex],
