@@ -7,7 +7,7 @@ namespace customizerDriversLib.Entry
         InUse,
         Updating,
         Bootloader,
-        DeviceFound,
+        DeviceFound = Ready,
         Opened,
         Closed
     }

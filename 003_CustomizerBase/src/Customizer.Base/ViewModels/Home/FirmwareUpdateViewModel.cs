@@ -912,7 +912,7 @@ public sealed partial class FirmwareUpdateViewModel : RoutingViewModelBase
                                            .Where(x => x != DfuImageType.ImgBase)
                                            .ToList();
                 
-                var programmer = _driverService.Driver.GetProgrammer(deviceLink);
+                var programmer = _driverService.Driver.GetProgrammer(null!);
                 var dfuImage = hexFile.Find(DfuImageType.RecoveryBtl);
                 var includeBootloader = false;
 

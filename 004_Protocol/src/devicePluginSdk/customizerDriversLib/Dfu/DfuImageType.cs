@@ -6,11 +6,11 @@ namespace customizerDriversLib.Dfu
     public enum DfuImageType
     {
         Application,
-        TurtleFirmware,
+        TurtleFirmware = Application,
         RecoveryBtl,
         ImgBase,
-        main,
-        qmk,
-        tmk
+        main = Application,
+        qmk = ImgBase,
+        tmk = RecoveryBtl
     }
 }
