@@ -386,7 +386,7 @@ public partial class LoginView : ViewBase<LoginViewModel>
                 .DisposeWith(d);
 
             ////Validation and error handling
-            ViewModel.SignInAccountModel.ValidationContext.ObserveFor(vm => vm.VerifyCode, true)
+            ViewModel.SignInAccountModel.ValidationContext.ObserveFor((UserAccountModel vm) => vm.VerifyCode, true)
                 .Select(states => states
                     .Select(state => SingleLineFormatter.Default.Format(state.Text))
                     .Where(msg => !string.IsNullOrEmpty(msg))
