@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Avalonia;
 using Avalonia.Media;
@@ -49,14 +51,20 @@ public sealed class SettingsViewModel : RoutingViewModelBase
     {
         _updateService = Locator.Current.GetService<IUpdateService>();
         CanCheckForUpdates = _updateService != null;
+
+        BrowserCommand = ReactiveCommand.CreateFromObservable<string, bool>(url => OpenBrowser.Handle(url));
+        UpdateCommand = ReactiveCommand.CreateFromTask(CheckForUpdates, this.WhenAnyValue(x => x.CanCheckForUpdates));
+        OpenLogsFolderCommand = ReactiveCommand.CreateFromTask(OpenLogsFolder);
         
         this.WhenActivated(disposables =>
         {
-            HostScreen.Theme.Subscribe(x => { CurrentAppTheme = x; });
-            HostScreen.LogMessages.Subscribe(x =>
+            Observable.FromEventPattern(Application.Current!, nameof(Application.ActualThemeVariantChanged))
+                .Select(_ => Application.Current!.ActualThemeVariant)
+                .Subscribe(x => { CurrentAppTheme = x; }).DisposeWith(disposables);
+            App.BufferedLogSink.Logs.ObserveOn(MainThreadScheduler).Subscribe(x =>
             {
                 Logs = x.Aggregate("", (next, total) => next + total).TrimEnd();
-            });
+            }).DisposeWith(disposables);
         });
     }
 
