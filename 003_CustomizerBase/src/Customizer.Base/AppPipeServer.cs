@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Pipes;
 using System.Threading;
 using Avalonia.Controls;
+using Avalonia.Threading;
 
 
 namespace Customizer;
@@ -32,7 +33,7 @@ internal class AppPipeServer
                     string? message = reader.ReadLine();
                     if (message == "FocusWindow")
                     {
-                        _mainWindow.Activate();
+                        Dispatcher.UIThread.Post(() => _mainWindow.Activate());
                     }
                     else if (message?.StartsWith("OpenFile", StringComparison.OrdinalIgnoreCase) == true)
                     {

@@ -108,7 +108,7 @@ namespace Customizer.Views
                     .ObserveOn(RxApp.MainThreadScheduler)
                     .Subscribe(_ =>
                     {
-                        NavView.SelectedItem = NavView.MenuItems.Cast<object>().First(x => (x as FANavigationViewItem)?.Tag as string == "simulator");
+                        NavView.SelectedItem = NavView.MenuItems.Cast<object>().First(x => (x as FANavigationViewItem)?.Tag as string == "home");
                     })
                     .DisposeWith(d);
             });

@@ -83,7 +83,7 @@ public sealed class HomeViewModel : RoutingViewModelBase
 
         if (SelectedItem?.Equals(item) == true)
         {
-            var next = TabItems.Last(x => !x.Equals(item));
+            var next = TabItems.LastOrDefault(x => !x.Equals(item));
             SelectedItem = next;
         }
 
