@@ -56,6 +56,12 @@ public sealed class ImportConfigViewModel : RoutingViewModelBase
 
         this.WhenActivated(disposables =>
         {
+            BackCommand = ReactiveCommand.CreateFromObservable(() => HostScreen.Router.NavigateBack.Execute(),
+                this.WhenAnyValue(x => x.IsImporting, importing => !importing))!;
+
+            CancelCommand = ReactiveCommand.Create(CancelImport,
+                this.WhenAnyValue(x => x.IsImporting, x => x.IsCancelling, (importing, cancelling) => importing && !cancelling));
+
             // UI Updated check for devices.
             SubscribeToUiUpdatedEvents<DeviceEvent>(EventAggregatorHelper.UiUpdatedEventName, UpdateDeviceList)
                 .DisposeWith(disposables);
