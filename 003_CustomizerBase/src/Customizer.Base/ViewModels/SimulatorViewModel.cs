@@ -193,7 +193,7 @@ namespace Customizer.ViewModels
 
                         CurrentLicenseState = val.state;
 
-                        if (!IsLoggedIn || CurrentLicenseState == LicenseState.Inactive || CurrentLicenseState == LicenseState.Failed)
+                        if (!IsLoggedIn || CurrentLicenseState == LicenseState.Inactive || CurrentLicenseState == LicenseState.Failed || CurrentLicenseState == LicenseState.NotFound)
                         {
                             IsSimulating = false;
                         }
@@ -359,7 +359,7 @@ namespace Customizer.ViewModels
                         (device, readyToSimulate, isToggling, isLoggedIn, state) =>
                         {
                             return device is not null && readyToSimulate && !isToggling
-                                && isLoggedIn && (state != LicenseState.Inactive && state != LicenseState.Failed);
+                                && isLoggedIn && (state != LicenseState.Inactive && state != LicenseState.Failed && state != LicenseState.NotFound);
                         });
 
                 var toggleStateScalar = ToggleSimulatingCommand = ReactiveCommand.Create<bool>(simulating =>
