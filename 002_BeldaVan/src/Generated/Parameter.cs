@@ -62,7 +62,7 @@ public class Parameter
     {
         if (!IsNumeric) return Convert.ToString(raw, CultureInfo.InvariantCulture) ?? string.Empty;
         var scaled = Convert.ToDouble(raw, CultureInfo.InvariantCulture) * Scale + Offset;
-        return Increment > 0 ? PrecisionRounder.Round(scaled, Resolution, Increment) : scaled;
+        return Increment > 0 && Math.Abs(scaled) < (double)decimal.MaxValue ? PrecisionRounder.Round(scaled, Resolution, Increment) : scaled;
     }
 
     public dynamic ToRaw(object? scaled)

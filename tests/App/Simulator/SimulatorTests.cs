@@ -13,6 +13,7 @@ using Customizer.Services;
 using Customizer.Tests.Devices;
 using Customizer.ViewModels;
 using Customizer.ViewModels.Simulator;
+using Customizer.Views;
 using Customizer.Views.Simulator;
 using customizerDriversLib.Entry;
 using customizerDriversLib.Entry.Commands;
@@ -125,7 +126,7 @@ public sealed class SimulatorTests : IDisposable
             Start(link);
 
             await Until(() => engine.RunRpmValue == 2000 && engine.RequestedRpm == 1500 && engine.TransmitRpm == 1500,
-                "The set points and requested RPM did not come back from the device.");
+                $"The set points and requested RPM did not come back from the device: {engine.RunRpmValue} {engine.RequestedRpm} {engine.TransmitRpm}.");
             Assert.Equal(1500, engine.RpmGaugeNeedle!.Value);
             Assert.Equal("1500 RPM", engine.GaugeTitle!.Text);
             await DeviceHas(link, "db_0190_ENGINE_RPM", 1500);

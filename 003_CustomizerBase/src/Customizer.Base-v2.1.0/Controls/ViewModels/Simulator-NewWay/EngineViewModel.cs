@@ -593,7 +593,7 @@ namespace Customizer.ViewModels.Simulator
                     var requestedRpm = _product.GetParameter(RequestedRpmKey);
                     var transmitRpm = _product.GetParameter(TransmitRpmKey);
 
-                    var newTransmitled = IsEngineRunning ? (uint)requestedRpm.ValueRaw : 0u;
+                    var newTransmitled = IsEngineRunning ? (uint)transmitRpm.ToRaw(requestedRpm.ValueScaled) : 0u;
 
                     if (!transmitRpm.ValidateRaw(_product!.Versions[_product.CurrentVersion], newTransmitled, out var result))
                     {
