@@ -155,7 +155,7 @@ public sealed class SimulatorTests : IDisposable
     }
 
     [AvaloniaFact]
-    public async Task TierFour_ValuesReachTheDevice_RegenLightsTheHighTempLamp_StopResetsThem()
+    public async Task TierFour_ValuesReachTheDevice_StopResetsThem()
     {
         var (controller, link) = await Attach();
         try
@@ -164,19 +164,17 @@ public sealed class SimulatorTests : IDisposable
             using var activation = tierFour.Activator.Activate();
             Start(link);
 
-            await Until(() => tierFour.SootLevel.Enabled && tierFour.DpfActiveRegenStatus.Items.Count > 1, "The Tier 4 values were not set up.");
+            await Until(() => tierFour.SootLevel.Enabled && tierFour.AshLevel.Enabled, "The Tier 4 values were not set up.");
             var soot = tierFour.SootLevel.Minimum + 10 * tierFour.SootLevel.Increment;
+            var ash = tierFour.AshLevel.Minimum + 20 * tierFour.AshLevel.Increment;
             tierFour.SootLevel.Value = soot;
+            tierFour.AshLevel.Value = ash;
             await DeviceHas(link, "db_3719_SOOT_PERCENT", soot);
-
-            tierFour.DpfActiveRegenStatus.SelectedIndex = 1;
-            await DeviceHas(link, "REGEN_ACTIVE_SPN_3700", tierFour.DpfActiveRegenStatus.ItemScaledValues[1]);
-            Assert.Equal(1, tierFour.ExhaustHighTempLamp.Value);
-            await DeviceHas(link, "EXHAUST_HIGH_TEMP_LAMP_SPN_3698", 1);
+            await DeviceHas(link, "db_3720_ASH_PERCENT", ash);
 
             Stop();
             await DeviceHas(link, "db_3719_SOOT_PERCENT", Default("db_3719_SOOT_PERCENT"));
-            await DeviceHas(link, "REGEN_ACTIVE_SPN_3700", Default("REGEN_ACTIVE_SPN_3700"));
+            await DeviceHas(link, "db_3720_ASH_PERCENT", Default("db_3720_ASH_PERCENT"));
         }
         finally
         {
