@@ -10,7 +10,7 @@ public class LicensingTests(LicensingEnvironment environment)
 {
     private const string Password = "Secret-123";
 
-    private static Cognito Cognito => Helpers.Cognito;
+    private static Cognito Cognito => global::Licensing.Helpers.Cognito;
 
     /// <summary>The code the user pool stand-in last issued to the user for the purpose, as a person reads it.</summary>
     private string ReadCode(string username, string purpose) =>
@@ -61,14 +61,14 @@ public class LicensingTests(LicensingEnvironment environment)
     {
         var email = await SignUpConfirmed("Grace Hopper");
         await Cognito.VerifySignUpAsync(email, ReadCode(email, "sign-up"));
-        Helpers.ActiveUserModel = await Cognito.LoginAsync(email, Password);
-        await Helpers.SaveData();
+        global::Licensing.Helpers.ActiveUserModel = await Cognito.LoginAsync(email, Password);
+        await global::Licensing.Helpers.SaveData();
 
         // a restart: the session comes back from the cache file only
-        Helpers.ForgetCurrentUser();
-        Helpers.LoadData();
-        var user = await Cognito.LoginWithTokensAsync(Helpers.ActiveUserModel);
-        Helpers.ActiveUserModel = user;
+        global::Licensing.Helpers.ForgetCurrentUser();
+        global::Licensing.Helpers.LoadData();
+        var user = await Cognito.LoginWithTokensAsync(global::Licensing.Helpers.ActiveUserModel);
+        global::Licensing.Helpers.ActiveUserModel = user;
 
         Assert.Equal(email, user.UserId);
         Assert.Equal("Grace Hopper", user.Name);
@@ -80,10 +80,10 @@ public class LicensingTests(LicensingEnvironment environment)
         await Assert.ThrowsAsync<NotAuthorizedException>(() => Cognito.LoginWithTokensAsync(user));
 
         // signing out cleans the cache: the next run has no user
-        Helpers.CleanCache();
-        Helpers.ForgetCurrentUser();
-        Helpers.LoadData();
-        Assert.Null(Helpers.ActiveUserModel);
+        global::Licensing.Helpers.CleanCache();
+        global::Licensing.Helpers.ForgetCurrentUser();
+        global::Licensing.Helpers.LoadData();
+        Assert.Null(global::Licensing.Helpers.ActiveUserModel);
     }
 
     [Fact]
