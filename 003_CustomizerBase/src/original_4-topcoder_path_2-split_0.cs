@@ -2,7 +2,6 @@ using Avalonia.Media.Imaging;
 using Avalonia.Platform;
 using Customizer.Components;
 using Customizer.Interfaces;
-using Customizer.Properties;
 using Customizer.ViewModels.Update;
 using NetSparkleUpdater;
 using NetSparkleUpdater.Enums;

@@ -2,7 +2,6 @@ using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Media;
 using Customizer.ViewModels.Update;
-using Customizer.Properties;
 using FluentAvalonia.UI.Media;
 using NetSparkleUpdater;
 using NetSparkleUpdater.Enums;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Avalonia.Controls;
-using Customizer.ViewModels.Pages;
 
 namespace Customizer.Models;
 

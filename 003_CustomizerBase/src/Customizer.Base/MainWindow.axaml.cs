@@ -5,7 +5,6 @@ using Avalonia.Input;
 using Avalonia.Platform.Storage;
 using Customizer.Interfaces;
 using Customizer.Services;
-using CustomizerDriver;
 using FluentAvalonia.UI.Controls;
 using FluentAvalonia.UI.Windowing;
 using Licensing;

@@ -4,7 +4,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
-using Customizer.Deps;
 using FluentAvalonia.UI.Windowing;
 using Licensing;
 using Customizer.Models;

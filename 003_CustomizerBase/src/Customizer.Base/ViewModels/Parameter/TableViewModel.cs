@@ -6,7 +6,6 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Generated;
 using Customizer.Interfaces;
-using Customizer.ViewModels.Parameter.Base;
 using ReactiveUI.Fody.Helpers;
 
 namespace Customizer.ViewModels.Parameter

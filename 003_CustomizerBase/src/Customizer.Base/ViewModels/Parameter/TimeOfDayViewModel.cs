@@ -4,7 +4,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Subjects;
 using Generated;
 using Customizer.Interfaces;
-using Customizer.ViewModels.Parameter.Base;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 

@@ -1,5 +1,3 @@
-using Customizer.Hardware;
-using Customizer.MachineUpdate;
 using Serilog;
 using Serilog.Events;
 using System;

@@ -1,4 +1,3 @@
-using Customizer.Enums;
 using Generated;
 using Customizer.Interfaces;
 using DynamicData.Binding;

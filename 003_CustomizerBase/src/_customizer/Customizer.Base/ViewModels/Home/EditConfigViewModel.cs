@@ -18,7 +18,6 @@ using Generated;
 using Customizer.Extensions;
 using Customizer.Interfaces;
 using Customizer.Models;
-using Customizer.Utils;
 using Customizer.ViewModels.Control;
 using LiveChartsCore.Kernel.Sketches;
 using ReactiveUI;

@@ -14,7 +14,6 @@ using Avalonia.ReactiveUI;
 using Avalonia.Threading;
 using Customizer.Models;
 using Customizer.Services;
-using Customizer.Utils;
 using Customizer.ViewModels;
 using FluentAvalonia.UI.Controls;
 using Licensing;
