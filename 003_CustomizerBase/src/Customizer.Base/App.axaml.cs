@@ -124,7 +124,7 @@ public partial class App : Application
                 try
                 {
                     string logsPath = Path.Combine(
-                        Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
+                        Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.Create),
                         "Customizer", "Logs");
                     Directory.CreateDirectory(logsPath);
 
