@@ -48,17 +48,12 @@ public class ProductHostViewModelBase : RoutingViewModelBase, IProductHost
     public Unit GetUnit(int id) => CurrentData.Units().First(x => x.Id == id);
 
     /// <summary>
-    /// The unit a parameter is shown in: the unit chosen by its display unit parameter, else its own unit.
+    /// The unit a parameter is shown in: its display unit (a unit key, as Product converts with), else its own unit.
     /// </summary>
     public Unit? GetDisplayUnit(global::Generated.Parameter parameter)
     {
-        if (parameter.DisplayUnitKey is not null)
-        {
-            var unitId = Convert.ToInt32(GetParameter(parameter.DisplayUnitKey).ValueScaled);
-            return CurrentData.Units().FirstOrDefault(x => x.Id == unitId);
-        }
-
-        if (parameter.UnitKey is not null && Product.TryGetUnitByKey(parameter.UnitKey, out Unit? unit))
+        var key = parameter.DisplayUnitKey ?? parameter.UnitKey;
+        if (key is not null && Product.TryGetUnitByKey(key, out Unit? unit))
         {
             return unit;
         }
