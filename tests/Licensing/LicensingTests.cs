@@ -6,6 +6,8 @@ using Xunit;
 
 namespace Customizer.Tests.Licensing;
 
+using Helpers = global::Licensing.Helpers;
+
 public class LicensingTests(LicensingEnvironment environment)
 {
     private const string Password = "Secret-123";
