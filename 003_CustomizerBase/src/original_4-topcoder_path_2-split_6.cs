@@ -17,8 +17,22 @@ internal class UsbDriverService : IUsbDriverService, IEnableLogger
     private readonly Subject<DeviceEvent> _driverEvent = new();
     private readonly Subject<bool> _busyObservable = new();
 
-    public UsbDriverService()
+    public UsbDriverService() : this(new(new DeviceConfigBuilder()
+                                        .Default()
+                                        .AddProductIds(BeldaVan.Factory.GetProducts()
+                                                                         .Select(x => (int)x.Id)
+                                                                         .ToList())
+                                        .Build()))
     {
+    }
+
+    /// <summary>
+    /// Over a driver already started (the tests hand theirs: one driver opens a port).
+    /// </summary>
+    internal UsbDriverService(DriverMain driver)
+    {
+        Driver = driver;
+
         // Hand each device event to the subscribers and to the pages listening for UI updates.
         Driver.DeviceStatusObs.Subscribe(deviceEvent =>
         {
@@ -78,12 +92,7 @@ internal class UsbDriverService : IUsbDriverService, IEnableLogger
 
         _busyObservable.OnNext(AnyDeviceBusy());
     }
-    public DriverMain Driver { get; private set; } = new(new DeviceConfigBuilder()
-                                                         .Default()
-                                                         .AddProductIds(BeldaVan.Factory.GetProducts()
-                                                                                          .Select(x => (int)x.Id)
-                                                                                          .ToList())
-                                                         .Build());
+    public DriverMain Driver { get; private set; }
 
     private List<int> _busyDevices = new();
 }
