@@ -17,7 +17,7 @@ public partial class HomeView : ViewBase<HomeViewModel>
 
         this.WhenActivated(d =>
         {
-            this.OneWayBind(ViewModel, vm => vm.TabItems, view => view.TabCtrl.TabItems)
+            this.OneWayBind(ViewModel, vm => vm.TabItems, view => view.TabCtrl.TabItemsSource)
                 .DisposeWith(d);
             this.Bind(ViewModel, vm => vm.SelectedItem, view => view.TabCtrl.SelectedItem)
                 .DisposeWith(d);
