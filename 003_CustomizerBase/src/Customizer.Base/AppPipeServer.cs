@@ -23,14 +23,18 @@ internal class AppPipeServer
         _running = true;
         ThreadPool.QueueUserWorkItem(_ =>
         {
+            // One server for all messages: a new one per message left no pipe between them, and a client
+            // connecting then (the second of "FocusWindow", "OpenFile...") lost its message
+            NamedPipeServerStream? server = null;
             while (_running)
             {
                 try
                 {
-                    using var server = new NamedPipeServerStream(_pipeName, PipeDirection.In);
+                    server ??= new NamedPipeServerStream(_pipeName, PipeDirection.In);
                     server.WaitForConnection();
-                    using var reader = new StreamReader(server);
+                    using var reader = new StreamReader(server, leaveOpen: true);
                     string? message = reader.ReadLine();
+                    server.Disconnect();
                     if (message == "FocusWindow")
                     {
                         Dispatcher.UIThread.Post(() => _mainWindow.Activate());
@@ -44,6 +48,8 @@ internal class AppPipeServer
                 catch (Exception)
                 {
                     // Ignore errors
+                    server?.Dispose();
+                    server = null;
                 }
             }
         });
