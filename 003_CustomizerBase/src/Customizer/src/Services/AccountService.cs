@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Reactive.Subjects;
 using System.Threading.Tasks;
+using Amazon.CognitoIdentityProvider.Model;
 using Customizer.Models;
 using Licensing;
 using ReactiveUI;
@@ -125,6 +126,11 @@ public class AccountService : IEnableLogger
         Licensing.Helpers.ActiveUserModel = user;
         CurrentUserAttributes = await _cognito.GetUserAttributes() ?? new Dictionary<string, string>();
         SetIsOffline(false);
+
+        // The time of this login, against which a backdated clock is caught; the licence is read on the next check.
+        var now = await Licensing.Helpers.GetNetworkUTCEpochTime();
+        Licensing.Helpers.ActiveSystemModel.LastLoginEpoch = now;
+        Licensing.Helpers.ActiveSystemModel.UpdateTracking(now);
         return true;
     });
 
@@ -185,8 +191,9 @@ public class AccountService : IEnableLogger
         if (!AccountData.IsLoggedIn)
             state = LicenseState.Inactive;
         else if (license is null)
-            state = LicenseState.NotFound;
-        else if (epochTime >= license.ExpirationEpoch)
+            // Refused by the licence server, or never read while it can't be reached.
+            state = _isOffline.Value ? LicenseState.Failed : LicenseState.Inactive;
+        else if (!license.IsActive || epochTime >= license.ExpirationEpoch)
             state = LicenseState.Inactive;
         else if (license.ExpirationEpoch - epochTime <= (long)ExpiringWindow.TotalSeconds)
             state = LicenseState.Expiring;
@@ -213,7 +220,7 @@ public class AccountService : IEnableLogger
         }
         catch (Exception e)
         {
-            UserIsNotConfirmed = e.GetType().Name == "UserNotConfirmedException";
+            UserIsNotConfirmed = e is UserNotConfirmedException;
             ErrorMessage = e.Message;
             this.Log().Warn(e, "Account request failed.");
             return false;
