@@ -1,27 +1,19 @@
 using Avalonia;
 using Avalonia.Headless;
 using Avalonia.ReactiveUI;
-using Customizer.Interfaces;
-using Customizer.Services;
-using Splat;
 
 [assembly: AvaloniaTestApplication(typeof(Customizer.Tests.AppTestBuilder))]
 
 namespace Customizer.Tests;
 
 /// <summary>
-/// The app under Avalonia.Headless, with the services App registers for its desktop lifetime.
+/// The app (its App.axaml resources and themes) on Avalonia's headless platform, with ReactiveUI's schedulers;
+/// Skia draws, so frames can be captured.
 /// </summary>
 public class AppTestBuilder
 {
-    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<Customizer.App>()
-        .UseReactiveUI()
-        .UseHeadless(new AvaloniaHeadlessPlatformOptions())
-        .AfterSetup(_ =>
-        {
-            Locator.CurrentMutable.RegisterConstant<IUpdateService>(new UpdateService());
-            Locator.CurrentMutable.RegisterConstant(new AccountService());
-            Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService());
-            Locator.CurrentMutable.RegisterConstant<ISimulatorService>(new SimulatorService());
-        });
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<global::Customizer.App>()
+        .UseSkia()
+        .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false })
+        .UseReactiveUI();
 }

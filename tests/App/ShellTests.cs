@@ -3,14 +3,19 @@ using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
+using Customizer.Interfaces;
+using Customizer.Services;
+using Customizer.Tests.Devices;
 using Customizer.Views;
+using Splat;
 using Customizer.Views.Home;
 using FluentAvalonia.UI.Controls;
 using Xunit;
 
 namespace Customizer.Tests;
 
-public class ShellTests
+[Collection(DeviceEnvironment.Collection)]
+public class ShellTests(DeviceEnvironment devices)
 {
     private static T? Find<T>(Control root) where T : Control =>
         root.GetVisualDescendants().OfType<T>().FirstOrDefault(c => c.IsEffectivelyVisible);
@@ -27,6 +32,12 @@ public class ShellTests
     [AvaloniaFact]
     public void MainWindowShowsHomeWithStartPageThenSimulatorAndSettings()
     {
+        // The services App registers for its desktop lifetime (one driver: the device tests' own).
+        Locator.CurrentMutable.RegisterConstant<IUpdateService>(new UpdateService());
+        Locator.CurrentMutable.RegisterConstant(new AccountService());
+        Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService(devices.Driver));
+        Locator.CurrentMutable.RegisterConstant<ISimulatorService>(new SimulatorService());
+
         var window = new MainWindow();
         window.Show();
         Settle();
