@@ -36,7 +36,7 @@ public class UpdateService : IUpdateService, IEnableLogger
         Bitmap icon = new(AssetLoader.Open(new Uri("avares://Customizer.Base/Assets/logo.ico")));
         var logWriter = new CustomLogWriter(this.Log());
 
-        _sparkle = new("https://software.example/customizer/appcast.xml",
+        _sparkle = new(Environment.GetEnvironmentVariable("CUSTOMIZER_APPCAST_URL") ?? "https://software.example/customizer/appcast.xml",
                        new Ed25519Checker(SecurityMode.OnlyVerifySoftwareDownloads, "ZdLU1NY6v1CwAkUEXV18rdET0xkh2v0w0urgEd/KL24=", "NetSparkle_Ed25519.pub", false, 25 * 1024 * 1024))
         {
             LogWriter = logWriter,

@@ -54,10 +54,6 @@ public interface IUpdateAvailable
 {
     event UserRespondedToUpdate UserResponded;
 
-    UpdateAvailableResult Result { get; }
-
-    AppCastItem CurrentItem { get; }
-
     void Show();
 
     void Close();
@@ -68,8 +64,7 @@ public interface IUIFactory
 {
     ICheckingForUpdates CreateCheckingForUpdatesWindow();
 
-    IUpdateAvailable CreateUpdateAvailableWindow(List<AppCastItem> updates, ISignatureVerifier? signatureVerifier,
-                                                 string currentVersion, string appName, bool isUpdateAlreadyDownloaded);
+    IUpdateAvailable CreateUpdateAvailableWindow(List<AppCastItem> updates, string currentVersion);
 
     void ShowVersionIsUpToDate();
 

@@ -88,8 +88,6 @@ public class SparkleUpdater : IDisposable
                 if (check)
                 {
                     var info = await CheckForUpdates(false, false, token);
-                    if (info.Status == UpdateStatus.UpdateAvailable)
-                        await OnUpdateDetected(info.Updates);
                     LoopFinished?.Invoke(this, info.Status == UpdateStatus.UpdateAvailable);
                 }
                 check = true;
@@ -110,8 +108,8 @@ public class SparkleUpdater : IDisposable
         CheckForUpdates(ignoreSkippedVersion, false, CancellationToken.None);
 
     /// <summary>
-    /// Checks with the "checking" window, then offers the update (unless an UpdateDetected handler
-    /// prohibits it) or tells the user why there is none.
+    /// Checks with the "checking" window; a found update is offered (UpdateDetected handlers may
+    /// prohibit it), else the user is told why there is none.
     /// </summary>
     public async Task<UpdateInfo> CheckForUpdatesAtUserRequest(bool ignoreSkippedVersion = false)
     {
@@ -119,7 +117,7 @@ public class SparkleUpdater : IDisposable
         if (checkingWindow != null)
             await OnUi(() => { checkingWindow.Show(); return true; });
 
-        var info = await CheckForUpdates(ignoreSkippedVersion, true, CancellationToken.None);
+        var info = await CheckForUpdates(ignoreSkippedVersion, checkingWindow != null, CancellationToken.None);
 
         if (checkingWindow != null)
             await OnUi(() => { checkingWindow.Close(); return true; });
@@ -127,7 +125,6 @@ public class SparkleUpdater : IDisposable
         switch (info.Status)
         {
             case UpdateStatus.UpdateAvailable:
-                await OnUpdateDetected(info.Updates);
                 break;
             case UpdateStatus.UpdateNotAvailable:
                 await OnUi(() => { UIFactory?.ShowVersionIsUpToDate(); return true; });
@@ -149,8 +146,7 @@ public class SparkleUpdater : IDisposable
             return;
         _ = OnUi(() =>
         {
-            var window = UIFactory.CreateUpdateAvailableWindow(updates, SignatureVerifier, Configuration.InstalledVersion,
-                                                               Configuration.AssemblyName, false);
+            var window = UIFactory.CreateUpdateAvailableWindow(updates, Configuration.InstalledVersion);
             window.UserResponded += OnUserResponded;
             window.Show();
             return true;
@@ -201,14 +197,24 @@ public class SparkleUpdater : IDisposable
         }
     }
 
-    private async Task OnUpdateDetected(List<AppCastItem> updates)
+    /// <summary>
+    /// Offers the update: with UpdateDetected handlers, unless one prohibits it; without any, only to a
+    /// user who asked (and still waits in the checking window).
+    /// </summary>
+    private async Task OnUpdateDetected(List<AppCastItem> updates, bool userRequest)
     {
-        var args = new UpdateDetectedEventArgs(NextUpdateAction.ShowStandardUserInterface, updates[0], updates);
-        UpdateDetected?.Invoke(this, args);
-        if (args.NextAction == NextUpdateAction.ShowStandardUserInterface)
+        var show = userRequest;
+        if (UpdateDetected != null)
+        {
+            var args = new UpdateDetectedEventArgs(NextUpdateAction.ShowStandardUserInterface, updates[0], updates);
+            UpdateDetected.Invoke(this, args);
+            show = args.NextAction == NextUpdateAction.ShowStandardUserInterface;
+        }
+        if (show)
             await OnUi(() => { ShowUpdateNeededUI(updates); return true; });
     }
 
+    /// <summary>Started, the appcast read, a found update offered, then Finished.</summary>
     private async Task<UpdateInfo> CheckForUpdates(bool ignoreSkippedVersion, bool userRequest, CancellationToken token)
     {
         UpdateCheckStarted?.Invoke(this);
@@ -217,6 +223,8 @@ public class SparkleUpdater : IDisposable
         if (info.Status != UpdateStatus.CouldNotDetermine)
             Configuration.TouchCheckTime();
         LogWriter.PrintMessage("Update check{0} finished: {1}", userRequest ? " (user request)" : "", info.Status);
+        if (info.Status == UpdateStatus.UpdateAvailable)
+            await OnUpdateDetected(info.Updates, userRequest);
         UpdateCheckFinished?.Invoke(this, info.Status);
         return info;
     }

@@ -1,10 +1,23 @@
+using System.Collections.Generic;
+using NetSparkleUpdater;
+
 namespace Customizer.ViewModels.Update;
 
 /// <summary>
-/// HTML templates of the release notes shown for an available update.
+/// The update-available window: the offered versions, newest first; and the HTML templates of their release notes.
 /// </summary>
-public static class UpdateAvailableViewModel
+public class UpdateAvailableViewModel
 {
+    public UpdateAvailableViewModel(List<AppCastItem> updates, string currentVersion)
+    {
+        Updates = updates;
+        InfoText = $"Customizer {updates[0].Version} is now available (you have {currentVersion}). Would you like to download it now?";
+    }
+
+    public List<AppCastItem> Updates { get; }
+
+    public string InfoText { get; }
+
     /// <summary>
     /// Template of one release: {0} version, {1} date, {2} notes, {3} background colour, {4} text colour.
     /// </summary>

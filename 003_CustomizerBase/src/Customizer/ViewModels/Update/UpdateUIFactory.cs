@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using NetSparkleUpdater.Interfaces;
 using Avalonia.Media.Imaging;
 using Customizer.Views.Update;
 using NetSparkleUpdater;
@@ -9,7 +7,7 @@ using NetSparkleUpdater.Interfaces;
 namespace Customizer.ViewModels.Update;
 
 /// <summary>
-/// The update service's windows: the checking window and the message windows, with the application icon.
+/// The update service's windows: the checking window, the update-available window and the message windows, with the application icon.
 /// </summary>
 public class UpdateUIFactory : IUIFactory
 {
@@ -53,12 +51,8 @@ public class UpdateUIFactory : IUIFactory
     public void ShowDownloadErrorMessage(string message, string? appcastUrl) =>
         ShowMessage($"The update could not be downloaded: {message}");
 
-    public void ShowUnknownInstallerFormatMessage(SparkleUpdater sparkle, string downloadFileName) =>
-        ShowMessage($"The update file {downloadFileName} cannot be installed.");
-
-    public IUpdateAvailable CreateUpdateAvailableWindow(List<AppCastItem> updates, ISignatureVerifier? signatureVerifier,
-                                                        string currentVersion, string appName, bool isUpdateAlreadyDownloaded) =>
-        throw new NotSupportedException("no update window yet");
+    public IUpdateAvailable CreateUpdateAvailableWindow(List<AppCastItem> updates, string currentVersion) =>
+        new UpdateAvailableView(new UpdateAvailableViewModel(updates, currentVersion), _icon);
 
     private void ShowMessage(string message)
     {
