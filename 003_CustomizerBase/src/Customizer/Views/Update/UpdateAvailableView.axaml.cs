@@ -12,7 +12,12 @@ namespace Customizer.Views.Update;
 /// </summary>
 public partial class UpdateAvailableView : FAAppWindow, IUpdateAvailable
 {
-    private readonly UpdateAvailableViewModel _viewModel;
+    private readonly UpdateAvailableViewModel _viewModel = null!;
+
+    public UpdateAvailableView()
+    {
+        InitializeComponent();
+    }
 
     public UpdateAvailableView(UpdateAvailableViewModel viewModel, Bitmap iconBitmap)
     {
