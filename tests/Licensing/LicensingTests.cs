@@ -5,6 +5,7 @@ using Licensing.Models;
 using Xunit;
 
 namespace Customizer.Tests.Licensing;
+using Helpers = global::Licensing.Helpers; // the app (referenced for its view tests) has a namespace Customizer.Helpers
 
 public class LicensingTests(LicensingEnvironment environment)
 {
