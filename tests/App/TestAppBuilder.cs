@@ -2,16 +2,16 @@ using Avalonia;
 using Avalonia.Headless;
 using Avalonia.ReactiveUI;
 
-[assembly: AvaloniaTestApplication(typeof(Customizer.Tests.TestAppBuilder))]
+[assembly: AvaloniaTestApplication(typeof(Customizer.Tests.App.TestAppBuilder))]
 
-namespace Customizer.Tests;
+namespace Customizer.Tests.App;
 
 /// <summary>
-/// The app (its styles and resources) on Avalonia's headless platform, for the view tests.
+/// The app (its App.axaml resources and themes) on Avalonia's headless platform, with ReactiveUI's schedulers.
 /// </summary>
 public class TestAppBuilder
 {
-    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<Customizer.App>()
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<global::Customizer.App>()
         .UseHeadless(new AvaloniaHeadlessPlatformOptions())
         .UseReactiveUI();
 }
