@@ -6,12 +6,11 @@ using Avalonia.ReactiveUI;
 
 namespace Customizer.Tests.App;
 
-/// <summary>
-/// The app (its App.axaml resources and themes) on Avalonia's headless platform, with ReactiveUI's schedulers.
-/// </summary>
+/// <summary>The app (its styles and resources) on Avalonia's headless platform; Skia draws, so frames can be captured.</summary>
 public class TestAppBuilder
 {
     public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<global::Customizer.App>()
-        .UseHeadless(new AvaloniaHeadlessPlatformOptions())
+        .UseSkia()
+        .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false })
         .UseReactiveUI();
 }
