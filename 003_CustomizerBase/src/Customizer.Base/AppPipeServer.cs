@@ -52,6 +52,7 @@ internal class AppPipeServer
                     server = null;
                 }
             }
+            server?.Dispose();
         });
     }
     public void Stop()
