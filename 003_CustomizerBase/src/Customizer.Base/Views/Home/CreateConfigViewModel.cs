@@ -91,6 +91,8 @@ public sealed class CreateConfigViewModel : RoutingViewModelBase
 
         this.ProductOptions = new ObservableCollection<ProductSelectionModel>(productSelection);
 
+        this.BackCommand = ReactiveCommand.CreateFromObservable(() => this.HostScreen.Router.NavigateBack.Execute());
+
         this.WhenActivated(d =>
                 {
                     // Subscribe Is Loading -> do things

@@ -4,6 +4,8 @@ using DynamicData.Binding;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Collections.ObjectModel;
 using System.Reactive.Disposables;
 using System.Reactive.Subjects;
@@ -91,6 +93,44 @@ namespace Customizer.ViewModels.Parameter
                 }).DisposeWith(d);
                 initialized = true;
             });
+        }
+
+        public override void OnRefresh()
+        {
+            if (isRefreshing || valueUpdating) return;
+            isRefreshing = true;
+
+            var parameter = IsEvent ? Host.GetEventProperty(Key, PropertyKey) : Host.GetParameter(Key);
+            var displayType = (DisplayTypeDropdown)parameter.DisplayType;
+
+            Header = Host.GetResource(parameter.NameKey);
+            var comment = Host.GetResource(parameter.CommentKey ?? string.Empty);
+            Comment = string.IsNullOrWhiteSpace(comment) ? null : comment;
+            IsEnabled = parameter != null && !parameter.IsReadOnly && parameter.IsEnabled;
+
+            var items = new List<string>();
+            var values = new List<int>();
+            foreach (var item in Host.CurrentData.ValueMap()[displayType.ValueMap])
+            {
+                items.Add(Host.GetResource(item.Key));
+                values.Add(Convert.ToInt32(item.Value));
+            }
+            Items = new(items);
+            _values = values.ToArray();
+
+            var indicator = parameter.Validators?.OfType<ShowIndicatorValidator>().FirstOrDefault()?.Args;
+            ShowIndicator = indicator?.ShouldShowIndicator == true;
+            if (indicator != null)
+            {
+                IndicatorMessage = Host.GetResource(indicator.IndicatorMessageKey);
+                IndicatorIconType = ShowIndicatorValidatorArgs.GetIndicatorIconType(indicator.IndicatorTypeString);
+            }
+
+            uint value = Convert.ToUInt32(parameter.ValueRaw);
+            int index = Array.IndexOf(_values, (int)value);
+
+            _setViewValueSubject.OnNext(index);
+            isRefreshing = false;
         }
     }
 }
