@@ -33,7 +33,6 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
 
         this.WhenActivated(d =>
         {
-            this.TestViewHost.ViewContract = ViewModel!.Contract;
 
             // ViewModel -> View Bindings
             this.OneWayBind(ViewModel,
