@@ -40,7 +40,7 @@ public class ViewModelBase : ReactiveObject, IActivatableViewModel, IEnableLogge
     /// <summary>
     /// Shows an alert dialog and returns the button the user pressed.
     /// </summary>
-    public Interaction<AlertViewModel, FAContentDialogResult> ShowAlert { get; } = new();
+    public Interaction<AlertViewModel, FAContentDialogResult> ShowAlert { get; } = new(RxApp.MainThreadScheduler);
 
     /// <summary>
     /// Shows the account window.

@@ -7,6 +7,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Avalonia.Controls;
 using Avalonia.Platform.Storage;
+using Avalonia.Threading;
 using Customizer.Interfaces;
 using Customizer.Models;
 using Splat;
@@ -68,7 +69,8 @@ public class FileService : IFileService, IEnableLogger
 
     public async Task<IReadOnlyList<IStorageFile>?> OpenFilePickerAsync(FilePickerOpenOptions options)
     {
-        var files = await _topLevel.StorageProvider.OpenFilePickerAsync(options);
+        // the storage provider's dialogs belong to the UI thread; pages ask from their task threads too
+        var files = await Dispatcher.UIThread.InvokeAsync(() => _topLevel.StorageProvider.OpenFilePickerAsync(options));
         return files.Count == 0 ? null : files;
     }
 
