@@ -1,0 +1,19 @@
+using Avalonia;
+using Avalonia.Headless;
+using Avalonia.ReactiveUI;
+
+[assembly: AvaloniaTestApplication(typeof(Customizer.Tests.AppTestBuilder))]
+
+namespace Customizer.Tests;
+
+/// <summary>
+/// The app (its App.axaml resources and themes) on Avalonia's headless platform, with ReactiveUI's schedulers;
+/// Skia draws, so frames can be captured.
+/// </summary>
+public class AppTestBuilder
+{
+    public static AppBuilder BuildAvaloniaApp() => AppBuilder.Configure<global::Customizer.App>()
+        .UseSkia()
+        .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false })
+        .UseReactiveUI();
+}
