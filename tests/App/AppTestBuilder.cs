@@ -19,6 +19,8 @@ public class AppTestBuilder
         .UseHeadless(new AvaloniaHeadlessPlatformOptions())
         .AfterSetup(_ =>
         {
+            // the update service checks its appcast at once: a file on this machine, never the real address
+            Environment.SetEnvironmentVariable("CUSTOMIZER_APPCAST_URL", new Uri(Path.Combine(Path.GetTempPath(), "customizer-tests-appcast.xml")).AbsoluteUri);
             Locator.CurrentMutable.RegisterConstant<IUpdateService>(new UpdateService());
             Locator.CurrentMutable.RegisterConstant(new AccountService());
             Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService());
