@@ -165,7 +165,7 @@ namespace customizerDriversLib.Buffer
 
                 }
             }
-            catch (System.IO.IOException ex)
+            catch (Exception ex) when (ex is System.IO.IOException or ObjectDisposedException)
             {
                 System.Console.WriteLine("Exception on " + _port.PortName + ": " + ex.Message);
             }
@@ -218,6 +218,8 @@ namespace customizerDriversLib.Buffer
             _disabled = true;
             if (_port != null && _port.IsOpen)
             {
+                // A port gone with a write still queued never drains: close the stream without Close's flush.
+                _port.BaseStream.Dispose();
                 _port.Close();
             }
         }
