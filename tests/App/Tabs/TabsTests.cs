@@ -9,29 +9,27 @@ using Avalonia.Input.Raw;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using BeldaVan;
+using Customizer.Interfaces;
 using Customizer.Models;
+using Customizer.Services;
+using Customizer.Tests.Devices;
 using Customizer.ViewModels;
 using Customizer.ViewModels.Home;
 using Customizer.Views;
+using Customizer.Views.Home;
 using FluentAvalonia.UI.Controls;
 using ReactiveUI;
+using Splat;
 using Xunit;
 
 namespace Customizer.Tests.App.Tabs;
 
 /// <summary>
-/// The pipe test points the temp folder (where .NET keeps its named pipes on Unix) at a folder of its own,
-/// so no test runs beside it.
-/// </summary>
-[CollectionDefinition(nameof(TabsCollection), DisableParallelization = true)]
-public class TabsCollection;
-
-/// <summary>
 /// Home tabs in the main window: adding and closing them (closing an edited one asks to save), and a
 /// configuration opened from outside (command line, a second instance over the pipe, a drop) in a new tab.
 /// </summary>
-[Collection(nameof(TabsCollection))]
-public class TabsTests : IDisposable
+[Collection(DeviceEnvironment.Collection)]
+public class TabsTests(DeviceEnvironment devices) : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("tabs").FullName;
 
@@ -55,8 +53,14 @@ public class TabsTests : IDisposable
         Assert.True(condition());
     }
 
-    private static (MainWindow, HomeViewModel) ShowMainWindow()
+    private (MainWindow, HomeViewModel) ShowMainWindow()
     {
+        // The services App registers for its desktop lifetime (one driver: the device tests' own).
+        Locator.CurrentMutable.RegisterConstant<IUpdateService>(new UpdateService());
+        Locator.CurrentMutable.RegisterConstant(new AccountService());
+        Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService(devices.Driver));
+        Locator.CurrentMutable.RegisterConstant<ISimulatorService>(new SimulatorService());
+
         var window = new MainWindow();
         window.Show();
         HomeView? home = null;
@@ -68,9 +72,6 @@ public class TabsTests : IDisposable
 
     private static bool ShowsFile(TabItemModel tab, string name) => Page(tab) is EditConfigViewModel && tab.Title == name;
 
-    private static FAContentDialog? Dialog(Window window) =>
-        window.GetVisualDescendants().OfType<FAContentDialog>().FirstOrDefault();
-
     [AvaloniaFact]
     public void TabsAddAndCloseAndAnEditedTabAsksToSave()
     {
@@ -80,6 +81,7 @@ public class TabsTests : IDisposable
         for (var i = 0; i < 3; i++)
             home.AddTabCommand.Execute().Subscribe();
         WaitFor(() => home.TabItems.Count == 4 && home.TabItems.All(t => Page(t) is StartViewModel));
+        WaitFor(() => window.GetVisualDescendants().OfType<StartView>().Any(v => v.ViewModel == Page(home.TabItems[3])));
         Assert.Same(home.TabItems[3], home.SelectedItem);
         Assert.True(home.CanCloseTabs);
 
@@ -90,19 +92,27 @@ public class TabsTests : IDisposable
         product.TrySetCurrentVersion(global::Generated.FirmwareVersion.Parse("1.3"));
         product.LoadDefaults();
         edited.ViewLocator.Router.Navigate.Execute(new EditConfigViewModel(product, edited.Id.ToString())).Subscribe();
-        WaitFor(() => Page(edited) is EditConfigViewModel);
+        WaitFor(() => ShowsFile(edited, "Untitled"));
+
+        // The question, answered as the user would in its dialog: Cancel keeps the tab, Don't Save closes it
+        var edit = (EditConfigViewModel)Page(edited)!;
+        var questions = new List<string>();
+        var answer = FAContentDialogResult.None;
+        using var answering = edit.ShowAlert.RegisterHandler(x =>
+        {
+            questions.Add(x.Input.Title);
+            x.SetOutput(answer);
+        });
 
         home.RemoveTab(edited);
-        WaitFor(() => Dialog(window) is { IsVisible: true });
-        Assert.Equal("Unsaved Changes", Dialog(window)!.Title);
-        Dialog(window)!.Hide(FAContentDialogResult.None);
-        WaitFor(() => Dialog(window) is not { IsVisible: true });
+        WaitFor(() => questions.Count == 1);
+        Assert.Equal("Unsaved Changes", questions[0]);
         Assert.Contains(edited, home.TabItems);
 
+        answer = FAContentDialogResult.Secondary;
         home.RemoveTab(edited);
-        WaitFor(() => Dialog(window) is { IsVisible: true });
-        Dialog(window)!.Hide(FAContentDialogResult.Secondary);
         WaitFor(() => !home.TabItems.Contains(edited));
+        Assert.Equal(2, questions.Count);
         Assert.Equal(3, home.TabItems.Count);
 
         // The last tab, selected: the one before it is selected
@@ -144,27 +154,29 @@ public class TabsTests : IDisposable
 
         WaitFor(() => home.TabItems.Count == 2 && ShowsFile(home.TabItems[1], "dropped"));
         Assert.Same(home.TabItems[1], home.SelectedItem);
+        var nav = window.GetVisualDescendants().OfType<FANavigationView>().First();
+        Assert.Equal("home", (nav.SelectedItem as FANavigationViewItem)?.Tag);
         window.Close();
     }
 
     [AvaloniaFact]
     public void SecondInstanceHandsItsFileOverThePipeAndActivatesTheWindow()
     {
+        // .NET keeps named pipes in the temp folder on Unix: a folder of this test's own, so that a Customizer
+        // running on this machine keeps its pipe (left in place, as tests beside this one may write there meanwhile)
         var temp = Environment.GetEnvironmentVariable("TMPDIR");
-        Environment.SetEnvironmentVariable("TMPDIR", _folder);
+        Environment.SetEnvironmentVariable("TMPDIR", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "customizer-tabs-pipe")).FullName);
         try
         {
             var (window, home) = ShowMainWindow();
-            var other = new Window();
-            other.Show();
-            WaitFor(() => !window.IsActive);
+            var activated = 0;
+            window.Activated += (_, _) => activated++;
 
             // The first instance's server, as App starts it; the second instance's two calls, as App makes them
             var app = typeof(global::Customizer.App);
             var pipeName = (string)app.GetField("_pipeName", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
-            var serverType = app.Assembly.GetType("Customizer.AppPipeServer")!;
-            var server = Activator.CreateInstance(serverType, pipeName, window)!;
-            serverType.GetMethod("Start")!.Invoke(server, null);
+            var server = new AppPipeServer(pipeName, window);
+            server.Start();
 
             var path = WriteConfiguration("handed");
             var secondInstance = Task.Run(() =>
@@ -174,13 +186,12 @@ public class TabsTests : IDisposable
             });
 
             WaitFor(() => secondInstance.IsCompleted && home.TabItems.Count == 2 && ShowsFile(home.TabItems[1], "handed"));
-            Assert.True(window.IsActive);
+            Assert.Equal(1, activated);
 
             // Let the server's loop end
-            serverType.GetMethod("Stop")!.Invoke(server, null);
+            server.Stop();
             using (var client = new NamedPipeClientStream(".", pipeName, PipeDirection.Out))
                 client.Connect(1000);
-            other.Close();
             window.Close();
         }
         finally
