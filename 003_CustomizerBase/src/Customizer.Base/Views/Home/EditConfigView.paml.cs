@@ -194,7 +194,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         TestTreeView.ItemTemplate = new TreeDataTemplate
         {
             DataType = typeof(MenuItemModel),
-            ItemsSource = new Binding("Items"),
+            ItemsSource = new Binding("Children"),
             Content = (Func<IServiceProvider, object>)(_ => new TemplateResult<Avalonia.Controls.Control>(BuildMenuTreeItem(), new NameScope()))
         };
         TestSplitView.Pane = TestTreeView;

@@ -181,7 +181,7 @@ public sealed partial class EditConfigViewModel
             var node = nodes.FirstOrDefault(x => x.Id == id);
             if (node is null) break;
 
-            crumbs.Add(new BreadcrumbItem(node));
+            crumbs.Add(new BreadcrumbItem(node) { Content = node.Content });
             nodes = node.Children.ToList();
         }
 
