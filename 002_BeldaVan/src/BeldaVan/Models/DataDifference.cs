@@ -40,12 +40,13 @@ public class RemovedDataDifference : DataDifference
 
 public class ResetDataDifference : DataDifference
 {
-    public string? OldValue { get; }
+    /// <summary>The value in the current version (the version change dialog's "Current Value").</summary>
+    public string? CurrentValue { get; }
     public string? NewValue { get; }
 
-    public ResetDataDifference(string key, string name, string? oldValue, string? newValue) : base(TransformState.Reset, key, name)
+    public ResetDataDifference(string key, string name, string? currentValue, string? newValue) : base(TransformState.Reset, key, name)
     {
-        OldValue = oldValue;
+        CurrentValue = currentValue;
         NewValue = newValue;
     }
 }

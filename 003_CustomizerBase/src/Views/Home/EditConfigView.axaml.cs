@@ -157,8 +157,12 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         // Go through all the parents, starting at the top
         foreach (var id in menuItemsToFind)
         {
-            // Find the parent in the list 
-            target = parentMenu.First(i => i.Id == id);
+            // Find the parent in the list (a menu of a version left behind is in it no more)
+            target = parentMenu.FirstOrDefault(i => i.Id == id);
+            if (target is null)
+            {
+                return;
+            }
             if (treeItem != null)
             {
                 // Check if treeitem has been initialized or wait for latest to init
