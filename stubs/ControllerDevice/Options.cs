@@ -9,9 +9,10 @@ internal sealed class Options
 {
     public const string Usage =
         "usage: ControllerDevice <product> <version> [--usb 2.1] [--serial S] [--manufacturer M] [--password N]\n" +
-        "         [--port-file F] [--busy-file F] [--dfu-dir D] [--header-address 0x08000234]\n" +
+        "         [--port-file F] [--port-link L] [--busy-file F] [--dfu-dir D] [--header-address 0x08000234]\n" +
         "  product: a product id (PririLio200, Cp500 or its number); version: one of the product's versions (1.3).\n" +
-        "  --port-file: also write the serial port path to F. --busy-file: while F holds a number N > 0 the next\n" +
+        "  --port-file: also write the serial port path to F. --port-link: a link L to the port, gone while in DFU\n" +
+        "  mode (as a USB port goes when the controller restarts into DFU). --busy-file: while F holds a number N > 0 the next\n" +
         "  N CBOR requests are answered busy (status -2). --dfu-dir: where the controller shows up in DFU mode\n" +
         "  (default $STM32_DFU_DIR, else <temp>/stm32-dfu).";
 
@@ -24,6 +25,7 @@ internal sealed class Options
     public string BootloaderVersion { get; private set; } = "1.0.0";
     public int Password { get; private set; } = 8646;
     public string? PortFile { get; private set; }
+    public string? PortLink { get; private set; }
     public string? BusyFile { get; private set; }
     public string DfuDir { get; private set; } =
         Environment.GetEnvironmentVariable("STM32_DFU_DIR") is { Length: > 0 } dir ? dir : Path.Combine(Path.GetTempPath(), "stm32-dfu");
@@ -52,6 +54,7 @@ internal sealed class Options
                 case "--manufacturer": o.Manufacturer = value; break;
                 case "--password": o.Password = int.Parse(value, CultureInfo.InvariantCulture); break;
                 case "--port-file": o.PortFile = value; break;
+                case "--port-link": o.PortLink = value; break;
                 case "--busy-file": o.BusyFile = value; break;
                 case "--dfu-dir": o.DfuDir = value; break;
                 case "--header-address": o.HeaderAddress = System.Convert.ToInt32(value, 16); break;

@@ -26,6 +26,7 @@ public static class Program
         if (options.PortFile != null)
             File.WriteAllText(options.PortFile, pty.SlavePath);
         Console.WriteLine(pty.SlavePath);
+        Link(options, pty.SlavePath);
         Console.WriteLine($"{options.Product} {options.FirmwareText}, USB {options.UsbVersion}, serial {options.Serial}");
 
         var gate = new object();
@@ -45,7 +46,7 @@ public static class Program
                 foreach (var reply in controller.Receive(buffer[..n]))
                     pty.Write(reply);
                 if (controller.DfuRequested)
-                    Task.Run(() => RunDfu(controller, options, gate));
+                    Task.Run(() => RunDfu(controller, options, gate, pty.SlavePath));
             }
         }
     }
@@ -54,8 +55,9 @@ public static class Program
     /// DFU mode: the flash goes to &lt;serial&gt;.flash and &lt;serial&gt;.dfu describes the device to the DFU API
     /// stand-in, which removes it when told to execute the application. The controller then starts from the flash.
     /// </summary>
-    private static void RunDfu(Controller controller, Options options, object gate)
+    private static void RunDfu(Controller controller, Options options, object gate, string port)
     {
+        Link(options, null);
         Directory.CreateDirectory(options.DfuDir);
         var flashFile = Path.Combine(options.DfuDir, options.Serial + ".flash");
         var descriptor = Path.Combine(options.DfuDir, options.Serial + ".dfu");
@@ -81,6 +83,19 @@ public static class Program
             controller.Flash.Load(flashFile);
             controller.Restart();
         }
+        // the port comes back once the host has found the restarted controller (it looks every second)
+        Thread.Sleep(2000);
+        Link(options, port);
         Console.WriteLine("Application started");
+    }
+
+    /// <summary>Makes the port link point at the port, or removes it (port null).</summary>
+    private static void Link(Options options, string? port)
+    {
+        if (options.PortLink == null)
+            return;
+        File.Delete(options.PortLink);
+        if (port != null)
+            File.CreateSymbolicLink(options.PortLink, port);
     }
 }
