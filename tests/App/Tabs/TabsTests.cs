@@ -55,17 +55,27 @@ public class TabsTests(DeviceEnvironment devices) : IDisposable
 
     private (MainWindow, HomeViewModel) ShowMainWindow()
     {
-        // The services App registers for its desktop lifetime (one driver: the device tests' own).
-        Locator.CurrentMutable.RegisterConstant<IUpdateService>(new UpdateService());
-        Locator.CurrentMutable.RegisterConstant(new AccountService());
-        Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService(devices.Driver));
-        Locator.CurrentMutable.RegisterConstant<ISimulatorService>(new SimulatorService());
+        // The services the main view needs, as App registers them (one driver: the device tests' own), where
+        // no test before registered them; no update service, so no update check
+        if (Locator.Current.GetService<AccountService>() is null)
+            Locator.CurrentMutable.RegisterConstant(new AccountService());
+        if (Locator.Current.GetService<IUsbDriverService>() is null)
+            Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService(devices.Driver));
+        if (Locator.Current.GetService<ISimulatorService>() is null)
+            Locator.CurrentMutable.RegisterConstant<ISimulatorService>(new SimulatorService());
 
         var window = new MainWindow();
         window.Show();
         HomeView? home = null;
         WaitFor(() => (home = window.GetVisualDescendants().OfType<HomeView>().FirstOrDefault()) is { ViewModel: not null });
         return (window, home!.ViewModel!);
+    }
+
+    // Not Close: MainWindow's closing ends the driver (the device tests' own) and clears the account cache
+    private static void Dismiss(Window window)
+    {
+        window.Content = null;
+        window.Hide();
     }
 
     private static object? Page(TabItemModel tab) => tab.ViewLocator.Router.GetCurrentViewModel();
@@ -126,7 +136,7 @@ public class TabsTests(DeviceEnvironment devices) : IDisposable
         home.RemoveTab(home.TabItems[0]);
         WaitFor(() => home.TabItems.Count == 1);
         Assert.False(home.CanCloseTabs);
-        window.Close();
+        Dismiss(window);
     }
 
     [AvaloniaFact]
@@ -139,7 +149,7 @@ public class TabsTests(DeviceEnvironment devices) : IDisposable
 
         WaitFor(() => ShowsFile(home.TabItems.Single(), "pump"));
         Assert.Equal(string.Empty, global::Customizer.App.OpenWithFile);
-        window.Close();
+        Dismiss(window);
     }
 
     [AvaloniaFact]
@@ -156,7 +166,7 @@ public class TabsTests(DeviceEnvironment devices) : IDisposable
         Assert.Same(home.TabItems[1], home.SelectedItem);
         var nav = window.GetVisualDescendants().OfType<FANavigationView>().First();
         Assert.Equal("home", (nav.SelectedItem as FANavigationViewItem)?.Tag);
-        window.Close();
+        Dismiss(window);
     }
 
     [AvaloniaFact]
@@ -192,7 +202,7 @@ public class TabsTests(DeviceEnvironment devices) : IDisposable
             server.Stop();
             using (var client = new NamedPipeClientStream(".", pipeName, PipeDirection.Out))
                 client.Connect(1000);
-            window.Close();
+            Dismiss(window);
         }
         finally
         {
