@@ -33,6 +33,7 @@ public class ShellTests(DeviceEnvironment devices)
     public void MainWindowShowsHomeWithStartPageThenSimulatorAndSettings()
     {
         // The services App registers for its desktop lifetime (one driver: the device tests' own).
+        Environment.SetEnvironmentVariable("CUSTOMIZER_APPCAST_URL", new Uri(Path.Combine(Path.GetTempPath(), "customizer-tests-appcast.xml")).AbsoluteUri); // a file here, never the real address
         Locator.CurrentMutable.RegisterConstant<IUpdateService>(new UpdateService());
         Locator.CurrentMutable.RegisterConstant(new AccountService());
         Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService(devices.Driver));
