@@ -275,13 +275,12 @@ public sealed class SimulatorTests : IDisposable
     [AvaloniaFact]
     public async Task Simulator_WithoutLicence_StartStaysDisabled()
     {
+        var account = new AccountService();
+        Locator.CurrentMutable.RegisterConstant(account);
+        Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new DriverService(_env.Driver));
         var (controller, _) = await Attach();
         try
         {
-            var account = new AccountService();
-            Locator.CurrentMutable.RegisterConstant(account);
-            Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new DriverService(_env.Driver));
-
             var simulator = new SimulatorViewModel();
             var view = new SimulatorView { ViewModel = simulator };
             var window = new Window { Width = 1200, Height = 800, Content = view };
@@ -312,14 +311,17 @@ public sealed class SimulatorTests : IDisposable
         }
     }
 
-    /// <summary>The app's USB service over the device tests' one driver.</summary>
+    /// <summary>
+    /// The app's USB service over the device tests' one driver; the pages list the devices on each driver event, and
+    /// this one gives one at subscription (the test driver sends no heartbeat events).
+    /// </summary>
     private sealed class DriverService(DriverMain driver) : IUsbDriverService
     {
         private readonly HashSet<int> _busy = new();
         private readonly Subject<bool> _busyObservable = new();
 
         public DriverMain Driver => driver;
-        public IObservable<DeviceEvent> DriverEvent => driver.DeviceStatusObs.StartWith(default(DeviceEvent)!);
+        public IObservable<DeviceEvent> DriverEvent => driver.DeviceStatusObs.StartWith(default(DeviceEvent));
         public IObservable<bool> BusyObservable => _busyObservable;
         public bool AnyDeviceBusy() => _busy.Count > 0;
         public bool IsDfuUpdating() => false;
