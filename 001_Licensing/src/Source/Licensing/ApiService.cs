@@ -37,7 +37,11 @@ public static class ApiService
     /// <summary>
     /// Disposes the <see cref="HttpClient"/>
     /// </summary>
-    internal static void Dispose() => _client?.Dispose();
+    internal static void Dispose()
+    {
+        _client?.Dispose();
+        _client = null;
+    }
 
     /// <inheritdoc cref="Get(string, CancellationToken)"/>
     public static Task<ApiDataModel> GetAsync(UserModel user) => Get(user.IdToken, CancellationToken.None);
