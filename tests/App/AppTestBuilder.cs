@@ -3,6 +3,8 @@ using Avalonia.Headless;
 using Avalonia.ReactiveUI;
 
 [assembly: AvaloniaTestApplication(typeof(Customizer.Tests.AppTestBuilder))]
+// The app's services, the sign-in cache and the device stand-ins are one per process: collections run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Customizer.Tests;
 

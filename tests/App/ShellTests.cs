@@ -54,6 +54,6 @@ public class ShellTests(DeviceEnvironment devices)
         nav.SelectedItem = nav.FooterMenuItems.Cast<FANavigationViewItem>().First(i => (string?)i.Tag == "settings");
         Settle();
         Assert.NotNull(Find<SettingsView>(window));
-        window.Close();
+        window.Hide(); // closing the main window ends the driver the device tests share
     }
 }
