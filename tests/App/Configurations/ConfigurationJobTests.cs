@@ -1,5 +1,6 @@
 using System.Reactive.Linq;
 using Avalonia.Interactivity;
+using Avalonia.VisualTree;
 using Avalonia.Headless.XUnit;
 using BeldaVan;
 using BeldaVan.Models;
@@ -174,6 +175,33 @@ public class ConfigurationJobTests
         var reopened = WaitFor(() => Find<EditConfigView>(window))!.ViewModel!;
         Assert.Equal("North yard", (string)reopened.Product.GetParameter("SITE_NAME").ValueScaled);
         Assert.Equal(product.CurrentVersion, reopened.Product.CurrentVersion);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public void SearchListsMatchingParametersAndAPickOpensTheirMenu()
+    {
+        var vm = new EditConfigViewModel(NewCp500(), "cfg-search");
+        var view = new EditConfigView { ViewModel = vm };
+        var window = new Avalonia.Controls.Window { Content = view };
+        window.Show();
+        WaitUntil(() => (vm.SelectedMenu as MenuItemModel)?.Content == "Engine");
+
+        view.SearchBox.Focus();
+        Avalonia.Headless.HeadlessWindowExtensions.KeyTextInput(window, "idle t");
+        var list = WaitFor(() => view.SearchBox.IsDropDownOpen
+            ? Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(view.SearchBox.FindDescendantOfType<Avalonia.Controls.Primitives.Popup>()!.Child!)
+                .OfType<Avalonia.Controls.ListBox>().FirstOrDefault(x => x.ItemCount > 0)
+            : null);
+        // Each suggestion shows the parameter and, under it, its menu.
+        var texts = WaitFor(() => Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(list)
+            .OfType<Avalonia.Controls.TextBlock>().Select(x => x.Text).Where(x => !string.IsNullOrEmpty(x)).ToList() is { Count: > 0 } t ? t : null);
+        Assert.Equal(new[] { "Idle timeout", "System" }, texts);
+
+        // A pick closes the list, then selects its item.
+        view.SearchBox.IsDropDownOpen = false;
+        view.SearchBox.SelectedItem = list.Items[0];
+        WaitUntil(() => (vm.SelectedMenu as MenuItemModel)?.Content == "System");
         window.Close();
     }
 }

@@ -152,7 +152,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         SearchBox.IsTextCompletionEnabled = false;
         SearchBox.FilterMode = AutoCompleteFilterMode.None;
         SearchBox.TabIndex = 1;
-        SearchBox.ValueMemberBinding = new Binding("Name");
+        SearchBox.ValueMemberBinding = new Binding("Content");
         SearchBox.ItemTemplate = new FuncDataTemplate<SearchItemModel>((_, _) => BuildEntryPanel());
         searchBorder.Child = SearchBox;
 

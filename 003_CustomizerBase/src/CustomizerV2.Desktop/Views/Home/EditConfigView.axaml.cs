@@ -283,30 +283,12 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
                 .DisposeWith(d);
 
             // The second match case of the search can activate on popup close.
-            // This is a hack to ensure matching entries swaps to the correct view.
-            Popup? searchBoxPopup = SearchBox.FindDescendantOfType<Popup>();
-
-            if (searchBoxPopup != null)
-            {
-                Observable.FromEventPattern(searchBoxPopup, "PointerReleased")
-                    .ObserveOn(ViewModel.MainThreadScheduler)
-                    .Select(pattern => pattern.EventArgs as PointerReleasedEventArgs)
-                    .Subscribe(args =>
-                    {
-                        if (args == null)
-                        {
-                            return;
-                        }
-
-                        // Left mouse button
-                        if (args is { Handled: false, InitialPressMouseButton: MouseButton.Left })
-                        {
-                            ApplySearch();
-                            args.Handled = true;
-                        }
-                    })
-                    .DisposeWith(d);
-            }
+            // A pick from the list selects its item after the drop-down has closed (arrow keys select with it open).
+            Observable.FromEventPattern(this.SearchBox, "SelectionChanged")
+                .ObserveOn(ViewModel.MainThreadScheduler)
+                .Where(_ => SearchBox is { IsDropDownOpen: false, SelectedItem: not null })
+                .Subscribe(_ => ApplySearch())
+                .DisposeWith(d);
 
             Disposable.Create(() =>
                 {

@@ -77,15 +77,15 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
         panel.Children.Add(stack);
 
         var title = new TextBlock();
-        title.Bind(TextBlock.TextProperty, new Binding("Name"));
+        title.Bind(TextBlock.TextProperty, new Binding("Content"));
         stack.Children.Add(title);
 
         var caption = new TextBlock();
-        caption.Bind(TextBlock.TextProperty, new Binding("Description"));
+        caption.Bind(TextBlock.TextProperty, new Binding("MenuContent"));
         caption.Theme = this.FindResource("CaptionTextBlockStyle") as ControlTheme;
         caption.Bind(TextBlock.ForegroundProperty, this.GetResourceObservable("AccentTextFillColorPrimaryBrush"));
         caption.FontStyle = FontStyle.Italic;
-        caption.Bind(Visual.IsVisibleProperty, new Binding("Description.Length"));
+        caption.Bind(Visual.IsVisibleProperty, new Binding("MenuContent.Length"));
         stack.Children.Add(caption);
 
         return panel;
