@@ -172,6 +172,11 @@ public sealed class SimulatorTests : IDisposable
             await DeviceHas(link, "db_3719_SOOT_PERCENT", soot);
             await DeviceHas(link, "db_3720_ASH_PERCENT", ash);
 
+            // An active regeneration, picked from its list, turns the exhaust high temperature lamp on.
+            tierFour.DpfActiveRegenStatus.SelectedIndex = 1;
+            Assert.Equal(1, tierFour.ExhaustHighTempLamp.Value);
+            await DeviceHas(link, "REGEN_ACTIVE_SPN_3700", 1);
+
             Stop();
             await DeviceHas(link, "db_3719_SOOT_PERCENT", Default("db_3719_SOOT_PERCENT"));
             await DeviceHas(link, "db_3720_ASH_PERCENT", Default("db_3720_ASH_PERCENT"));
