@@ -1,9 +1,3 @@
-using customizerDriversLib.Protocol.Responses;
-using customizerDriversLib.Protocol.Responses.Errors.Device;
-using customizerDriversLib.Security;
-using customizerDriversLib.Tasks;
-using System;
-using System.Collections.Generic;
 using System.Formats.Cbor;
 using System.Linq;
 using System.Text.Json;
@@ -14,64 +8,36 @@ namespace customizerDriversLib.Entry.Commands
     /// Writes database items: JSON {"cmd": 16, "data": [{"id": N, "v": value, "t": N, "p": N}, ..]}.
     /// A value is a number, a string, or an array of bytes.
     /// </summary>
-    public class WriteCmd : ICmd, ISecurityTokenReceiver
+    public class WriteCmd : CborMapCmd
     {
         private readonly string _json;
-        private ISecurityAccess _security;
-        private IResponse? _msgResp;
 
         public WriteCmd(string json)
         {
             _json = json;
-            _security = new DefaultSecurityAccess();
         }
 
-        public DeviceMode Mode => DeviceMode.CBOR;
+        public override int CmdId => 16;
 
-        public int CmdId => 16;
+        protected override int FieldCount => 1;
 
-        public IEnumerable<(byte[], IObservable<IResponse>)> Execute(IObservable<IResponse> deviceObs)
+        protected override void WriteFields(CborWriter writer)
         {
-            if (!_security.GetAuthentication(out var token))
+            writer.WriteTextString("data");
+            var items = JsonDocument.Parse(_json).RootElement.GetProperty("data");
+            writer.WriteStartArray(items.GetArrayLength());
+            foreach (var item in items.EnumerateArray())
             {
-                _msgResp = new AuthenticationErrorResp(CmdId, Protocol.Responses.Errors.ResponseError.NotAuthenticated);
-            }
-            else
-            {
-                var writer = new CborWriter(CborConformanceMode.Strict);
-                writer.WriteStartMap(token!.IsRequired ? 3 : 2);
-                writer.WriteTextString("cmd");
-                writer.WriteUInt32((uint)CmdId);
-
-                if (token.GetToken(out var tokenArray))
+                var props = item.EnumerateObject().ToList();
+                writer.WriteStartMap(props.Count);
+                foreach (var prop in props)
                 {
-                    writer.WriteTextString("token");
-                    writer.WriteStartArray(tokenArray!.Length);
-                    foreach (var t in tokenArray)
-                    {
-                        writer.WriteUInt32(t);
-                    }
-                    writer.WriteEndArray();
+                    writer.WriteTextString(prop.Name);
+                    WriteValue(writer, prop.Value);
                 }
-
-                writer.WriteTextString("data");
-                var items = JsonDocument.Parse(_json).RootElement.GetProperty("data");
-                writer.WriteStartArray(items.GetArrayLength());
-                foreach (var item in items.EnumerateArray())
-                {
-                    var props = item.EnumerateObject().ToList();
-                    writer.WriteStartMap(props.Count);
-                    foreach (var prop in props)
-                    {
-                        writer.WriteTextString(prop.Name);
-                        WriteValue(writer, prop.Value);
-                    }
-                    writer.WriteEndMap();
-                }
-                writer.WriteEndArray();
                 writer.WriteEndMap();
-                yield return (writer.Encode(), CmdRespFilter.Create(deviceObs, CmdId));
             }
+            writer.WriteEndArray();
         }
 
         private static void WriteValue(CborWriter writer, JsonElement value)
@@ -93,21 +59,6 @@ namespace customizerDriversLib.Entry.Commands
                         writer.WriteSingle(value.GetSingle());
                     break;
             }
-        }
-
-        public void SetResponse(IResponse response)
-        {
-            _msgResp = response ?? throw new ArgumentNullException(nameof(response));
-        }
-
-        public IResponse? GetResult()
-        {
-            return _msgResp;
-        }
-
-        public void UpdateSecurity(ISecurityAccess auth)
-        {
-            _security = auth;
         }
     }
 }
