@@ -35,13 +35,13 @@ public sealed class DeviceEnvironment
     public DriverMain Driver { get; }
 
     /// <summary>Starts a stand-in of the product version and waits until the driver has it attached and answering.</summary>
-    public async Task<Controller> Attach(string product, string version)
+    public async Task<Controller> Attach(string product, string version, params string[] options)
     {
         Assert.True(OperatingSystem.IsLinux(), "The controller stand-in plays on a Linux pseudo-terminal.");
         Assert.True(File.ReadAllText("/proc/self/maps").Contains("ptyshim.so"),
             "ptyshim.so is not in LD_PRELOAD of the test host: run the tests with dotnet test (the run settings set it), gcc installed.");
 
-        var controller = new Controller(product, version);
+        var controller = new Controller(product, version, options);
         try
         {
             Environment.SetEnvironmentVariable(DeviceFactoryWin32.SerialPortsVariable, $"{controller.Port},{controller.ProductId},2.1");
@@ -84,7 +84,7 @@ public sealed class DeviceEnvironment
     {
         private readonly Process _process;
 
-        public Controller(string product, string version)
+        public Controller(string product, string version, params string[] options)
         {
             Folder = Directory.CreateTempSubdirectory("customizer-device-").FullName;
             ProductId = (int)Enum.Parse<Generated.ProductId>(product);
@@ -95,7 +95,7 @@ public sealed class DeviceEnvironment
                 RedirectStandardError = true
             };
             foreach (var arg in new[] { Path.Combine(AppContext.BaseDirectory, "ControllerDevice.dll"), product, version,
-                         "--port-file", portFile, "--busy-file", BusyFile, "--dfu-dir", DfuDir })
+                         "--port-file", portFile, "--busy-file", BusyFile, "--dfu-dir", DfuDir }.Concat(options))
                 start.ArgumentList.Add(arg);
             _process = Process.Start(start)!;
             _process.OutputDataReceived += (_, _) => { };

@@ -1,0 +1,80 @@
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using Avalonia.Headless.XUnit;
+using Customizer.Interfaces;
+using Customizer.Services;
+using Customizer.Tests.Devices;
+using Customizer.ViewModels.Home;
+using customizerDriversLib.Entry.Commands.Ascii;
+using customizerDriversLib.Protocol.Responses;
+using FluentAvalonia.UI.Controls;
+using Generated;
+using Splat;
+using Xunit;
+
+namespace Customizer.Tests.App.Firmware;
+
+/// <summary>
+/// The Update page (FirmwareUpdateViewModel) programs the controller stand-in from a .hex file of this folder, through the
+/// app's driver service over the device tests' driver.
+/// </summary>
+[Collection(DeviceEnvironment.Collection)]
+public class FirmwareUpdateTests
+{
+    private readonly DeviceEnvironment _env;
+    private readonly string _contract = Guid.NewGuid().ToString();
+
+    public FirmwareUpdateTests(DeviceEnvironment env)
+    {
+        _env = env;
+        Locator.CurrentMutable.RegisterConstant<IUsbDriverService>(new UsbDriverService(env.Driver));
+        _ = new ViewLocatorService(_contract);
+    }
+
+    private static string Here([CallerFilePath] string path = "") => Path.GetDirectoryName(path)!;
+
+    private static async Task Until(Func<bool> done, string what)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(90), what);
+            await Task.Delay(50);
+        }
+    }
+
+    private static async Task<bool> Update(FirmwareUpdateViewModel page, int deviceId, string file)
+    {
+        page.UpdateInvoke(new FirmwareUpdateMenuItem(Platform.TgMini, deviceId, Path.GetFileName(file), file));
+        await Until(() => page.UpdateInfoOpen, "The update did not end.");
+        return page.UpdateSucceeded;
+    }
+
+    [AvaloniaFact]
+    public async Task UpdateProgramsTheControllerWithTheFileOfItsPlatformAndRefusesAnotherPlatformsFile()
+    {
+        var controller = await _env.Attach("PririLio200", "1.2", "--header-address", "0x08028238");
+        try
+        {
+            var page = new FirmwareUpdateViewModel(_contract);
+            page.ShowAlert.RegisterHandler(alert => alert.SetOutput(FAContentDialogResult.Primary));
+            using var activation = page.Activator.Activate();
+            await Until(() => page.DeviceCollection?.Any(x => x.Device.DeviceId == controller.DeviceId) == true, "The controller is not listed.");
+
+            // A platform the product data does not know: refused before anything is written.
+            Assert.False(await Update(page, controller.DeviceId, Path.Combine(Here(), "OtherPlatform-1.3.0.hex")));
+            Assert.False(Directory.Exists(controller.DfuDir) && Directory.EnumerateFiles(controller.DfuDir).Any());
+
+            Assert.True(await Update(page, controller.DeviceId, Path.Combine(Here(), "TgMini", "PririLio200-1.3.0.hex")));
+            // The controller restarts with the file's firmware.
+            IResponse idn;
+            for (var attempt = 0; (idn = await _env.Driver.ExecuteCommand(controller.DeviceId, null, 0, new IdnAsciiCmd())
+                     .WaitAsync(DeviceEnvironment.Timeout)) is not IdnAsciiResp && attempt < 3; attempt++) { }
+            Assert.Equal("1.3.0", Assert.IsType<IdnAsciiResp>(idn).FirmwareVersion.Value);
+        }
+        finally
+        {
+            await _env.Detach(controller);
+        }
+    }
+}
