@@ -6,6 +6,7 @@ using BeldaVan;
 using BeldaVan.Models;
 using Customizer.Interfaces;
 using Customizer.Models;
+using Customizer.Services;
 using Customizer.ViewModels.Home;
 using Customizer.ViewModels.Parameter;
 using Customizer.Views;
@@ -203,5 +204,50 @@ public class ConfigurationJobTests
         view.SearchBox.SelectedItem = list.Items[0];
         WaitUntil(() => (vm.SelectedMenu as MenuItemModel)?.Content == "System");
         window.Close();
+    }
+
+    [AvaloniaFact]
+    public void RecentFilesArePinnedUnpinnedAndRemovedAndStayAfterARestart()
+    {
+        var home = Directory.CreateTempSubdirectory("cfg-files").FullName;
+        var window = new Avalonia.Controls.Window();
+        window.Show();
+        StartViewModel Restart()
+        {
+            // The app's file service keeps its list in the user's documents folder.
+            var realHome = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", home);
+            Locator.CurrentMutable.RegisterConstant<IFileService>(new FileService(window));
+            Environment.SetEnvironmentVariable("HOME", realHome);
+            var start = new StartViewModel(Guid.NewGuid().ToString(), string.Empty);
+            start.Activator.Activate();
+            return start;
+        }
+
+        var start = Restart();
+        var first = Path.Combine(home, "first.ccf");
+        var second = Path.Combine(home, "second.ccf");
+        File.WriteAllText(first, string.Empty);
+        File.WriteAllText(second, string.Empty);
+        Locator.Current.GetService<IFileService>()!.AddRecent(first);
+        Locator.Current.GetService<IFileService>()!.AddRecent(second);
+        WaitUntil(() => start.RecentFiles!.Count == 2);
+        Assert.Equal(new[] { second, first }, start.RecentFiles!.Select(x => x.Path));
+
+        start.TogglePinCommand!.Execute(start.RecentFiles![1]).Subscribe();
+        WaitUntil(() => start.PinnedFiles!.Count == 1);
+        start.TogglePinCommand!.Execute(start.PinnedFiles![0]).Subscribe();
+        WaitUntil(() => start.PinnedFiles!.Count == 0);
+        start.TogglePinCommand!.Execute(start.RecentFiles![1]).Subscribe();
+        WaitUntil(() => start.PinnedFiles!.Count == 1);
+        // Removing from the recent list leaves the pin.
+        start.RemoveFileCommand!.Execute(start.RecentFiles![1]).Subscribe();
+        WaitUntil(() => start.RecentFiles!.Count == 1);
+
+        start = Restart();
+        WaitUntil(() => start.RecentFiles!.Count == 1 && start.PinnedFiles!.Count == 1);
+        Assert.Equal((second, first), (start.RecentFiles![0].Path, start.PinnedFiles![0].Path));
+        window.Close();
+        Directory.Delete(home, true);
     }
 }
