@@ -19,3 +19,17 @@ public class AppTestBuilder
         .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false })
         .UseReactiveUI();
 }
+
+/// <summary>
+/// The app keeps its recent files, logs and caches under the user's home folder: the tests get a home of their own.
+/// </summary>
+internal static class TestHome
+{
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Init()
+    {
+        var home = Directory.CreateTempSubdirectory("customizer-tests-home").FullName;
+        Environment.SetEnvironmentVariable("HOME", home);
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => Directory.Delete(home, true);
+    }
+}
