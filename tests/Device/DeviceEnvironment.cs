@@ -2,6 +2,7 @@ using System.Diagnostics;
 using customizerDriversLib.Entry;
 using customizerDriversLib.Entry.Commands.Ascii;
 using customizerDriversLib.Interop.Windows;
+using customizerDriversLib.Protocol.Responses;
 using customizerDriversLib.Protocol.Responses.Errors;
 using Xunit;
 
@@ -65,6 +66,28 @@ public sealed class DeviceEnvironment
         {
             await Detach(controller);
             throw;
+        }
+    }
+
+    /// <summary>The firmware version the controller identifies itself with, once it answers (it restarts after DFU).</summary>
+    public async Task<string> FirmwareVersion(Controller controller)
+    {
+        for (var attempt = 0; ; attempt++)
+        {
+            var idn = await Driver.ExecuteCommand(controller.DeviceId, null, 0, new IdnAsciiCmd()).WaitAsync(Timeout);
+            if (idn is IdnAsciiResp || attempt == 3)
+                return Assert.IsType<IdnAsciiResp>(idn).FirmwareVersion.Value!;
+        }
+    }
+
+    /// <summary>Waits up to a minute for an app page to get where <paramref name="done"/> says.</summary>
+    public static async Task Until(Func<bool> done, string what)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), what);
+            await Task.Delay(50);
         }
     }
 

@@ -62,17 +62,6 @@ public class DfuTests
         return set!;
     }
 
-    /// <summary>The firmware version the controller identifies itself with, once it answers (it restarts after DFU).</summary>
-    private async Task<string> FirmwareVersion(DeviceEnvironment.Controller controller)
-    {
-        for (var attempt = 0; ; attempt++)
-        {
-            var idn = await _env.Driver.ExecuteCommand(controller.DeviceId, null, 0, new IdnAsciiCmd()).WaitAsync(DeviceEnvironment.Timeout);
-            if (idn is IdnAsciiResp || attempt == 3)
-                return Assert.IsType<IdnAsciiResp>(idn).FirmwareVersion.Value!;
-        }
-    }
-
     [Fact]
     public async Task Program_ImageOfTheControllersPlatform_ControllerComesBackWithItsVersion()
     {
@@ -86,7 +75,7 @@ public class DfuTests
                 .ToTask().WaitAsync(TimeSpan.FromSeconds(60), TestContext.Current.CancellationToken);
 
             Assert.False(failed);
-            Assert.Equal("1.3.1", await FirmwareVersion(controller));
+            Assert.Equal("1.3.1", await _env.FirmwareVersion(controller));
         }
         finally
         {
@@ -108,7 +97,7 @@ public class DfuTests
 
             Assert.True(failed);
             Assert.False(Directory.Exists(controller.DfuDir) && Directory.EnumerateFiles(controller.DfuDir, "*.dfu").Any());
-            Assert.Equal("1.3.0", await FirmwareVersion(controller));
+            Assert.Equal("1.3.0", await _env.FirmwareVersion(controller));
         }
         finally
         {

@@ -191,11 +191,11 @@ public class ConfigurationJobTests
         view.SearchBox.Focus();
         Avalonia.Headless.HeadlessWindowExtensions.KeyTextInput(window, "idle t");
         var list = WaitFor(() => view.SearchBox.IsDropDownOpen
-            ? Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(view.SearchBox.FindDescendantOfType<Avalonia.Controls.Primitives.Popup>()!.Child!)
+            ? view.SearchBox.FindDescendantOfType<Avalonia.Controls.Primitives.Popup>()!.Child!.GetVisualDescendants()
                 .OfType<Avalonia.Controls.ListBox>().FirstOrDefault(x => x.ItemCount > 0)
             : null);
         // Each suggestion shows the parameter and, under it, its menu.
-        var texts = WaitFor(() => Avalonia.VisualTree.VisualExtensions.GetVisualDescendants(list)
+        var texts = WaitFor(() => list.GetVisualDescendants()
             .OfType<Avalonia.Controls.TextBlock>().Select(x => x.Text).Where(x => !string.IsNullOrEmpty(x)).ToList() is { Count: > 0 } t ? t : null);
         Assert.Equal(new[] { "Idle timeout", "System" }, texts);
 

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Reactive.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -41,16 +40,6 @@ public class DevicePagesTests
         _screen = new ViewLocatorService(_contract);
     }
 
-    private static async Task Until(Func<bool> done, string what)
-    {
-        var watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(60), what);
-            await Task.Delay(50);
-        }
-    }
-
     private async Task Write(DeviceEnvironment.Controller controller, string data)
     {
         var response = await _env.Driver.ExecuteCommand(controller.DeviceId, Access, Access,
@@ -72,7 +61,7 @@ public class DevicePagesTests
         var import = new ImportConfigViewModel(_contract);
         await _screen.Router.Navigate.Execute(import);
         import.Activator.Activate();
-        await Until(() => import.DeviceCollection?.Any(x => x.Device.DeviceId == controller.DeviceId) == true, "The device is not listed.");
+        await DeviceEnvironment.Until(() => import.DeviceCollection?.Any(x => x.Device.DeviceId == controller.DeviceId) == true, "The device is not listed.");
         return import;
     }
 
@@ -88,7 +77,7 @@ public class DevicePagesTests
             var import = await OpenRead(controller);
 
             import.ProductSelected(import.DeviceCollection.First(x => x.Device.DeviceId == controller.DeviceId));
-            await Until(() => _screen.Router.GetCurrentViewModel() is EditConfigViewModel || import.ImportInfoOpen, "The read did not end.");
+            await DeviceEnvironment.Until(() => _screen.Router.GetCurrentViewModel() is EditConfigViewModel || import.ImportInfoOpen, "The read did not end.");
 
             var edit = Assert.IsType<EditConfigViewModel>(_screen.Router.GetCurrentViewModel());
             Assert.Equal((ProductId.PririLio200, FirmwareVersion.Parse("1.3")), (edit.Product.Id, edit.Product.CurrentVersion));
@@ -120,12 +109,12 @@ public class DevicePagesTests
             await edit.ExportCommand.Execute();
             var export = Assert.IsType<ExportConfigViewModel>(_screen.Router.GetCurrentViewModel());
             export.Activator.Activate();
-            await Until(() => export.DeviceCollection?.Any(x => x.Device.DeviceId == controller.DeviceId) == true, "The device is not listed.");
+            await DeviceEnvironment.Until(() => export.DeviceCollection?.Any(x => x.Device.DeviceId == controller.DeviceId) == true, "The device is not listed.");
             var item = export.DeviceCollection.First(x => x.Device.DeviceId == controller.DeviceId);
             Assert.True(item.CanExport, item.DisabledReason);
 
             export.ProductSelected(item);
-            await Until(() => export.ExportInfoOpen, "The write did not end.");
+            await DeviceEnvironment.Until(() => export.ExportInfoOpen, "The write did not end.");
 
             Assert.True(export.ExportSucceeded, export.ExportInfoMessage);
             var read = await Read(controller, 1, 12, 20);
@@ -152,7 +141,7 @@ public class DevicePagesTests
             var alerts = new List<AlertViewModel>();
             export.ShowAlert.RegisterHandler(x => { alerts.Add(x.Input); x.SetOutput(FAContentDialogResult.None); });
             export.Activator.Activate();
-            await Until(() => export.DeviceCollection?.Any(x => x.Device.DeviceId == controller.DeviceId) == true, "The device is not listed.");
+            await DeviceEnvironment.Until(() => export.DeviceCollection?.Any(x => x.Device.DeviceId == controller.DeviceId) == true, "The device is not listed.");
             var item = export.DeviceCollection.First(x => x.Device.DeviceId == controller.DeviceId);
 
             export.ProductSelected(item);
@@ -178,7 +167,7 @@ public class DevicePagesTests
             File.WriteAllText(controller.BusyFile, "1000");
 
             import.ProductSelected(item);
-            await Until(() => import.ImportInfoOpen, "The read did not end.");
+            await DeviceEnvironment.Until(() => import.ImportInfoOpen, "The read did not end.");
 
             Assert.Equal("Read Failed", import.ImportInfoTitle);
             Assert.False(import.IsImporting);
@@ -186,7 +175,7 @@ public class DevicePagesTests
 
             File.WriteAllText(controller.BusyFile, "0");
             import.ProductSelected(item);
-            await Until(() => _screen.Router.GetCurrentViewModel() is EditConfigViewModel || import.ImportInfoOpen && !import.IsImporting, "The read did not end.");
+            await DeviceEnvironment.Until(() => _screen.Router.GetCurrentViewModel() is EditConfigViewModel || import.ImportInfoOpen && !import.IsImporting, "The read did not end.");
             Assert.IsType<EditConfigViewModel>(_screen.Router.GetCurrentViewModel());
         }
         finally
@@ -206,7 +195,7 @@ public class DevicePagesTests
         var unplugged = _env.Detach(controller);
         import.ProductSelected(item);
         await unplugged;
-        await Until(() => import.ImportInfoOpen, "The read did not end.");
+        await DeviceEnvironment.Until(() => import.ImportInfoOpen, "The read did not end.");
 
         Assert.Equal("Read Failed", import.ImportInfoTitle);
         Assert.False(import.IsImporting);

@@ -1,12 +1,9 @@
-using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using Avalonia.Headless.XUnit;
 using Customizer.Interfaces;
 using Customizer.Services;
 using Customizer.Tests.Devices;
 using Customizer.ViewModels.Home;
-using customizerDriversLib.Entry.Commands.Ascii;
-using customizerDriversLib.Protocol.Responses;
 using FluentAvalonia.UI.Controls;
 using Generated;
 using Splat;
@@ -33,20 +30,10 @@ public class FirmwareUpdateTests
 
     private static string Here([CallerFilePath] string path = "") => Path.GetDirectoryName(path)!;
 
-    private static async Task Until(Func<bool> done, string what)
-    {
-        var watch = Stopwatch.StartNew();
-        while (!done())
-        {
-            Assert.True(watch.Elapsed < TimeSpan.FromSeconds(90), what);
-            await Task.Delay(50);
-        }
-    }
-
     private static async Task<bool> Update(FirmwareUpdateViewModel page, int deviceId, string file)
     {
         page.UpdateInvoke(new FirmwareUpdateMenuItem(Platform.TgMini, deviceId, Path.GetFileName(file), file));
-        await Until(() => page.UpdateInfoOpen, "The update did not end.");
+        await DeviceEnvironment.Until(() => page.UpdateInfoOpen, "The update did not end.");
         return page.UpdateSucceeded;
     }
 
@@ -59,7 +46,7 @@ public class FirmwareUpdateTests
             var page = new FirmwareUpdateViewModel(_contract);
             page.ShowAlert.RegisterHandler(alert => alert.SetOutput(FAContentDialogResult.Primary));
             using var activation = page.Activator.Activate();
-            await Until(() => page.DeviceCollection?.Any(x => x.Device.DeviceId == controller.DeviceId) == true, "The controller is not listed.");
+            await DeviceEnvironment.Until(() => page.DeviceCollection?.Any(x => x.Device.DeviceId == controller.DeviceId) == true, "The controller is not listed.");
 
             // A platform the product data does not know: refused before anything is written.
             Assert.False(await Update(page, controller.DeviceId, Path.Combine(Here(), "OtherPlatform-1.3.0.hex")));
@@ -67,10 +54,7 @@ public class FirmwareUpdateTests
 
             Assert.True(await Update(page, controller.DeviceId, Path.Combine(Here(), "TgMini", "PririLio200-1.3.0.hex")));
             // The controller restarts with the file's firmware.
-            IResponse idn;
-            for (var attempt = 0; (idn = await _env.Driver.ExecuteCommand(controller.DeviceId, null, 0, new IdnAsciiCmd())
-                     .WaitAsync(DeviceEnvironment.Timeout)) is not IdnAsciiResp && attempt < 3; attempt++) { }
-            Assert.Equal("1.3.0", Assert.IsType<IdnAsciiResp>(idn).FirmwareVersion.Value);
+            Assert.Equal("1.3.0", await _env.FirmwareVersion(controller));
         }
         finally
         {
