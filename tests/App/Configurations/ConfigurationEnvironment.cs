@@ -7,6 +7,7 @@ using Customizer.Interfaces;
 using Customizer.Services;
 using Splat;
 using Customizer.Models;
+using Customizer.ViewModels.Home;
 using Xunit;
 
 namespace Customizer.Tests.App.Configurations;
@@ -40,6 +41,22 @@ internal static class ConfigurationEnvironment
     }
 
     public static void WaitUntil(Func<bool> condition) => WaitFor(() => condition() ? new object() : null);
+
+    /// <summary>The editors' page of a menu, as selecting it in the edit page's tree shows it.</summary>
+    public static EditControlsViewModel Page(EditConfigViewModel vm, string menu)
+    {
+        vm.SelectedMenu = vm.NavigationItems.GetNodes().First(x => x.Content == menu);
+        return vm.SelectedViewModel;
+    }
+
+    /// <summary>A parameter's editor on a page, activated as its view activates it.</summary>
+    public static T Editor<T>(EditControlsViewModel page, string key) where T : Customizer.ViewModels.ParameterViewModelBase
+    {
+        var editor = page.Controls.OfType<T>().First(x => x.Key == key);
+        editor.Activator.Activate();
+        editor.OnRefresh();
+        return editor;
+    }
 }
 
 /// <summary>

@@ -30,20 +30,6 @@ public class ConfigurationJobTests
         return product;
     }
 
-    private static EditControlsViewModel Page(EditConfigViewModel vm, string menu)
-    {
-        vm.SelectedMenu = vm.NavigationItems.GetNodes().First(x => x.Content == menu);
-        return vm.SelectedViewModel;
-    }
-
-    private static T Editor<T>(EditControlsViewModel page, string key) where T : Customizer.ViewModels.ParameterViewModelBase
-    {
-        var editor = page.Controls.OfType<T>().First(x => x.Key == key);
-        editor.Activator.Activate();
-        editor.OnRefresh();
-        return editor;
-    }
-
     [AvaloniaFact]
     public void NewOpensAnEditorForTheChosenProductWithItsDefaults()
     {
@@ -96,11 +82,23 @@ public class ConfigurationJobTests
     {
         var vm = new EditConfigViewModel(NewCp500(), "cfg-rules");
         var engine = Page(vm, "Engine");
+        double Speed(string key) => (double)vm.Product.GetParameter(key).ValueScaled;
+
+        // Minimum speed only notifies idle, whose validator keeps it at or above the minimum.
+        Editor<NumericUpDownViewModel>(engine, "NV_RPM_MIN").InternalValue = 1000;
+        Assert.Equal((1000d, 1000d), (Speed("NV_RPM_MIN"), Speed("NV_RPM_IDLE")));
 
         // Idle speed above the run speed is refused by its validator: it stops at the run speed.
         var idle = Editor<NumericUpDownViewModel>(engine, "NV_RPM_IDLE");
         idle.InternalValue = 3000;
-        Assert.Equal(1800d, (double)vm.Product.GetParameter("NV_RPM_IDLE").ValueScaled);
+        Assert.Equal(1800d, Speed("NV_RPM_IDLE"));
+
+        // Maximum speed below the run speed pulls run down, and run pulls idle; a later edit still reaches the model.
+        var max = Editor<NumericUpDownViewModel>(engine, "NV_RPM_MAX");
+        max.InternalValue = 1500;
+        Assert.Equal((1500d, 1500d, 1500d), (Speed("NV_RPM_MAX"), Speed("NV_RPM_RUN"), Speed("NV_RPM_IDLE")));
+        max.InternalValue = 2900;
+        Assert.Equal((2900d, 1500d), (Speed("NV_RPM_MAX"), Speed("NV_RPM_RUN")));
 
         // A dropdown stores the value of the chosen item of its value map.
         var system = Page(vm, "System");

@@ -8,6 +8,7 @@ using Customizer.Services;
 using Customizer.Tests.Devices;
 using Customizer.ViewModels.Control;
 using Customizer.ViewModels.Home;
+using Customizer.ViewModels.Parameter;
 using customizerDriversLib.Entry;
 using customizerDriversLib.Entry.Commands;
 using customizerDriversLib.Protocol.Responses.Errors;
@@ -16,6 +17,7 @@ using Generated;
 using ReactiveUI;
 using Splat;
 using Xunit;
+using static Customizer.Tests.App.Configurations.ConfigurationEnvironment;
 
 namespace Customizer.Tests.App.Device;
 
@@ -105,6 +107,7 @@ public class DevicePagesTests
             product.GetParameter("SITE_NAME").ValueScaled = "North pump";
             var edit = new EditConfigViewModel(product, _contract);
             await _screen.Router.Navigate.Execute(edit);
+            Editor<NumericUpDownViewModel>(Page(edit, "Engine"), "NV_RPM_MIN").InternalValue = 750;
 
             await edit.ExportCommand.Execute();
             var export = Assert.IsType<ExportConfigViewModel>(_screen.Router.GetCurrentViewModel());
@@ -117,8 +120,8 @@ public class DevicePagesTests
             await DeviceEnvironment.Until(() => export.ExportInfoOpen, "The write did not end.");
 
             Assert.True(export.ExportSucceeded, export.ExportInfoMessage);
-            var read = await Read(controller, 1, 12, 20);
-            Assert.Equal((0u, 1000u, "North pump"), (read[1].GetUInt32(), read[12].GetUInt32(), read[20].GetString()));
+            var read = await Read(controller, 1, 11, 12, 20);
+            Assert.Equal((0u, 750u, 1000u, "North pump"), (read[1].GetUInt32(), read[11].GetUInt32(), read[12].GetUInt32(), read[20].GetString()));
             await export.BackCommand.Execute();
             Assert.Same(edit, _screen.Router.GetCurrentViewModel());
         }

@@ -102,18 +102,11 @@ public class ProductHostViewModelBase : RoutingViewModelBase, IProductHost
     public void RequestRefresh() => _refreshRequested.OnNext(System.Reactive.Unit.Default);
 
     /// <summary>
-    /// Runs the parameter's validators on the current data, then refreshes the parameter view models.
+    /// Runs the parameter's validators and those of the parameters they notify, then refreshes the parameter view models.
     /// </summary>
     public void VerifyAndRefresh(global::Generated.Parameter parameter)
     {
-        if (parameter.Validators is { } validators)
-        {
-            foreach (var validator in validators)
-            {
-                validator.Invoke(CurrentData, parameter.Key);
-            }
-        }
-
+        Product.Verify(parameter);
         RequestRefresh();
     }
 }
