@@ -136,6 +136,11 @@ public class TabsTests(DeviceEnvironment devices) : IDisposable
         home.RemoveTab(home.TabItems[0]);
         WaitFor(() => home.TabItems.Count == 1);
         Assert.False(home.CanCloseTabs);
+
+        // A tab added after a close (its container comes from a closed tab) shows its Start page too
+        home.AddTabCommand.Execute().Subscribe();
+        WaitFor(() => home.TabItems.Count == 2 && Page(home.TabItems[1]) is StartViewModel);
+        WaitFor(() => window.GetVisualDescendants().OfType<StartView>().Any(v => v.ViewModel == Page(home.TabItems[1])));
         Dismiss(window);
     }
 
