@@ -107,7 +107,7 @@ public partial class App : Application
                     // Send a file path to tell the other instance to open this file in a new tab before exiting this instance
                     if (!string.IsNullOrEmpty(OpenWithFile))
                     {
-                        SendOpenFileToActiveWindow(OpenWithFile);
+                        SendOpenFileToActiveWindow(Path.GetFullPath(OpenWithFile)); // the first instance runs in another folder
                     }
 
                     Environment.Exit(0);

@@ -2,6 +2,7 @@ using System.IO.Pipes;
 using System.Reflection;
 using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
@@ -65,6 +66,8 @@ public class TabsTests(DeviceEnvironment devices) : IDisposable
             Locator.CurrentMutable.RegisterConstant<ISimulatorService>(new SimulatorService());
 
         var window = new MainWindow();
+        if (Application.Current!.ApplicationLifetime is ClassicDesktopStyleApplicationLifetime desktop)
+            desktop.MainWindow = window;
         window.Show();
         HomeView? home = null;
         WaitFor(() => (home = window.GetVisualDescendants().OfType<HomeView>().FirstOrDefault()) is { ViewModel: not null });
@@ -155,6 +158,30 @@ public class TabsTests(DeviceEnvironment devices) : IDisposable
         WaitFor(() => ShowsFile(home.TabItems.Single(), "pump"));
         Assert.Equal(string.Empty, global::Customizer.App.OpenWithFile);
         Dismiss(window);
+    }
+
+    [AvaloniaFact]
+    public void CommandLineFileThatIsMissingShowsTheAlert()
+    {
+        global::Customizer.App.OpenWithFile = Path.Combine(_folder, "missing.ccf");
+        // The alert dialog shows over the main window of a desktop lifetime, as App runs in one (the headless test
+        // app has none, and takes none after its start but this way)
+        var lifetime = typeof(Application).GetField("_applicationLifetime", BindingFlags.NonPublic | BindingFlags.Instance)!;
+        lifetime.SetValue(Application.Current, new ClassicDesktopStyleApplicationLifetime { ShutdownMode = ShutdownMode.OnExplicitShutdown });
+        var (window, home) = ShowMainWindow();
+        try
+        {
+            FAContentDialog? alert = null;
+            WaitFor(() => (alert = window.GetVisualDescendants().OfType<FAContentDialog>().FirstOrDefault()) != null);
+            Assert.Equal(("Failed to Open Configuration", "Could not find the file to open."), (alert!.Title, alert.Content));
+            alert.Hide();
+            Assert.IsType<StartViewModel>(Page(home.TabItems.Single()));
+        }
+        finally
+        {
+            lifetime.SetValue(Application.Current, null);
+            Dismiss(window);
+        }
     }
 
     [AvaloniaFact]

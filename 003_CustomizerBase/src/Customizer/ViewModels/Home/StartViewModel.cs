@@ -326,6 +326,7 @@ public sealed class StartViewModel : RoutingViewModelBase
             {
                 MainThreadScheduler.ScheduleAsync(async (s, ct) =>
                     {
+                        await Task.Yield(); // after the view's activation has registered its alert handler
                         await OpenConfigurationFile(_openWithPath!);
                         _openWithPath = string.Empty;
                     });
