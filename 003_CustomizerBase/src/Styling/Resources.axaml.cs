@@ -36,32 +36,32 @@ namespace Customizer.Base.Styling
 
             var allowClick = new Style(x => x.Nesting().Class(":allowClick"));
 
-            var pointerOver = new Style(x => x.Nesting().Class(":pointerover").Template().OfType<FABorder>().Name("Root"));
-            pointerOver.Setters.Add(new Setter(FABorder.BackgroundProperty, new DynamicResourceExtension("ControlFillColorSecondaryBrush")));
-            pointerOver.Setters.Add(new Setter(FABorder.BorderBrushProperty, new DynamicResourceExtension("ControlStrokeColorDefaultBrush")));
+            var pointerOver = new Style(x => x.Nesting().Class(":pointerover").Template().OfType<Border>().Name("Root"));
+            pointerOver.Setters.Add(new Setter(Border.BackgroundProperty, new DynamicResourceExtension("ControlFillColorSecondaryBrush")));
+            pointerOver.Setters.Add(new Setter(Border.BorderBrushProperty, new DynamicResourceExtension("ControlStrokeColorDefaultBrush")));
             allowClick.Children.Add(pointerOver);
 
-            var pressed = new Style(x => x.Nesting().Class(":pressed").Template().OfType<FABorder>().Name("Root"));
-            pressed.Setters.Add(new Setter(FABorder.BackgroundProperty, new DynamicResourceExtension("ControlFillColorTertiaryBrush")));
-            pressed.Setters.Add(new Setter(FABorder.BorderBrushProperty, new DynamicResourceExtension("ControlStrokeColorDefaultBrush")));
+            var pressed = new Style(x => x.Nesting().Class(":pressed").Template().OfType<Border>().Name("Root"));
+            pressed.Setters.Add(new Setter(Border.BackgroundProperty, new DynamicResourceExtension("ControlFillColorTertiaryBrush")));
+            pressed.Setters.Add(new Setter(Border.BorderBrushProperty, new DynamicResourceExtension("ControlStrokeColorDefaultBrush")));
             pressed.Setters.Add(new Setter(TextElement.ForegroundProperty, new DynamicResourceExtension("TextFillColorSecondaryBrush")));
             allowClick.Children.Add(pressed);
 
             theme.Children.Add(allowClick);
 
-            var disabled = new Style(x => x.Nesting().Class(":disabled").Template().OfType<FABorder>().Name("Root"));
-            disabled.Setters.Add(new Setter(FABorder.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent)));
-            disabled.Setters.Add(new Setter(FABorder.BorderBrushProperty, new ImmutableSolidColorBrush(Colors.Transparent)));
+            var disabled = new Style(x => x.Nesting().Class(":disabled").Template().OfType<Border>().Name("Root"));
+            disabled.Setters.Add(new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent)));
+            disabled.Setters.Add(new Setter(Border.BorderBrushProperty, new ImmutableSolidColorBrush(Colors.Transparent)));
             disabled.Setters.Add(new Setter(TextElement.ForegroundProperty, new DynamicResourceExtension("TextFillColorDisabledBrush")));
             theme.Children.Add(disabled);
 
             var isChecked = new Style(x => x.Nesting().Class(":checked"));
-            var checkedChevron = new Style(x => x.Nesting().Template().OfType<SymbolIcon>().Name("ExpandCollapseChevron"));
+            var checkedChevron = new Style(x => x.Nesting().Template().OfType<FASymbolIcon>().Name("ExpandCollapseChevron"));
             checkedChevron.Setters.Add(new Setter(Avalonia.Visual.RenderTransformProperty, TransformOperations.Parse("rotate(180deg)")));
             isChecked.Children.Add(checkedChevron);
             theme.Children.Add(isChecked);
 
-            var notEmpty = new Style(x => x.Nesting().Not(y => y.Class(":empty")).Template().OfType<SymbolIcon>().Name("ExpandCollapseChevron"));
+            var notEmpty = new Style(x => x.Nesting().Not(y => y.Class(":empty")).Template().OfType<FASymbolIcon>().Name("ExpandCollapseChevron"));
             notEmpty.Setters.Add(new Setter(Avalonia.Visual.IsVisibleProperty, true));
             theme.Children.Add(notEmpty);
 
@@ -70,21 +70,21 @@ namespace Customizer.Base.Styling
 
         private static Control BuildTemplate(ToggleButton control, INameScope scope)
         {
-            var border = new FABorder
+            var border = new Border
             {
                 Name = "Root"
             };
             scope.Register("Root", border);
 
-            border.Bind(FABorder.BackgroundProperty, new TemplateBinding(TemplatedControl.BackgroundProperty));
-            border.Bind(FABorder.BorderBrushProperty, new TemplateBinding(TemplatedControl.BorderBrushProperty));
-            border.Bind(FABorder.BorderThicknessProperty, new TemplateBinding(TemplatedControl.BorderThicknessProperty));
-            border.Bind(FABorder.CornerRadiusProperty, new TemplateBinding(TemplatedControl.CornerRadiusProperty));
+            border.Bind(Border.BackgroundProperty, new TemplateBinding(TemplatedControl.BackgroundProperty));
+            border.Bind(Border.BorderBrushProperty, new TemplateBinding(TemplatedControl.BorderBrushProperty));
+            border.Bind(Border.BorderThicknessProperty, new TemplateBinding(TemplatedControl.BorderThicknessProperty));
+            border.Bind(Border.CornerRadiusProperty, new TemplateBinding(TemplatedControl.CornerRadiusProperty));
             border.Bind(Decorator.PaddingProperty, new TemplateBinding(TemplatedControl.PaddingProperty));
             border.Transitions = new Transitions
             {
-                new BrushTransition { Duration = TimeSpan.FromMilliseconds(83), Property = FABorder.BackgroundProperty },
-                new BrushTransition { Duration = TimeSpan.FromMilliseconds(83), Property = FABorder.BorderBrushProperty }
+                new BrushTransition { Duration = TimeSpan.FromMilliseconds(83), Property = Border.BackgroundProperty },
+                new BrushTransition { Duration = TimeSpan.FromMilliseconds(83), Property = Border.BorderBrushProperty }
             };
 
             var grid = new Grid
@@ -97,10 +97,10 @@ namespace Customizer.Base.Styling
             presenter.Bind(ContentPresenter.ContentProperty, new TemplateBinding(ContentControl.ContentProperty));
             grid.Children.Add(presenter);
 
-            var chevron = new SymbolIcon
+            var chevron = new FASymbolIcon
             {
                 Name = "ExpandCollapseChevron",
-                Symbol = Symbol.ChevronDown,
+                Symbol = FASymbol.ChevronDown,
                 FontSize = 18,
                 RenderTransform = TransformOperations.Parse("none"),
                 IsVisible = false
