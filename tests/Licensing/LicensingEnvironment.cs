@@ -30,6 +30,13 @@ public sealed class LicensingEnvironment : IDisposable
 
     public string Folder { get; }
 
+    /// <summary>The code the user pool stand-in last mailed to the user for the purpose, as the person reads it.</summary>
+    public string ReadCode(string email, string purpose) =>
+        File.ReadLines(Path.Combine(Folder, "pool", "codes.txt"))
+            .Last(line => line.Contains($" {email} {purpose} code: "))
+            .Split(' ')
+            .Last();
+
     public void Dispose()
     {
         _licenseServer.Close();

@@ -42,13 +42,6 @@ public class AccountTests(LicensingEnvironment environment)
         return accountService;
     }
 
-    /// <summary>The code the user pool stand-in last mailed to the user for the purpose, as the person reads it.</summary>
-    private string ReadCode(string email, string purpose) =>
-        File.ReadLines(Path.Combine(environment.Folder, "pool", "codes.txt"))
-            .Last(line => line.Contains($" {email} {purpose} code: "))
-            .Split(' ')
-            .Last();
-
     private static async Task Until(Func<bool> condition)
     {
         for (var i = 0; i < 500 && !condition(); i++)
@@ -69,7 +62,7 @@ public class AccountTests(LicensingEnvironment environment)
     {
         var email = $"{Guid.NewGuid():N}@example.com";
         Assert.True(await accountService.CreateAccount(email, Password, name));
-        Assert.True(await accountService.VerifyAccount(email, ReadCode(email, "sign-up")));
+        Assert.True(await accountService.VerifyAccount(email, environment.ReadCode(email, "sign-up")));
         return email;
     }
 
@@ -112,7 +105,7 @@ public class AccountTests(LicensingEnvironment environment)
             await Until(() => login.MasterTransitionIndex == MasterSlide.CreateAccount);
             Assert.Equal(AccountInputSlide.Verify, login.CreateAccountTransitionIndex);
 
-            login.CreateAccountModel.VerifyCode = ReadCode(email, "sign-up");
+            login.CreateAccountModel.VerifyCode = environment.ReadCode(email, "sign-up");
             await login.VerifyCreateAccountCommand.Execute();
             await Until(() => login.MasterTransitionIndex == MasterSlide.Message);
             Assert.Equal("Account has been successfully created!", login.MessageSlideContent);
@@ -148,7 +141,7 @@ public class AccountTests(LicensingEnvironment environment)
         login.SignInAccountModel.Password = Password;
         await login.SignInManuallyCommand.Execute();
         await Until(() => login.MasterTransitionIndex == MasterSlide.SignIn && login.SignInTransitionIndex == AccountInputSlide.Verify);
-        login.SignInAccountModel.VerifyCode = ReadCode(email, "sign-up");
+        login.SignInAccountModel.VerifyCode = environment.ReadCode(email, "sign-up");
         await login.VerifySignInAccountCommand.Execute();
         await Until(() => login.MasterTransitionIndex == MasterSlide.Message);
         Assert.Equal("Account has been verified successfully and can be used to sign in!", login.MessageSlideContent);
@@ -165,7 +158,7 @@ public class AccountTests(LicensingEnvironment environment)
 
         await login.ForgotPasswordCommand.Execute();
         await Until(() => login.MasterTransitionIndex == MasterSlide.ForgotPassword);
-        login.ForgotPasswordModel.Code = ReadCode(email, "password");
+        login.ForgotPasswordModel.Code = environment.ReadCode(email, "password");
         login.ForgotPasswordModel.NewPassword = "Newer-789";
         login.ForgotPasswordModel.ConfirmNewPassword = "Newer-789";
         await login.TryUpdatePasswordCommand.Execute();
