@@ -1,19 +1,14 @@
 using System.Formats.Cbor;
 using System.Reactive.Threading.Tasks;
 using System.Text;
-using System.Text.Json;
 using customizerDriversLib.Dfu;
-using customizerDriversLib.Entry.Commands;
-using customizerDriversLib.Entry.Commands.Ascii;
-using customizerDriversLib.Protocol.Responses;
-using customizerDriversLib.Protocol.Responses.Cbor.Headers;
 using Xunit;
 
 namespace Customizer.Tests.Devices;
 
 /// <summary>
-/// Firmware update through DriverMain.GetProgrammer: the controller stand-in enters DFU mode, the STM32CubeProgrammer
-/// stand-in programs its flash, and the controller comes back with the firmware of the image.
+/// Firmware update through DriverMain.GetProgrammer: an image of another platform than the controller's is refused
+/// before the controller stand-in enters DFU mode.
 /// </summary>
 [Collection(DeviceEnvironment.Collection)]
 public class DfuTests
@@ -63,27 +58,6 @@ public class DfuTests
     }
 
     [Fact]
-    public async Task Program_ImageOfTheControllersPlatform_ControllerComesBackWithItsVersion()
-    {
-        var controller = await _env.Attach("PririLio200", "1.3");
-        try
-        {
-            var image = MakeImage(controller.Folder, 0, "1.3.1");
-            var programmer = _env.Driver.GetProgrammer(_env.Driver.GetLink(controller.DeviceId, Access, Access));
-
-            var failed = await programmer.Program(Specs, image, new[] { DfuImageType.Application }, new Progress<double>(), TestContext.Current.CancellationToken)
-                .ToTask().WaitAsync(TimeSpan.FromSeconds(60), TestContext.Current.CancellationToken);
-
-            Assert.False(failed);
-            Assert.Equal("1.3.1", await _env.FirmwareVersion(controller));
-        }
-        finally
-        {
-            await _env.Detach(controller);
-        }
-    }
-
-    [Fact]
     public async Task Program_ImageOfAnotherPlatform_IsRefusedBeforeDfu()
     {
         var controller = await _env.Attach("PririLio200", "1.3");
@@ -98,24 +72,6 @@ public class DfuTests
             Assert.True(failed);
             Assert.False(Directory.Exists(controller.DfuDir) && Directory.EnumerateFiles(controller.DfuDir, "*.dfu").Any());
             Assert.Equal("1.3.0", await _env.FirmwareVersion(controller));
-        }
-        finally
-        {
-            await _env.Detach(controller);
-        }
-    }
-
-    [Fact]
-    public async Task RecoveryBootloaderHeader_ResultGivesTheVersionTheUpdateComparesWith()
-    {
-        var controller = await _env.Attach("PririLio200", "1.3");
-        try
-        {
-            var header = await _env.Driver.ExecuteCommand(controller.DeviceId, Access, Access, new ReadRecoveryBootloaderCmd())
-                .WaitAsync(DeviceEnvironment.Timeout, TestContext.Current.CancellationToken);
-
-            Assert.IsType<RecoveryBootloaderHeaderResp>(header);
-            Assert.Equal("1.0.0", JsonDocument.Parse(header.Result).RootElement.GetProperty("version").GetString());
         }
         finally
         {

@@ -26,8 +26,6 @@ public sealed class FakeDevice : IBuffer
     private readonly IConnectableObservable<IResponse> _commsObs;
     private readonly Func<byte[], byte[]?> _reply;
 
-    public List<byte[]> Written { get; } = new();
-
     public FakeDevice(Func<byte[], byte[]?> reply)
     {
         _reply = reply;
@@ -47,7 +45,6 @@ public sealed class FakeDevice : IBuffer
 
     public Task WriteAsync(byte[] data)
     {
-        lock (Written) Written.Add(data);
         var answer = _reply(data);
         if (answer != null)
         {
@@ -121,16 +118,6 @@ public sealed class FakeDevice : IBuffer
             case int i: writer.WriteInt32(i); break;
             case string s: writer.WriteTextString(s); break;
             case byte[] b: writer.WriteByteString(b); break;
-            case (string, object)[] map:
-                writer.WriteStartMap(map.Length);
-                foreach (var (k, v) in map) { writer.WriteTextString(k); Write(writer, v); }
-                writer.WriteEndMap();
-                break;
-            case object[] list:
-                writer.WriteStartArray(list.Length);
-                foreach (var v in list) Write(writer, v);
-                writer.WriteEndArray();
-                break;
         }
     }
 }

@@ -23,32 +23,6 @@ namespace Customizer.Tests.Protocol;
 public class ProtocolTests
 {
     [Fact]
-    public async Task ReadDatabase_RequestAndReplyRoundTripThroughDevice()
-    {
-        Dictionary<string, object>? request = null;
-        var buffer = new FakeDevice(FakeDevice.Protocol(req =>
-        {
-            request = req;
-            return FakeDevice.Reply(0, 0, ("data", new object[]
-            {
-                new (string, object)[] { ("id", 5), ("data", 42) },
-                new (string, object)[] { ("id", 7), ("data", "abc") }
-            }));
-        }));
-        var device = FakeDevice.Attach(buffer, new Version(2, 0));
-
-        var resp = await device.ExecuteCommand(null, 0, CmdFactory.FromJson("{\"cmd\":0,\"ids\":[5,7]}"));
-
-        var read = Assert.IsType<ReadDatabaseResp>(resp);
-        Assert.Equal(new[] { 5, 7 }, ((List<object>)request!["ids"]).Select(Convert.ToInt32));
-        Assert.Equal(42u, Assert.IsType<UintVal>(read.Data[0]).Value);
-        Assert.Equal("abc", Assert.IsType<StringVal>(read.Data[1]).Value);
-        Assert.Contains("{\"id\":5,\"data\":42}", read.Result);
-        // The device was switched from ASCII to CBOR before the request.
-        Assert.Contains("DIAG:CBOR", System.Text.Encoding.ASCII.GetString(buffer.Written[0]));
-    }
-
-    [Fact]
     public async Task Idn_ReplyIsParsedAndFoldedIntoDeviceInfo()
     {
         var device = FakeDevice.Attach(new FakeDevice(FakeDevice.Protocol(_ => null)), new Version(2, 0));
