@@ -11,6 +11,7 @@ using Customizer.Interfaces;
 using Customizer.Models;
 using Customizer.Services;
 using Customizer.Tests.Devices;
+using Customizer.Tests.Licensing;
 using Customizer.ViewModels;
 using Customizer.ViewModels.Simulator;
 using Customizer.Views;
@@ -37,14 +38,16 @@ public sealed class SimulatorTests : IDisposable
     private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(20);
 
     private readonly DeviceEnvironment _env;
+    private readonly LicensingEnvironment _licensing;
     private readonly SimulatorService _service = new();
     private readonly ReplaySubject<Product> _product = new(1);
     private readonly ReplaySubject<(IDeviceLink?, bool)> _device = new(1);
     private readonly Product _defaults = DefaultProduct();
 
-    public SimulatorTests(DeviceEnvironment env)
+    public SimulatorTests(DeviceEnvironment env, LicensingEnvironment licensing)
     {
         _env = env;
+        _licensing = licensing;
         Locator.CurrentMutable.RegisterConstant<ISimulatorService>(_service);
     }
 
@@ -298,12 +301,19 @@ public sealed class SimulatorTests : IDisposable
             Assert.False(await simulator.ToggleSimulatingCommand.CanExecute.FirstAsync());
             Assert.True(view.SignInBar!.IsOpen);
 
-            // Signed in, without a licence (the licence server stand-in refuses every one).
-            account.AccountData.IsLoggedIn = true;
-            await account.RefreshActiveLicense();
+            // Signed in through the account service as the login window does, without a licence: the licence server
+            // stand-in is asked and refuses every one.
+            const string password = "Secret-123";
+            var email = $"{Guid.NewGuid():N}@example.com";
+            Assert.True(await account.CreateAccount(email, password, "Simulator user"));
+            Assert.True(await account.VerifyAccount(email, _licensing.ReadCode(email, "sign-up")));
+            Assert.True(await account.LoginWithCredentials(email, password));
+            account.SetIsLoggedIn(true);
+            Assert.True(await account.RefreshActiveLicense());
             account.RefreshLicenseStatuses(DateTimeOffset.UtcNow.ToUnixTimeSeconds());
             await Task.Delay(200);
 
+            Assert.True(simulator.IsLoggedIn);
             Assert.NotEqual(LicenseState.Valid, simulator.CurrentLicenseState);
             Assert.NotEqual(LicenseState.Expiring, simulator.CurrentLicenseState);
             Assert.False(await simulator.ToggleSimulatingCommand.CanExecute.FirstAsync());
