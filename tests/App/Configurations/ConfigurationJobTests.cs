@@ -114,6 +114,35 @@ public class ConfigurationJobTests
     }
 
     [AvaloniaFact]
+    public void TypedDropdownInputIsTakenWhenCommittedAndOnlyInItsRange()
+    {
+        var vm = new EditConfigViewModel(NewCp500(), "cfg-input");
+        var view = new DropdownInputView { ViewModel = Page(vm, "Engine").Controls.OfType<DropdownInputViewModel>().Single() };
+        var window = new Avalonia.Controls.Window { Content = view };
+        window.Show();
+        uint Teeth() => (uint)vm.Product.GetParameter("SPEED_SOURCE_TEETH").ValueRaw;
+        WaitUntil(() => view.ComboBox.Text == "110");
+
+        // Typed keystroke by keystroke, then committed with Enter
+        void Type(string text)
+        {
+            view.ComboBox.Focus();
+            foreach (var key in text)
+                Avalonia.Headless.HeadlessWindowExtensions.KeyTextInput(window, key.ToString());
+            Avalonia.Headless.HeadlessWindowExtensions.KeyPress(window, Avalonia.Input.Key.Enter,
+                Avalonia.Input.RawInputModifiers.None, Avalonia.Input.PhysicalKey.Enter, null);
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        }
+
+        // Above the range (1-400): refused whole, the box shows the held value again.
+        Type("500");
+        Assert.Equal((110u, "110"), (Teeth(), view.ComboBox.Text));
+        Type("250");
+        Assert.Equal(250u, Teeth());
+        window.Close();
+    }
+
+    [AvaloniaFact]
     public void TargetVersionListsTheDifferencesAndAppliesThemOnlyWhenConfirmed()
     {
         var vm = new EditConfigViewModel(NewCp500(), "cfg-version");
