@@ -1,6 +1,7 @@
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;
+using System.Text.Json.Nodes;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
@@ -227,6 +228,43 @@ public class AccountTests(LicensingEnvironment environment)
         Assert.Equal("Not signed in", main.AccountName);
         Helpers.LoadData();
         Assert.Null(Helpers.ActiveUserModel);
+    }
+
+    [AvaloniaFact]
+    public async Task MadeUpLicenceInTheCacheFileLeavesTheSimulatorLockedAfterRestart()
+    {
+        var accountService = NewSession();
+        var email = await CreateVerifiedAccount(accountService, "Mallory");
+        await SignInThroughMain(async login =>
+        {
+            login.SignInAccountModel.Email = email;
+            login.SignInAccountModel.Password = Password;
+            await login.SignInManuallyCommand.Execute();
+        });
+
+        // the cache file the run left beside the user, edited: an active licence the server never gave, read a minute ago
+        var cacheFile = Path.Combine(environment.Folder, "account", "account.json");
+        var cache = JsonNode.Parse(File.ReadAllText(cacheFile))!;
+        cache["System"]!["License"] = new JsonObject
+        {
+            ["LicenseId"] = "made-up",
+            ["IsActive"] = true,
+            ["ExpirationEpoch"] = DateTimeOffset.UtcNow.AddYears(1).ToUnixTimeSeconds()
+        };
+        cache["System"]!["LastOnlineEpoch"] = DateTimeOffset.UtcNow.AddMinutes(-1).ToUnixTimeSeconds();
+        File.WriteAllText(cacheFile, cache.ToJsonString());
+
+        // a restart with the refusing licence server
+        Helpers.ForgetCurrentUser();
+        Helpers.LoadData();
+        var restarted = new AccountService();
+        Locator.CurrentMutable.RegisterConstant(restarted);
+        var main = await SignInThroughMain(null);
+
+        Assert.True(main.LoggedIn);
+        Assert.Equal(LicenseState.Inactive, main.SimulatorLicenseState);
+        Assert.Equal(LicenseState.Inactive, restarted.AccountData.LicenseActivationState);
+        Assert.Null(Helpers.ActiveSystemModel.License);
     }
 
     [AvaloniaFact]
