@@ -1,7 +1,12 @@
+using Avalonia.Controls;
+using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
 using BeldaVan;
 using BeldaVan.Models;
+using Customizer.Models;
 using Customizer.ViewModels.Control;
+using Customizer.Views.Control;
 using Customizer.ViewModels.Parameter;
 using Generated;
 using Xunit;
@@ -20,6 +25,23 @@ public class EventConditionTests
         (string)product.Versions[product.CurrentVersion].Events.First(x => x.Key == "EVENT_LOW_OIL")
             .Properties!.First(x => x.Key == "cond").ValueScaled;
 
+    /// <summary>The row's variable search as the user works it: part of a name typed, a suggestion picked, Ok.</summary>
+    private static void PickVariableThroughSearch(JsonEditAndBlockViewModel row, string text, string title)
+    {
+        var view = new JsonEditAndBlockView { ViewModel = row };
+        var window = new Window { Content = view };
+        window.Show();
+        view.VariableSearchButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        WaitUntil(() => view.SearchBox.IsEffectivelyVisible);
+        view.SearchBox.Focus();
+        HeadlessWindowExtensions.KeyTextInput(window, text);
+        WaitUntil(() => view.SearchBox.IsDropDownOpen);
+        view.SearchBox.SelectedItem = view.SearchBox.ItemsSource!.OfType<AddressDataSearchModel>().Single(x => x.Title == title);
+        view.VariableSearchDialog.Hide("Ok");
+        WaitUntil(() => !view.VariableSearchDialog.IsEffectivelyVisible);
+        window.Close();
+    }
+
     [AvaloniaFact]
     public void ConditionOfOrBlocksOfAndRowsIsStoredAndReopens()
     {
@@ -36,7 +58,8 @@ public class EventConditionTests
         Run(first.AddAndCommand);
         var row = first.AndItems[1];
         activations.Add(row.Activator.Activate());
-        row.VariableIndex = IndexOf(row, "db(110)");
+        PickVariableThroughSearch(row, "coolant t", "Coolant temperature");
+        Assert.Equal("db(110)", row.Variables[row.VariableIndex].GetJsonValue());
         row.Operator = row.Operators.First(x => x.Value == ">");
         row.CompareValueType = row.CompareValueTypes[0];
         row.ValidateAndSetViewValue(95m);

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using System.Threading.Tasks;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
+using Customizer.Models;
 using Customizer.ViewModels.Control;
 using Generated;
 using ReactiveUI;
@@ -20,6 +23,7 @@ public partial class JsonEditAndBlockView : ViewBase<JsonEditAndBlockViewModel>
     public JsonEditAndBlockView()
     {
         InitializeComponent();
+        SearchBox.AsyncPopulator = (text, _) => Task.FromResult(Search(text ?? string.Empty).Cast<object>());
 
         this.WhenActivated(d =>
         {
@@ -87,6 +91,21 @@ public partial class JsonEditAndBlockView : ViewBase<JsonEditAndBlockViewModel>
             return;
 
         ViewModel.ValidateAndSetViewValue(values.ElementAtOrDefault(ValueDropdown.SelectedIndex));
+    }
+
+    private IEnumerable<AddressDataSearchModel> Search(string text) =>
+        (ViewModel?.SearchItems ?? [])
+        .Where(x => x.SearchTerms.Any(term => term.Contains(text, StringComparison.OrdinalIgnoreCase)))
+        .OrderBy(x => x.Title)
+        .ThenBy(x => x.SubTitle);
+
+    // The search dialog starts at the row's variable; Ok takes the chosen item, else the first that matches the text.
+    private async void VariableSearchButton_OnClick(object? sender, RoutedEventArgs e)
+    {
+        SearchBox.SelectedItem = ViewModel!.SearchItems[ViewModel.VariableIndex];
+        if (await VariableSearchDialog.ShowAsync(true) as string == "Ok" &&
+            (SearchBox.SelectedItem ?? Search(SearchBox.Text ?? string.Empty).FirstOrDefault()) is AddressDataSearchModel selected)
+            ViewModel.VariableIndex = selected.TargetIndex;
     }
 
     // The command is created with the view model, so the click takes the current one.
