@@ -196,38 +196,10 @@ public class AccountTests(LicensingEnvironment environment)
     }
 
     [AvaloniaFact]
-    public async Task SessionComesBackAfterRestartUntilSignedOut()
+    public async Task SessionComesBackAfterRestartWithoutACachedLicenceUntilSignedOut()
     {
         var accountService = NewSession();
         var email = await CreateVerifiedAccount(accountService, "Grace Hopper");
-        await SignInThroughMain(async login =>
-        {
-            login.SignInAccountModel.Email = email;
-            login.SignInAccountModel.Password = Password;
-            await login.SignInManuallyCommand.Execute();
-        });
-
-        // a restart: the user comes back from the account cache only
-        Helpers.ForgetCurrentUser();
-        Helpers.LoadData();
-        Locator.CurrentMutable.RegisterConstant(new AccountService());
-        var main = await SignInThroughMain(null);
-        Assert.True(main.LoggedIn);
-        Assert.Equal("Grace Hopper", main.AccountName);
-        Assert.Equal(email, main.AccountEmail);
-
-        await main.SignOutCommand.Execute();
-        Assert.False(main.LoggedIn);
-        Assert.Equal("Not signed in", main.AccountName);
-        Helpers.LoadData();
-        Assert.Null(Helpers.ActiveUserModel);
-    }
-
-    [AvaloniaFact]
-    public async Task MadeUpLicenceInTheCacheFileLeavesTheSimulatorLockedAfterRestart()
-    {
-        var accountService = NewSession();
-        var email = await CreateVerifiedAccount(accountService, "Mallory");
         await SignInThroughMain(async login =>
         {
             login.SignInAccountModel.Email = email;
@@ -247,17 +219,24 @@ public class AccountTests(LicensingEnvironment environment)
         cache["System"]!["LastOnlineEpoch"] = DateTimeOffset.UtcNow.AddMinutes(-1).ToUnixTimeSeconds();
         File.WriteAllText(cacheFile, cache.ToJsonString());
 
-        // a restart with the refusing licence server
+        // a restart: the user comes back from the account cache only, the licence only from the (refusing) server
         Helpers.ForgetCurrentUser();
         Helpers.LoadData();
         var restarted = new AccountService();
         Locator.CurrentMutable.RegisterConstant(restarted);
         var main = await SignInThroughMain(null);
-
         Assert.True(main.LoggedIn);
+        Assert.Equal("Grace Hopper", main.AccountName);
+        Assert.Equal(email, main.AccountEmail);
+        Assert.Null(Helpers.ActiveSystemModel.License);
         Assert.Equal(LicenseState.Inactive, main.SimulatorLicenseState);
         Assert.Equal(LicenseState.Inactive, restarted.AccountData.LicenseActivationState);
-        Assert.Null(Helpers.ActiveSystemModel.License);
+
+        await main.SignOutCommand.Execute();
+        Assert.False(main.LoggedIn);
+        Assert.Equal("Not signed in", main.AccountName);
+        Helpers.LoadData();
+        Assert.Null(Helpers.ActiveUserModel);
     }
 
     [AvaloniaFact]
