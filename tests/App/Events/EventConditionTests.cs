@@ -1,5 +1,6 @@
 using Avalonia.Controls;
-using Avalonia.Headless;
+using Avalonia.Input;
+using Avalonia.VisualTree;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using BeldaVan;
@@ -32,9 +33,11 @@ public class EventConditionTests
         var window = new Window { Content = view };
         window.Show();
         view.VariableSearchButton.RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
-        WaitUntil(() => view.SearchBox.IsEffectivelyVisible);
-        view.SearchBox.Focus();
-        HeadlessWindowExtensions.KeyTextInput(window, text);
+        // the search box shows the row's variable: typed over
+        TextBox? box = null;
+        WaitUntil(() => (box = view.SearchBox.GetVisualDescendants().OfType<TextBox>().FirstOrDefault()) is { IsEffectivelyVisible: true });
+        box!.SelectAll();
+        box.RaiseEvent(new TextInputEventArgs { RoutedEvent = InputElement.TextInputEvent, Text = text });
         WaitUntil(() => view.SearchBox.IsDropDownOpen);
         view.SearchBox.SelectedItem = view.SearchBox.ItemsSource!.OfType<AddressDataSearchModel>().Single(x => x.Title == title);
         view.VariableSearchDialog.Hide("Ok");
