@@ -38,8 +38,10 @@ public class EventConditionTests
         WaitUntil(() => (box = view.SearchBox.GetVisualDescendants().OfType<TextBox>().FirstOrDefault()) is { IsEffectivelyVisible: true });
         box!.SelectAll();
         box.RaiseEvent(new TextInputEventArgs { RoutedEvent = InputElement.TextInputEvent, Text = text });
-        WaitUntil(() => view.SearchBox.IsDropDownOpen);
-        view.SearchBox.SelectedItem = view.SearchBox.ItemsSource!.OfType<AddressDataSearchModel>().Single(x => x.Title == title);
+        // the suggestions for the typed text (the drop-down itself closes whenever the dialog moves the focus)
+        AddressDataSearchModel? pick = null;
+        WaitUntil(() => (pick = view.SearchBox.ItemsSource?.OfType<AddressDataSearchModel>().SingleOrDefault(x => x.Title == title)) != null);
+        view.SearchBox.SelectedItem = pick;
         view.VariableSearchDialog.Hide("Ok");
         WaitUntil(() => !view.VariableSearchDialog.IsEffectivelyVisible);
         window.Close();
