@@ -22,6 +22,7 @@ public class SparkleUpdater : IDisposable
 {
     private readonly SynchronizationContext? _uiContext = SynchronizationContext.Current;
     private readonly CancellationTokenSource _loopCancellation = new();
+    private readonly SemaphoreSlim _checking = new(1, 1);
     private ILogger _logWriter = new LogWriter();
 
     public SparkleUpdater(string appcastUrl, ISignatureVerifier signatureVerifier)
@@ -214,8 +215,21 @@ public class SparkleUpdater : IDisposable
             await OnUi(() => { ShowUpdateNeededUI(updates); return true; });
     }
 
-    /// <summary>Started, the appcast read, a found update offered, then Finished.</summary>
+    /// <summary>Started, the appcast read, a found update offered, then Finished; one check at a time.</summary>
     private async Task<UpdateInfo> CheckForUpdates(bool ignoreSkippedVersion, bool userRequest, CancellationToken token)
+    {
+        await _checking.WaitAsync(token);
+        try
+        {
+            return await CheckForUpdatesNow(ignoreSkippedVersion, userRequest, token);
+        }
+        finally
+        {
+            _checking.Release();
+        }
+    }
+
+    private async Task<UpdateInfo> CheckForUpdatesNow(bool ignoreSkippedVersion, bool userRequest, CancellationToken token)
     {
         UpdateCheckStarted?.Invoke(this);
         var info = await GetUpdateStatus(ignoreSkippedVersion, token);

@@ -128,10 +128,9 @@ public sealed class SimulatorTests : IDisposable
             _service.DataStore.PanelStateValue = (double)PanelHandlerState.RUN;
             Start(link);
 
-            await Until(() => engine.RunRpmValue == 2000 && engine.RequestedRpm == 1500 && engine.TransmitRpm == 1500,
-                $"The set points and requested RPM did not come back from the device: {engine.RunRpmValue} {engine.RequestedRpm} {engine.TransmitRpm}.");
-            Assert.Equal(1500, engine.RpmGaugeNeedle!.Value);
-            Assert.Equal("1500 RPM", engine.GaugeTitle!.Text);
+            await Until(() => engine.RunRpmValue == 2000 && engine.RequestedRpm == 1500 && engine.TransmitRpm == 1500 &&
+                              engine.RpmGaugeNeedle!.Value == 1500 && engine.GaugeTitle!.Text == "1500 RPM",
+                $"The set points and requested RPM did not come back from the device to the gauge: {engine.RunRpmValue} {engine.RequestedRpm} {engine.TransmitRpm} {engine.GaugeTitle!.Text}.");
             await DeviceHas(link, "db_0190_ENGINE_RPM", 1500);
 
             Assert.True(engine.EngineHours.Enabled);
