@@ -139,6 +139,14 @@ public class ConfigurationJobTests
         Assert.Equal((110u, "110"), (Teeth(), view.ComboBox.Text));
         Type("250");
         Assert.Equal(250u, Teeth());
+
+        // An item picked from the list is stored and the box shows it (FAComboBox itself puts in empty text for it
+        // when the list closes).
+        view.ComboBox.IsDropDownOpen = true;
+        view.ComboBox.SelectedItem = view.ViewModel!.Items.Single(x => x.Value == 142);
+        view.ComboBox.IsDropDownOpen = false;
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+        Assert.Equal((142u, "142"), (Teeth(), view.ComboBox.Text));
         window.Close();
     }
 
