@@ -39,6 +39,15 @@ public partial class JsonEditAndBlockView : ViewBase<JsonEditAndBlockViewModel>
 
             ShowValue(ViewModel.CompareValueNumber);
 
+            // As DatabaseWriteView does: the search box takes the focus once the dialog has opened.
+            Observable.FromEventPattern(VariableSearchDialog, "Opened").ObserveOn(ViewModel.MainThreadScheduler)
+                .Subscribe(async _ =>
+                {
+                    for (var i = 0; i < 20 && !SearchBox.Focus(); i++)
+                        await Task.Delay(10);
+                })
+                .DisposeWith(d);
+
             ValueInput.ValueChanged += ValueInputOnValueChanged;
             ValueDropdown.SelectionChanged += ValueDropdownOnSelectionChanged;
             Disposable.Create(() =>
