@@ -17,7 +17,8 @@ public class Configuration
         var entry = Assembly.GetEntryAssembly()?.GetName();
         AssemblyName = entry?.Name ?? "application";
         InstalledVersion = installedVersion ?? entry?.Version?.ToString() ?? "0.0.0";
-        _filePath = filePath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
+        _filePath = filePath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData,
+                                             Environment.SpecialFolderOption.Create),
                                              "NetSparkleUpdater", AssemblyName + ".json");
         try
         {
