@@ -51,12 +51,20 @@ public static class ConditionalExpressionParser
         }
         
         // Handle nested parentheses
-        if (conditionalString.Contains("((") && conditionalString.Contains("))"))
+        var regNested = new Regex(@"\(\((?<inner>(?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!)))\)\)");
+        if (regNested.IsMatch(conditionalString))
         {
-            conditionalString = conditionalString.Replace("((", "(");
-            conditionalString = conditionalString.Replace("))", ")");
+            conditionalString = regNested.Replace(conditionalString, "(${inner})");
             // Recursive call to handle multiple nestings
             return SplitConditions(conditionalString, splitString);
+        }
+
+        // A pair of parentheses around the whole part only groups it
+        var regOuter = new Regex(@"^\s*\((?<inner>(?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!)))\)\s*$");
+        var outer = regOuter.Match(conditionalString);
+        if (outer.Success)
+        {
+            return SplitConditions(outer.Groups["inner"].Value, splitString);
         }
         
         // Restore method calls
@@ -82,7 +90,7 @@ public static class ConditionalExpressionParser
             }
             else
             {
-                cachedString += " ";
+                cachedString += splitString;
             }
         }
         

@@ -137,4 +137,17 @@ public class EventConditionTests
 
         activations.ForEach(x => x.Dispose());
     }
+
+    [Fact]
+    public void GroupingParenthesesKeepTheConditionsLogicOrAreRefused()
+    {
+        string Read(string condition) => ConditionalExpressionParser.ParseConditionalString(condition).ToString();
+
+        // Parentheses that only group a part, one pair or two, read as the part.
+        Assert.Equal(Built, Read("(db(100) < 20 AND db(110) > 135) OR db(190) >= db(3)"));
+        Assert.Equal(Built, Read("((db(100) < 20) AND (db(110) > 135)) OR ((db(190) >= db(3)))"));
+
+        // An OR group inside an AND has no form of OR blocks of AND rows: refused, not read as other logic.
+        Assert.ThrowsAny<Exception>(() => Read("((db(100) < 20) OR (db(110) > 135)) AND (db(190) >= db(3))"));
+    }
 }
