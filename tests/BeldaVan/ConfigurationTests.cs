@@ -44,6 +44,8 @@ public class ConfigurationTests
     [InlineData("format,1\nversion,9.9\nplatform,TgMini\nproduct,Cp500\n")]
     [InlineData("format,1\nversion,1.2\nplatform,Mars\nproduct,Cp500\n")]
     [InlineData("version,1.2\nplatform,TgMini\nproduct,Cp500\n")]
+    [InlineData(Header + "Number,10,2\n")]
+    [InlineData(Header + "1,ten,2\n")]
     public void InvalidConfigurationIsRefused(string text)
     {
         Assert.False(Factory.ImportConfiguration(text, out var product));

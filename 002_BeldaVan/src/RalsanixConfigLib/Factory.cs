@@ -102,7 +102,11 @@ namespace BeldaVan
                                     configData.Remove(tapConfig);
                                     string[] options = tapConfig.Split(',', 3);
 
-                                    uint id = uint.Parse(options[2]);
+                                    if (!uint.TryParse(options[2], out uint id))
+                                    {
+                                        product = null;
+                                        return false;
+                                    }
                                     if (tapParameter.ValidateRaw(product.Versions[product.CurrentVersion], id, out double scaled))
                                     {
                                         tapParameter.ValueScaled = scaled;
@@ -121,14 +125,22 @@ namespace BeldaVan
                             foreach (var line in configData)
                             {
                                 string[] options = line.Split(',', 2);
-                                ParameterType type = Enum.Parse<ParameterType>(options[0]);
+                                if (!Enum.TryParse(options[0], out ParameterType type))
+                                {
+                                    product = null;
+                                    return false;
+                                }
                                 switch (type)
                                 {
                                     case ParameterType.Bool:
                                     case ParameterType.Int:
                                         {
                                             options = options[1].Split(',', 2);
-                                            int id = int.Parse(options[0]);
+                                            if (!int.TryParse(options[0], out int id))
+                                            {
+                                                product = null;
+                                                return false;
+                                            }
                                             string val = options[1];
                                             if (product.TryGetParameterById(id, out var param))
                                             {
@@ -160,7 +172,11 @@ namespace BeldaVan
                                         {
                                             options = options[1].Split(',', 3);
 
-                                            int id = int.Parse(options[0]);
+                                            if (!int.TryParse(options[0], out int id))
+                                            {
+                                                product = null;
+                                                return false;
+                                            }
                                             string subtype = options[1];
                                             string serializied = options[2];
 
