@@ -32,6 +32,8 @@ namespace Customizer.ViewModels.Control
         private readonly ActionEditViewModel _parent;
         private readonly string _sectionKey;
 
+        private bool _loaded;
+
         [Reactive] public string Header { get; private set; }
 
         [Reactive] public string? Comment { get; private set; }
@@ -100,20 +102,33 @@ namespace Customizer.ViewModels.Control
             // Activation logic
             this.WhenActivated(d =>
             {
-                IsLoading = true;
-
-                // Activation logic moved here so it happens on the main thread
-
-                var itemSub = InitActionItems(actionTypeKey, actionTypeMap, sectionData, displayData)
-                .ObserveOn(MainThreadScheduler)
-                .Subscribe(x =>
-                {
-                    Items.Add(x);
-                }, () =>
+                if (_loaded)
                 {
                     IsLoading = false;
-                })
-                .DisposeWith(d);
+                }
+                else
+                {
+                    IsLoading = true;
+                    Items.Clear();
+
+                    // Activation logic moved here so it happens on the main thread
+
+                    var itemSub = InitActionItems(actionTypeKey, actionTypeMap, sectionData, displayData)
+                    .ObserveOn(MainThreadScheduler)
+                    .Subscribe(x =>
+                    {
+                        Items.Add(x);
+                    }, ex =>
+                    {
+                        this.Log().Error(ex, $"Section {Header}, failed to load action items");
+                        IsLoading = false;
+                    }, () =>
+                    {
+                        IsLoading = false;
+                        _loaded = true;
+                    })
+                    .DisposeWith(d);
+                }
 
                 // Command Constructors
                 AddItemCommand = ReactiveCommand.Create<int>(x =>
