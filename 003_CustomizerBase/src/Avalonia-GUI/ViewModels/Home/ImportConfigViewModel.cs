@@ -173,6 +173,9 @@ public sealed class ImportConfigViewModel : RoutingViewModelBase
             FirmwareVersion? targetVersion = null;
             var success = true;
 
+            try
+            {
+
             if (selectionModel.Device.Product != null && Enum.IsDefined(typeof(ProductId), (int)selectionModel.Device.Product))
             {
                 targetProductId = (ProductId)selectionModel.Device.Product;
@@ -482,6 +485,14 @@ public sealed class ImportConfigViewModel : RoutingViewModelBase
                 }
             }
             
+            }
+            catch (Exception ex)
+            {
+                success = false;
+                error = $"An unexpected error occurred while reading the configuration: {ex.Message}";
+                this.Log().Warn($"Import failed with an exception. Exception Message: {ex.Message}");
+            }
+
             var configImported = !(y.IsCancellationRequested) && success;
 
             if (y.IsCancellationRequested)
@@ -502,7 +513,14 @@ public sealed class ImportConfigViewModel : RoutingViewModelBase
                 // v=0 to make sure the config is not pending
                 var setActiveData = $"{{\"id\":{paramId},\"v\":0,\"t\":0,\"p\":3}}";
                 var setClearPendingCmd = CmdFactory.FromJson($"{{\"cmd\":16,\"data\":[{setActiveData}]}}");
-                await _driverService.Driver.ExecuteCommand(selectionModel.Device.DeviceId.Value, 8646, 8646, setClearPendingCmd);
+                try
+                {
+                    await _driverService.Driver.ExecuteCommand(selectionModel.Device.DeviceId.Value, 8646, 8646, setClearPendingCmd);
+                }
+                catch (Exception ex)
+                {
+                    this.Log().Warn($"Failed to clear the pending configuration state. Exception Message: {ex.Message}");
+                }
             }
             
             
