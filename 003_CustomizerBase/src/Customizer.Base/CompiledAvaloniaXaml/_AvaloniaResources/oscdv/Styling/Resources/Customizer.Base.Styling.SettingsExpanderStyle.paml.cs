@@ -72,7 +72,7 @@ namespace CompiledAvaloniaXaml
                 scope.Register("Expander", expander);
 
                 expander.Theme = owner.FindResource("NestedSettingsExpanderExpanderStyle") as ControlTheme;
-                expander.IsExpanded = false;
+                expander[!Expander.IsExpandedProperty] = new TemplateBinding(SettingsExpander.IsExpandedProperty) { Mode = BindingMode.TwoWay };
                 expander[!TemplatedControl.CornerRadiusProperty] = new TemplateBinding(TemplatedControl.CornerRadiusProperty);
                 expander[!Layoutable.MinHeightProperty] = new TemplateBinding(Layoutable.MinHeightProperty);
                 expander[!TemplatedControl.BorderBrushProperty] = new TemplateBinding(TemplatedControl.BorderBrushProperty);
