@@ -20,6 +20,8 @@ namespace Customizer.ViewModels.Control
     {
         private JsonEditViewModel _parent;
 
+        private bool _loaded;
+
         // ReSharper disable once InconsistentNaming
         private AddressData[] AvailableAddresses { get; }
 
@@ -50,12 +52,21 @@ namespace Customizer.ViewModels.Control
 
             this.WhenActivated(d =>
             {
-                IsLoading = true;
-                InitAndStatements(statement.ConjunctStatements).ObserveOn(MainThreadScheduler)
-                    .Subscribe(x => AndItems.Add(x), () =>
-                    {
-                        IsLoading = false;
-                    }).DisposeWith(d);
+                if (_loaded)
+                {
+                    IsLoading = false;
+                }
+                else
+                {
+                    IsLoading = true;
+                    AndItems.Clear();
+                    InitAndStatements(statement.ConjunctStatements).ObserveOn(MainThreadScheduler)
+                        .Subscribe(x => AndItems.Add(x), () =>
+                        {
+                            IsLoading = false;
+                            _loaded = true;
+                        }).DisposeWith(d);
+                }
 
                 AddAndCommand = ReactiveCommand.Create(() =>
                 {
