@@ -94,7 +94,7 @@ namespace Customizer.ViewModels.Parameter
                                 if (xElement.ValueKind is JsonValueKind.Number &&
                                     yElement.ValueKind is JsonValueKind.Number)
                                 {
-                                    dict.Add(xElement.GetDouble(), yElement.GetDouble());
+                                    dict[xElement.GetDouble()] = yElement.GetDouble();
                                 }
                             }
                         }
