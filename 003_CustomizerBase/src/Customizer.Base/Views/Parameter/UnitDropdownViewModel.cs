@@ -58,6 +58,11 @@ public sealed class UnitDropdownViewModel : ParameterViewModelBase
                         return;
                     }
 
+                    if (x < 0 || x >= this._values.Length)
+                    {
+                        return;
+                    }
+
                     this.valueUpdating = true;
 
                     uint newValue = Convert.ToUInt32(this._values[x]);
