@@ -540,14 +540,14 @@ namespace Customizer.ViewModels.Control.ActionItem
                             converted = 0;
                         }
 
-                        if (converted < _transScaledMin)
+                        if (converted < Math.Min(_transScaledMin, _transScaledMax))
                         {
-                            converted = _transScaledMin;
+                            converted = Math.Min(_transScaledMin, _transScaledMax);
                         }
 
-                        if (converted > _transScaledMax)
+                        if (converted > Math.Max(_transScaledMin, _transScaledMax))
                         {
-                            converted = _transScaledMax;
+                            converted = Math.Max(_transScaledMin, _transScaledMax);
                         }
 
                         Value = Convert.ToDecimal(TransducerPercentToScaledUnit(converted));
@@ -604,14 +604,14 @@ namespace Customizer.ViewModels.Control.ActionItem
                     converted = 0;
                 }
 
-                if (converted < _transScaledMin)
+                if (converted < Math.Min(_transScaledMin, _transScaledMax))
                 {
-                    converted = _transScaledMin;
+                    converted = Math.Min(_transScaledMin, _transScaledMax);
                 }
 
-                if (converted > _transScaledMax)
+                if (converted > Math.Max(_transScaledMin, _transScaledMax))
                 {
-                    converted = _transScaledMax;
+                    converted = Math.Max(_transScaledMin, _transScaledMax);
                 }
 
                 convertedValue = converted;
