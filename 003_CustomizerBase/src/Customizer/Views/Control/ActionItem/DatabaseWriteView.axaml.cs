@@ -51,7 +51,7 @@ public partial class DatabaseWriteView : ViewBase<DatabaseWriteViewModel>
 
                 var split = search.Split(' ');
                 foreach (var word in split)
-                    if (!s.StartsWith(word, StringComparison.OrdinalIgnoreCase))
+                    if (!s.Contains(word, StringComparison.OrdinalIgnoreCase))
                         return false;
 
                 return true;
