@@ -75,7 +75,7 @@ public class FileService : IFileService, IEnableLogger
     }
 
     public Task<IStorageFile?> SaveFilePickerAsync(FilePickerSaveOptions options) =>
-        _topLevel.StorageProvider.SaveFilePickerAsync(options);
+        Dispatcher.UIThread.InvokeAsync(() => _topLevel.StorageProvider.SaveFilePickerAsync(options));
 
     public void AddRecent(string path)
     {
