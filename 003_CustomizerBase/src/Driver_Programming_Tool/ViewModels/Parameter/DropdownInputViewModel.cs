@@ -105,7 +105,7 @@ public sealed class DropdownInputViewModel : ParameterViewModelBase
             return;
         isRefreshing = true;
 
-        var param = Host.GetParameter(Key);
+        var param = IsEvent ? Host.GetEventProperty(Key, PropertyKey) : Host.GetParameter(Key);
         var displayType = (DisplayTypeDropdownInput)param.DisplayType;
 
         Header = Host.GetResource(param.NameKey);
