@@ -149,7 +149,7 @@ namespace CompiledAvaloniaXaml
                     contentPresenter.SetValue(Grid.ColumnProperty, 1, BindingPriority.Template);
                     BindTemplate(contentPresenter, Layoutable.HorizontalAlignmentProperty, ContentControl.HorizontalContentAlignmentProperty);
                     BindTemplate(contentPresenter, Layoutable.VerticalAlignmentProperty, ContentControl.VerticalContentAlignmentProperty);
-                    contentPresenter.SetValue(ContentPresenter.ContentProperty, (object)"", BindingPriority.Template);
+                    BindTemplate(contentPresenter, ContentPresenter.ContentProperty, TabViewItem.HeaderProperty);
                     BindTemplate(contentPresenter, ContentPresenter.ContentTemplateProperty, TabViewItem.HeaderTemplateProperty);
                     BindTemplate(contentPresenter, ContentPresenter.FontWeightProperty, TemplatedControl.FontWeightProperty);
                     BindResource(contentPresenter, ContentPresenter.FontSizeProperty, "TabViewItemHeaderFontSize");
