@@ -166,7 +166,7 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
             if (treeItem != null)
             {
                 // Check if treeitem has been initialized or wait for latest to init
-                await Task.Run(async () =>
+                await Dispatcher.UIThread.InvokeAsync(async () =>
                 {
                     treeItem = null;
                     while (treeItem == null)
