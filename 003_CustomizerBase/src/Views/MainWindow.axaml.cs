@@ -20,6 +20,7 @@ public partial class MainWindow : AppWindow
 
     public MainWindow()
     {
+        InitializeComponent();
         _notificationModel = new NotificationModel();
         _reflashViewModel = new ReflashViewModel();
 
