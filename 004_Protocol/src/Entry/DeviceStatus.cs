@@ -8,7 +8,7 @@ namespace customizerDriversLib.Entry
         Updating,
         Bootloader,
         DeviceFound = Ready,
-        Opened,
+        Opened = Bootloader + 1,
         Closed
     }
 }
