@@ -78,7 +78,7 @@ namespace customizerDriversLib.Entry
                     var deviceEventObs = await _channel.Reader.ReadAsync(token);
                     subject.OnNext(deviceEventObs);
                 }                
-            }).Replay(1).AutoConnect(1);
+            }).Replay().AutoConnect(1);
 
 
            
