@@ -179,11 +179,19 @@ namespace customizerDriversLib.Security
                 return Observable.FromAsync(async () =>
                 {
                     IResponse? resp = null;
-                    if (_accessLevel.HasValue && !_access.IsAuthenticated(_accessLevel.Value))
+                    try
                     {
-                        // The exchange runs in CBOR mode, which the queue has already asked for.
-                        resp = await _access.Elevate(_password, _accessLevel.Value, _buffer, _cancel, _progress, _responses,
-                            new DeviceModeObservable(DeviceMode.CBOR));
+                        if (_accessLevel.HasValue && !_access.IsAuthenticated(_accessLevel.Value))
+                        {
+                            // The exchange runs in CBOR mode, which the queue has already asked for.
+                            resp = await _access.Elevate(_password, _accessLevel.Value, _buffer, _cancel, _progress, _responses,
+                                new DeviceModeObservable(DeviceMode.CBOR));
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        _result.OnError(ex);
+                        throw;
                     }
                     if (resp != null)
                         _result.OnNext(resp);
