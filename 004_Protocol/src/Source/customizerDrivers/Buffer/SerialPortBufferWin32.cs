@@ -150,7 +150,8 @@ namespace customizerDriversLib.Buffer
             if (resp.ConnectionStatus == ConnectionStatusType.AttachedNew || resp.ConnectionStatus == ConnectionStatusType.Attached)
             {
                 _channel.Writer.TryWrite(resp);
-                Open();
+                if (!Open())
+                    _channel.Writer.TryWrite(new ComErrorResp());
             }
 
             else if (resp.ConnectionStatus == ConnectionStatusType.Detached)
@@ -234,8 +235,14 @@ namespace customizerDriversLib.Buffer
         {
             try
             {
-                await _file.WriteAsync(data, 0, data.Length);
-                await _file.FlushAsync();
+                FileStream file = _file;
+                if (file == null)
+                {
+                    System.Console.WriteLine("Port " + _port + " is not open.");
+                    return;
+                }
+                await file.WriteAsync(data, 0, data.Length);
+                await file.FlushAsync();
             }
             catch (System.IO.IOException ex)
             {
