@@ -143,7 +143,8 @@ namespace customizerDriversLib.Buffer
             if (resp.ConnectionStatus == ConnectionStatusType.AttachedNew || resp.ConnectionStatus == ConnectionStatusType.Attached)
             {
                 _responseChannel.Writer.TryWrite(resp);
-                Open();
+                if (!Open())
+                    _responseChannel.Writer.TryWrite(new ComErrorResp());
             }
 
             else if (resp.ConnectionStatus == ConnectionStatusType.Detached)
@@ -219,19 +220,51 @@ namespace customizerDriversLib.Buffer
 
         public async Task WriteAsync(byte[] data)
         {
-            NativeOverlapped overlapped = new NativeOverlapped();
             bool success;
 
-            success = Kernal32.WriteFile(_handle, data, (uint)data.Length, out _, ref overlapped);
+            success = WriteAndWait(data, out int errCode);
 
 
             if (!success)
             {
-                int errCode = Marshal.GetLastWin32Error();
+                System.Console.WriteLine("Write error on " + _port + ": " + errCode);
             }
 
 
             await Task.Delay(0);
+        }
+
+        private bool WriteAndWait(byte[] data, out int errCode)
+        {
+            using (ManualResetEvent waitHandle = new ManualResetEvent(false))
+            {
+                GCHandle pin = GCHandle.Alloc(data, GCHandleType.Pinned);
+                try
+                {
+                    NativeOverlapped overlapped = new NativeOverlapped()
+                    {
+                        EventHandle = waitHandle.SafeWaitHandle.DangerousGetHandle()
+                    };
+
+                    if (!Kernal32.WriteFile(_handle, data, (uint)data.Length, out _, ref overlapped))
+                    {
+                        errCode = Marshal.GetLastWin32Error();
+                        // Windows error 997: I/O pending.
+                        if (errCode != 997)
+                            return false;
+
+                        waitHandle.WaitOne();
+                    }
+
+                    // The completion status is held in InternalLow.
+                    errCode = (int)overlapped.InternalLow.ToInt64();
+                    return errCode == 0;
+                }
+                finally
+                {
+                    pin.Free();
+                }
+            }
         }
 
         private SafeFileHandle OpenHidForReadWrite(string DevicePath)
@@ -261,6 +294,8 @@ namespace customizerDriversLib.Buffer
 
             int errCode = 0;
 
+            try
+            {
             // Check data on start
             data = ReadData();
             if (data.Length > 0)
@@ -307,6 +342,11 @@ namespace customizerDriversLib.Buffer
                         _dataChannel.Writer.WriteAsync(data);
                     }
                 }
+            }
+            }
+            catch (Exception ex) when (_disabled && (ex is ObjectDisposedException || ex is ArgumentNullException || ex is NullReferenceException))
+            {
+                // The handle was released by Stop while this thread was using it.
             }
 
             if (errCode != 0)
