@@ -64,8 +64,17 @@ namespace customizerDriversLib.Tasks
                 var reply = replyObs.Take(1)
                     .Timeout(TimeSpan.FromMilliseconds(_config.ReplyTimeout), Observable.Return<IResponse>(new TimeoutResp()), _scheduler)
                     .ToTask();
-                await _buffer.WriteAsync(data);
-                var response = await reply;
+                IResponse response;
+                try
+                {
+                    await _buffer.WriteAsync(data);
+                    response = await reply;
+                }
+                catch (Exception ex)
+                {
+                    _result.OnError(ex);
+                    throw;
+                }
 
                 // The device tells which mode it is in by its replies to the mode switches.
                 if (response is EnterCborModeResp)
