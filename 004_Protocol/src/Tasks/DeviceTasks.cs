@@ -105,7 +105,7 @@ namespace customizerDriversLib.Tasks
         private async Task ProcessTasks()
         {
             // one at a time
-            if (_taskInProgress.Wait(0))
+            while (!_tasks.IsEmpty && _taskInProgress.Wait(0))
             {
                 try
                 {
