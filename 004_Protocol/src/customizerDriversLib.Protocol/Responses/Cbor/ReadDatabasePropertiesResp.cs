@@ -85,7 +85,7 @@ namespace customizerDriversLib.Protocol.Responses
                     {
                         minVal = value;
                     }
-                    else minVal = Convert.ToUInt32(minObj);
+                    else minVal = Convert.ToDouble(minObj);
                 }
 
                 double? maxVal = null;
@@ -95,7 +95,7 @@ namespace customizerDriversLib.Protocol.Responses
                     {
                         maxVal = value;
                     }
-                    else maxVal = Convert.ToUInt32(maxObj);
+                    else maxVal = Convert.ToDouble(maxObj);
                 }
 
                 int? len = null;
