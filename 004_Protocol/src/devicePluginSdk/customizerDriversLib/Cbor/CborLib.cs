@@ -68,6 +68,9 @@ namespace customizerDriversLib.Cbor
                 case (CborReaderState.SinglePrecisionFloat):
                     returnItem = reader.ReadDouble();
                     break;
+                case (CborReaderState.DoublePrecisionFloat):
+                    returnItem = reader.ReadDouble();
+                    break;
                 case (CborReaderState.StartMap):
                     {
                         var numOfKeys = reader.ReadStartMap();
