@@ -137,7 +137,8 @@ namespace customizerDriversLib.Buffer
             if (resp.ConnectionStatus == ConnectionStatusType.AttachedNew || resp.ConnectionStatus == ConnectionStatusType.Attached)
             {
                 _responseChannel.Writer.TryWrite(resp);
-                Open();
+                if (!Open())
+                    _responseChannel.Writer.TryWrite(new ComErrorResp());
             }
 
             else if (resp.ConnectionStatus == ConnectionStatusType.Detached)
