@@ -475,14 +475,14 @@ namespace Customizer.ViewModels.Control
                             result = 0;
                         }
 
-                        if (result < _transScaledMin)
+                        if (result < Math.Min(_transScaledMin, _transScaledMax))
                         {
-                            result = _transScaledMin;
+                            result = Math.Min(_transScaledMin, _transScaledMax);
                         }
 
-                        if (result > _transScaledMax)
+                        if (result > Math.Max(_transScaledMin, _transScaledMax))
                         {
-                            result = _transScaledMax;
+                            result = Math.Max(_transScaledMin, _transScaledMax);
                         }
                         CompareValueNumber = Convert.ToDecimal(TransducerPercentToScaledUnit(result));
                         break;
@@ -541,14 +541,14 @@ namespace Customizer.ViewModels.Control
                         result = 0;
                     }
 
-                    if (result < _transScaledMin)
+                    if (result < Math.Min(_transScaledMin, _transScaledMax))
                     {
-                        result = _transScaledMin;
+                        result = Math.Min(_transScaledMin, _transScaledMax);
                     }
                     
-                    if (result > _transScaledMax)
+                    if (result > Math.Max(_transScaledMin, _transScaledMax))
                     {
-                        result = _transScaledMax;
+                        result = Math.Max(_transScaledMin, _transScaledMax);
                     }
 
                     valueDouble = result;
