@@ -254,7 +254,7 @@ namespace customizerDriversLib.Buffer
 
         {
 
-            SafeFileHandle handleToDevice = Kernal32.CreateFile(DevicePath,
+            SafeFileHandle handleToDevice = Kernel32.CreateFile(DevicePath,
                                                                        0xC0000000u, // GENERIC_READ | GENERIC_WRITE
                                                                        0,     // no sharing
                                                                        IntPtr.Zero,

@@ -246,7 +246,7 @@ namespace customizerDriversLib.Buffer
                         EventHandle = waitHandle.SafeWaitHandle.DangerousGetHandle()
                     };
 
-                    if (!Kernal32.WriteFile(_handle, data, (uint)data.Length, out _, ref overlapped))
+                    if (!Kernel32.WriteFile(_handle, data, (uint)data.Length, out _, ref overlapped))
                     {
                         errCode = Marshal.GetLastWin32Error();
                         // Windows error 997: I/O pending.
@@ -271,7 +271,7 @@ namespace customizerDriversLib.Buffer
 
         {
 
-            SafeFileHandle handleToDevice = Kernal32.CreateFile(DevicePath,
+            SafeFileHandle handleToDevice = Kernel32.CreateFile(DevicePath,
                                                                        0xC0000000u, // GENERIC_READ | GENERIC_WRITE
                                                                        0,     // no sharing
                                                                        IntPtr.Zero,
@@ -307,7 +307,7 @@ namespace customizerDriversLib.Buffer
             while (!_disabled)
             {
                 // Set up for events 
-                if (!Kernal32_Comms.SetCommMask(_handle, Kernal32_Comms.CommMaskOptions.EV_RxChar))
+                if (!Kernel32_Comms.SetCommMask(_handle, Kernel32_Comms.CommMaskOptions.EV_RxChar))
                 {
                     errCode = Marshal.GetLastWin32Error();
                     break;
@@ -315,9 +315,9 @@ namespace customizerDriversLib.Buffer
 
                 // Wait for event
 
-                Kernal32_Comms.CommMaskOptions eventStatus;
+                Kernel32_Comms.CommMaskOptions eventStatus;
 
-                if (!Kernal32_Comms.WaitCommEvent(_handle, out eventStatus, ref overlapped))
+                if (!Kernel32_Comms.WaitCommEvent(_handle, out eventStatus, ref overlapped))
                 {
                     errCode = Marshal.GetLastWin32Error();
 
@@ -332,7 +332,7 @@ namespace customizerDriversLib.Buffer
                 }
 
                 // Event found....
-                if (eventStatus.HasFlag(Kernal32_Comms.CommMaskOptions.EV_RxChar))
+                if (eventStatus.HasFlag(Kernel32_Comms.CommMaskOptions.EV_RxChar))
                 {
                     // New data, read it.
                     data = ReadData();
@@ -372,7 +372,7 @@ namespace customizerDriversLib.Buffer
             {
                 do
                 {
-                    if (!Kernal32.ReadFile(_handle,
+                    if (!Kernel32.ReadFile(_handle,
                                buffer,
                                (uint)buffer.Length,
                                out ReadSize,
@@ -382,7 +382,7 @@ namespace customizerDriversLib.Buffer
                         int errCode = Marshal.GetLastWin32Error();
                         if (errCode == 997)
                         {
-                            Kernal32.CancelIo(_handle);
+                            Kernel32.CancelIo(_handle);
                             break;
                         }
                         else

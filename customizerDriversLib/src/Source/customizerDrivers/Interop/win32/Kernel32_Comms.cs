@@ -8,7 +8,7 @@ namespace customizerDriversLib.Interop.Windows.Win32
     /// <summary>
     /// Communication event calls of kernel32.dll.
     /// </summary>
-    static class Kernal32_Comms
+    static class Kernel32_Comms
     {
         [Flags]
         internal enum CommMaskOptions : uint

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace customizerDriversLib.Interop.Windows.Win32
 {
-    static class Dpt
+    static class Dbt
     {
 
         #region API Flags

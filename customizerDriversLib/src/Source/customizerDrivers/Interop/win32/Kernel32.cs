@@ -8,7 +8,7 @@ namespace customizerDriversLib.Interop.Windows.Win32
     /// <summary>
     /// File calls of kernel32.dll used on serial ports.
     /// </summary>
-    static class Kernal32
+    static class Kernel32
     {
         [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
         internal static extern SafeFileHandle CreateFile(string lpFileName, uint dwDesiredAccess, uint dwShareMode,
