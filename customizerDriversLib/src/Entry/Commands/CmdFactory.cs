@@ -23,7 +23,7 @@ namespace customizerDriversLib.Entry.Commands
                         jcmd = new ReadCmd(jsonStr);
                         break;
                     }
-                case 1:
+                case (int)DevCmd.ReadDatabaseProperties:
                     {
                         jcmd = new ReadDatabasePropertiesCmd(jsonStr);
                         break;
@@ -33,7 +33,7 @@ namespace customizerDriversLib.Entry.Commands
                         jcmd = new WriteCmd(jsonStr);
                         break;
                     }
-                case 152:
+                case (int)DevCmd.EnterDfu:
                     {
                         jcmd = new EnterDfuCmd();
                         break;

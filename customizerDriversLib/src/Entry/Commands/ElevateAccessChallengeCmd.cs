@@ -19,14 +19,14 @@ namespace customizerDriversLib.Entry.Commands
         }
 
         public DeviceMode Mode => DeviceMode.CBOR;
-        public int CmdId => 209;
+        public int CmdId => (int)DevCmd.ElevateAccessChallengeResp;
 
         public IEnumerable<(byte[], IObservable<IResponse>)> Execute(IObservable<IResponse> deviceObs)
         {
             var writer = new CborWriter(CborConformanceMode.Strict);
             writer.WriteStartMap(3);
             writer.WriteTextString("cmd");
-            writer.WriteUInt32(209);
+            writer.WriteUInt32((uint)DevCmd.ElevateAccessChallengeResp);
             writer.WriteTextString("id");
             writer.WriteUInt32((uint)_accessLevel);
             writer.WriteTextString("key");

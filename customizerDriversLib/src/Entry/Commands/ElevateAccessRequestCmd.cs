@@ -18,14 +18,14 @@ namespace customizerDriversLib.Entry.Commands
 
         public DeviceMode Mode => DeviceMode.CBOR;
 
-        public int CmdId => 208;
+        public int CmdId => (int)DevCmd.ElevateAccessRequestResp;
 
         public IEnumerable<(byte[], IObservable<IResponse>)> Execute(IObservable<IResponse> deviceObs)
         {
             var writer = new CborWriter(CborConformanceMode.Strict);
             writer.WriteStartMap(2);
             writer.WriteTextString("cmd");
-            writer.WriteUInt32(208);
+            writer.WriteUInt32((uint)DevCmd.ElevateAccessRequestResp);
             writer.WriteTextString("id");
             writer.WriteUInt32((uint)_accessLevel);
             writer.WriteEndMap();

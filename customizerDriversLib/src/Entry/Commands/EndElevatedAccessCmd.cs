@@ -32,7 +32,7 @@ namespace customizerDriversLib.Entry.Commands
 
         public DeviceMode Mode => DeviceMode.CBOR;
 
-        public int CmdId => 221;
+        public int CmdId => (int)DevCmd.EndElevatedAccess;
 
         public IEnumerable<(byte[], IObservable<IResponse>)> Execute(IObservable<IResponse> deviceObs)
         {

@@ -23,7 +23,7 @@ namespace customizerDriversLib.Entry.Commands
 
         public DeviceMode Mode => DeviceMode.CBOR;
 
-        public int CmdId => 152;
+        public int CmdId => (int)DevCmd.EnterDfu;
 
         public IEnumerable<(byte[], IObservable<IResponse>)> Execute(IObservable<IResponse> deviceObs)
         {

@@ -103,7 +103,7 @@ namespace customizerDriversLib.Protocol
                     if (resp == null)
                         resp = new ReadDatabaseErrorResp(rawData);
                     break;
-                case 1://DL_CONNECT_REC_NATIVE_CMD_READ_DB_PROP
+                case (int)DevCmd.ReadDatabaseProperties://DL_CONNECT_REC_NATIVE_CMD_READ_DB_PROP
                     resp = Responses.ReadDatabasePropertiesResp.Process(rawData);
                     break;
                 case 3://DL_CONNECT_REC_NATIVE_CMD_READ_RTC_TIME
@@ -127,17 +127,17 @@ namespace customizerDriversLib.Protocol
                 case 151://DL_CONNECT_REC_BRIDGE_CMD_UNSECURE_RESP
                     resp = new UnsecureResp(rawData);
                     break;
-                case 152://DL_CONNECT_REC_BRIDGE_CMD_ENTER_DFU_RESP
+                case (int)DevCmd.EnterDfu://DL_CONNECT_REC_BRIDGE_CMD_ENTER_DFU_RESP
                     resp = new EnterDfuResp(rawData);
                     break;
                 //elevate
-                case 208://DL_CONNECT_REC_NATIVE_CMD_ELEVATE_ACCESS_REQ_RESP
+                case (int)DevCmd.ElevateAccessRequestResp://DL_CONNECT_REC_NATIVE_CMD_ELEVATE_ACCESS_REQ_RESP
                     resp = CreateElevateAccessRequestResponse(rawData);
                     break;
-                case 209://DL_CONNECT_REC_NATIVE_CMD_ELEVATE_ACCESS_CHALLENGE_RESP
+                case (int)DevCmd.ElevateAccessChallengeResp://DL_CONNECT_REC_NATIVE_CMD_ELEVATE_ACCESS_CHALLENGE_RESP
                     resp = CreateElevateAccessChallengeResponse(rawData);
                     break;
-                case 221://DL_CONNECT_REC_NATIVE_CMD_END_ELEVATED_ACCESS_RESP
+                case (int)DevCmd.EndElevatedAccess://DL_CONNECT_REC_NATIVE_CMD_END_ELEVATED_ACCESS_RESP
                     resp = new EndElevatedAccessResp(rawData);
                     break;
                 default:

@@ -15,7 +15,7 @@ namespace customizerDriversLib.Protocol.Responses.Errors
 
         public ResponseType RType => ResponseType.CBOR;
 
-        public int? CmdId => 209; // 0xD1
+        public int? CmdId => (int)DevCmd.ElevateAccessChallengeResp; // 0xD1
 
         public ResponseError Error => ResponseError.ElevateAccessChallengeFormat;
 

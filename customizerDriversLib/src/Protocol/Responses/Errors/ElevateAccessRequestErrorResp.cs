@@ -15,7 +15,7 @@ namespace customizerDriversLib.Protocol.Responses.Errors
 
         public ResponseType RType => ResponseType.CBOR;
 
-        public int? CmdId => 208; // 0xD0
+        public int? CmdId => (int)DevCmd.ElevateAccessRequestResp; // 0xD0
 
         public ResponseError Error => ResponseError.ElevateAccessRequestFormat;
 
