@@ -178,7 +178,7 @@ namespace BeldaVan
                                                 return false;
                                             }
                                             string subtype = options[1];
-                                            string serializied = options[2];
+                                            string serialized = options[2];
 
                                             if (product.TryGetParameterById(id, out var param))
                                             {
@@ -186,16 +186,16 @@ namespace BeldaVan
                                                 if (param.IsCbor)
                                                 {
                                                     int maxSize = param.MaxSize;
-                                                    if (serializied.Length / 2 > maxSize )
+                                                    if (serialized.Length / 2 > maxSize )
                                                     {
                                                         Debug.WriteLine($"Ignoring cbor value for param {id}: too large");
                                                         continue;
                                                     }
-                                                    if (!string.IsNullOrWhiteSpace(serializied))
+                                                    if (!string.IsNullOrWhiteSpace(serialized))
                                                     {
                                                         try
                                                         {
-                                                            deserialized = Utility.ConvertCborToJson(serializied);
+                                                            deserialized = Utility.ConvertCborToJson(serialized);
                                                         }
                                                         catch
                                                         {
@@ -206,7 +206,7 @@ namespace BeldaVan
                                                 }
                                                 else
                                                 {
-                                                    deserialized = serializied;
+                                                    deserialized = serialized;
                                                 }
 
                                                 if (param.ValidateRaw(product.Versions[product.CurrentVersion], deserialized, out var scaled))

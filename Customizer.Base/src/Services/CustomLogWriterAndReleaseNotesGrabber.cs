@@ -115,8 +115,8 @@ internal class CustomReleaseNotesGrabber : ReleaseNotesGrabber
     /// <param name="brushKey">The resource key of the brush to look up</param>
     private string GetColorForTheme(string brushKey)
     {
-        Color brush = ((SolidColorBrush)Application.Current.FindResource(Application.Current.RequestedThemeVariant, brushKey)).Color;
-        Color2 colorConverter  = new(brush);
+        Color color = ((SolidColorBrush)Application.Current.FindResource(Application.Current.RequestedThemeVariant, brushKey)).Color;
+        Color2 colorConverter  = new(color);
         var result = colorConverter.ToHTML(true);
         return result;
     }

@@ -298,8 +298,8 @@ public class TransducerUnitValidator : Validator<TransducerUnitValidatorArgs>
         if (string.IsNullOrWhiteSpace(Args.CompareKey))
             throw new InvalidOperationException("CompareKey should not be null or empty.");
 
-        var paramParam = versionData.Parameters.First(x => x.Key == invokerId);
-        var paramValue = (uint)paramParam.ValueRaw;
+        var invokerParam = versionData.Parameters.First(x => x.Key == invokerId);
+        var paramValue = (uint)invokerParam.ValueRaw;
         var compareParam = versionData.Parameters.First(x => x.Key == Args.CompareKey);
         var compareValue = (uint)compareParam.ValueRaw;
 

@@ -64,18 +64,18 @@ public partial class EditConfigView : ViewBase<EditConfigViewModel>
     }
     
     // Provides search query completions
-    private async Task<IEnumerable<object?>> AsyncPopulator(string? arg1, CancellationToken arg2)
+    private async Task<IEnumerable<object?>> AsyncPopulator(string? searchText, CancellationToken cancellationToken)
     {
         var searchItems = ViewModel?.SearchItems;
         
-        if (arg1 == null || searchItems == null || arg2.IsCancellationRequested || ViewModel == null)
+        if (searchText == null || searchItems == null || cancellationToken.IsCancellationRequested || ViewModel == null)
         {
             return await Task.FromResult(Enumerable.Empty<object?>())!;
         }
 
         return await Task.FromResult(
             from searchItem in searchItems
-            where searchItem.SearchTerms.Any(term => term.Contains(arg1, StringComparison.OrdinalIgnoreCase))
+            where searchItem.SearchTerms.Any(term => term.Contains(searchText, StringComparison.OrdinalIgnoreCase))
             orderby searchItem.Content, searchItem.MenuContent
             select searchItem);
     }

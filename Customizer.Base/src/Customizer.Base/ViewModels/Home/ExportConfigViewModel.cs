@@ -215,12 +215,12 @@ public sealed partial class ExportConfigViewModel : ProductHostViewModelBase
             {
                 var configActiveId = configActiveParam!.Id;
                 var param2Cmd = $"{{\"id\":{configActiveId},\"v\":1,\"t\":65535,\"p\":3}}";
-                var arr3 =
+                var setConfigActiveCmd =
                     CmdFactory.FromJson(
                         "{\"cmd\":16,\"data\":[" + param2Cmd + "]}");
 
                 await _driverService.Driver.ExecuteCommand(selectionModel.Device.DeviceId!.Value, 8646, 8646,
-                    arr3);
+                    setConfigActiveCmd);
             }
 
             bool exportPassed = true;
@@ -349,11 +349,11 @@ public sealed partial class ExportConfigViewModel : ProductHostViewModelBase
             {
                 var configActiveId = configActiveParam.Id;
                 var param1Cmd = $"{{\"id\":{configActiveId},\"v\":0,\"t\":0,\"p\":3}}";
-                var arr2 = CmdFactory.FromJson(
+                var clearConfigActiveCmd = CmdFactory.FromJson(
                     "{\"cmd\":16,\"data\":[" + param1Cmd + "]}");
 
                 await _driverService.Driver.ExecuteCommand(selectionModel.Device.DeviceId!.Value, 8646, 8646,
-                    arr2);
+                    clearConfigActiveCmd);
             }
 
             Scheduler.Schedule(MainThreadScheduler, () =>

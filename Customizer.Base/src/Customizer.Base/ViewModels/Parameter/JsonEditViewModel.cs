@@ -265,12 +265,12 @@ namespace Customizer.ViewModels.Parameter
             isRefreshing = true;
             var parameter = Host.GetEventProperty(Key, PropertyKey);
             var evt = Host.GetEvent(Key);
-            var jsonJsonEdit = (DisplayTypeJsonEdit)parameter.DisplayType;
+            var jsonEdit = (DisplayTypeJsonEdit)parameter.DisplayType;
             EventType = evt.EventType;
             if (evt.EventType == EventType.SimpleCompareValue)
             {
-                Header = Host.GetResource(jsonJsonEdit.SimpleCompareValue!.NameKey);
-                var comment = Host.GetResource(jsonJsonEdit.SimpleCompareValue.CommentKey ?? string.Empty);
+                Header = Host.GetResource(jsonEdit.SimpleCompareValue!.NameKey);
+                var comment = Host.GetResource(jsonEdit.SimpleCompareValue.CommentKey ?? string.Empty);
                 Comment = !string.IsNullOrWhiteSpace(comment) ? comment : null;
                 var jString = (string)parameter.ValueScaled;
                 var temp = string.Empty;
@@ -338,8 +338,8 @@ namespace Customizer.ViewModels.Parameter
             }
             else if (evt.EventType == EventType.SimpleInputSignal)
             {
-                Header = Host.GetResource(jsonJsonEdit.SimpleInputSignal!.NameKey);
-                var comment = Host.GetResource(jsonJsonEdit.SimpleInputSignal.CommentKey ?? string.Empty);
+                Header = Host.GetResource(jsonEdit.SimpleInputSignal!.NameKey);
+                var comment = Host.GetResource(jsonEdit.SimpleInputSignal.CommentKey ?? string.Empty);
                 Comment = !string.IsNullOrWhiteSpace(comment) ? comment : null;
                 var jString = (string)parameter.ValueScaled;
                 var temp = string.Empty;
@@ -357,7 +357,7 @@ namespace Customizer.ViewModels.Parameter
                 _operand = conjunct.Operator;
                 List<string> inputSignals = new();
                 List<int> inputSignalValues = new();
-                var valMap = ((Dictionary<string, Dictionary<string, object>>)Host.CurrentData.ValueMap())[jsonJsonEdit.SimpleInputSignal.ValueMap];
+                var valMap = ((Dictionary<string, Dictionary<string, object>>)Host.CurrentData.ValueMap())[jsonEdit.SimpleInputSignal.ValueMap];
                 var addrData = available.FirstOrDefault(x => string.Equals(x.GetJsonValue(), _inputSignal, StringComparison.InvariantCulture));
                 if (addrData == null)
                 {

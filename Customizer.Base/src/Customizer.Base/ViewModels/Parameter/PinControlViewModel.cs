@@ -10,7 +10,7 @@ namespace Customizer.ViewModels.Parameter
 {
     public sealed class PinControlViewModel : ParameterViewModelBase
     {
-        private readonly Subject<(int hundreds, int tens, int ones, int tenths)> _setViewValueSubject = new();
+        private readonly Subject<(int thousands, int hundreds, int tens, int ones)> _setViewValueSubject = new();
 
         private bool isRefreshing;
 
@@ -18,7 +18,7 @@ namespace Customizer.ViewModels.Parameter
 
         private bool initialized;
 
-        public IObservable<(int hundreds, int tens, int ones, int tenths)> SetViewValue => _setViewValueSubject;
+        public IObservable<(int thousands, int hundreds, int tens, int ones)> SetViewValue => _setViewValueSubject;
 
         [Reactive]
         public decimal? ViewInputValue { get; set; }
@@ -86,11 +86,11 @@ namespace Customizer.ViewModels.Parameter
             Comment = !string.IsNullOrWhiteSpace(c) ? c : null;
             IsEnabled = !(p is not { IsReadOnly: false, IsEnabled: true });
             var value = Convert.ToInt32((double)p.ValueScaled);
-            var hundreds = value / 1000 % 10;
-            var tens = value / 100 % 10;
-            var ones = value / 10 % 10;
-            var tenths = value % 10;
-            _setViewValueSubject.OnNext((hundreds, tens, ones, tenths));
+            var thousands = value / 1000 % 10;
+            var hundreds = value / 100 % 10;
+            var tens = value / 10 % 10;
+            var ones = value % 10;
+            _setViewValueSubject.OnNext((thousands, hundreds, tens, ones));
 
             isRefreshing = false;
         }

@@ -362,18 +362,18 @@ namespace Customizer.ViewModels.Control.ActionItem
 
                         // Here we calculate the minimum and maximum of the percentage range. The problem is some transducers are inverted, meaning 0% -> Some high value
                         // Confusing to the user, without this code.
-                        var converted = Convert.ToDecimal(TransducerPercentToScaledUnit(_transScaledMax));
-                        var converted2 = Convert.ToDecimal(TransducerPercentToScaledUnit(_transScaledMin));
+                        var scaledAtMax = Convert.ToDecimal(TransducerPercentToScaledUnit(_transScaledMax));
+                        var scaledAtMin = Convert.ToDecimal(TransducerPercentToScaledUnit(_transScaledMin));
 
-                        if (converted < converted2)
+                        if (scaledAtMax < scaledAtMin)
                         {
-                            Minimum = converted;
-                            Maximum = converted2;
+                            Minimum = scaledAtMax;
+                            Maximum = scaledAtMin;
                         }
                         else
                         {
-                            Minimum = converted2;
-                            Maximum = converted;
+                            Minimum = scaledAtMin;
+                            Maximum = scaledAtMax;
                         }
 
                         UnitString = Host.GetResource(_transDisplayUnit.AbbreviationKey);

@@ -294,18 +294,18 @@ namespace Customizer.ViewModels.Control
 
                     TransducerUpdateIncrementAndDecimalPlaces(target.Increment);
 
-                    var dropdownItems10 = Convert.ToDecimal(TransducerPercentToScaledUnit(_transScaledMax));
-                    var dropdownValues10 = Convert.ToDecimal(TransducerPercentToScaledUnit(_transScaledMin));
+                    var scaledAtMax = Convert.ToDecimal(TransducerPercentToScaledUnit(_transScaledMax));
+                    var scaledAtMin = Convert.ToDecimal(TransducerPercentToScaledUnit(_transScaledMin));
                      
-                    if (dropdownItems10 < dropdownValues10)
+                    if (scaledAtMax < scaledAtMin)
                     {
-                        Minimum = dropdownItems10;
-                        Maximum = dropdownValues10;
+                        Minimum = scaledAtMax;
+                        Maximum = scaledAtMin;
                     }
                     else
                     {
-                        Minimum = dropdownValues10;
-                        Maximum = dropdownItems10;
+                        Minimum = scaledAtMin;
+                        Maximum = scaledAtMax;
                     }
 
                     UnitString = Host.GetResource(_transDisplayUnit.AbbreviationKey);

@@ -69,12 +69,12 @@ namespace customizerDriversLib.Dfu
                 }
                 foreach (var seg in data)
                 {
-                    var spliter = new ImageDataSplitter(seg);
+                    var splitter = new ImageDataSplitter(seg);
                     var imageSeg = 0;
                     foreach(var spec in specs)
                     {
                         var newData = new List<DfuImageData>();
-                        newData.AddRange(spliter.Split(spec.StartAddress, spec.Size));
+                        newData.AddRange(splitter.Split(spec.StartAddress, spec.Size));
                         foreach(var sp in newData)
                         {
                             segmentsList[imageSeg].Add(sp);
@@ -82,7 +82,7 @@ namespace customizerDriversLib.Dfu
                         imageSeg++;
                     }
 
-                    foreach (var segment in spliter.Remainder)
+                    foreach (var segment in splitter.Remainder)
                     {
                         remainderData.Add(segment);
                     }

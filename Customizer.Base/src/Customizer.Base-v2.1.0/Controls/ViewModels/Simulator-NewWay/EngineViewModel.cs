@@ -593,9 +593,9 @@ namespace Customizer.ViewModels.Simulator
                     var requestedRpm = _product.GetParameter(RequestedRpmKey);
                     var transmitRpm = _product.GetParameter(TransmitRpmKey);
 
-                    var newTransmitled = IsEngineRunning ? (uint)transmitRpm.ToRaw(requestedRpm.ValueScaled) : 0u;
+                    var newTransmitted = IsEngineRunning ? (uint)transmitRpm.ToRaw(requestedRpm.ValueScaled) : 0u;
 
-                    if (!transmitRpm.ValidateRaw(_product!.Versions[_product.CurrentVersion], newTransmitled, out var result))
+                    if (!transmitRpm.ValidateRaw(_product!.Versions[_product.CurrentVersion], newTransmitted, out var result))
                     {
                         msg.ShouldUpdate = true;
                         return;

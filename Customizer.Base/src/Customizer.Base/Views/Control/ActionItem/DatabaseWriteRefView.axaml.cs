@@ -353,16 +353,16 @@ public partial class DatabaseWriteRefView : ViewBase<DatabaseWriteRefViewModel>
     }
 
     
-    private async Task<IEnumerable<object>> AsyncPopulator(string? arg1, CancellationToken arg2)
+    private async Task<IEnumerable<object>> AsyncPopulator(string? searchText, CancellationToken cancellationToken)
     {
         var originalCollection = ViewModel?.SearchItems;
-        if (arg1 == null || originalCollection == null || arg2.IsCancellationRequested || ViewModel == null)
+        if (searchText == null || originalCollection == null || cancellationToken.IsCancellationRequested || ViewModel == null)
         {
             return await Task.FromResult(Enumerable.Empty<object>());
         }
         
         return await Task.FromResult(originalCollection
-            .Where(x => x.SearchTerms.Any(term => term.Contains(arg1, StringComparison.OrdinalIgnoreCase)))
+            .Where(x => x.SearchTerms.Any(term => term.Contains(searchText, StringComparison.OrdinalIgnoreCase)))
             .OrderBy(x => x.Title)
             .ThenBy(x => x.SubTitle));
     }

@@ -76,16 +76,16 @@ public partial class DatabaseWriteView : ViewBase<DatabaseWriteViewModel>
         if (parentBorder != null) parentBorder.IsVisible = true;
     }
 
-    private async Task<IEnumerable<object>> AsyncPopulator(string? arg1, CancellationToken arg2)
+    private async Task<IEnumerable<object>> AsyncPopulator(string? searchText, CancellationToken cancellationToken)
     {
         List<AddressDataSearchModel>? source = ViewModel?.SearchItems;
 
         // Useful when parent dialog above is closing
-        if (arg1 == null || source == null || arg2.IsCancellationRequested || ViewModel == null)
+        if (searchText == null || source == null || cancellationToken.IsCancellationRequested || ViewModel == null)
             return await Task.FromResult(Enumerable.Empty<object>());
 
         var searchResults = source
-            .Where(x => x.SearchTerms.Any(term => term.Contains(arg1, StringComparison.OrdinalIgnoreCase)))
+            .Where(x => x.SearchTerms.Any(term => term.Contains(searchText, StringComparison.OrdinalIgnoreCase)))
             .OrderBy(x => x.Title)
             .ThenBy(x => x.SubTitle);
 

@@ -23,8 +23,8 @@ namespace customizerDriversLib.Dfu.Image
             var returnData = new List<DfuImageData>();
             foreach (var seg in data)
             {
-                var spliter = new ImageDataSplitter(seg);
-                returnData.AddRange(spliter.Split(address, size));
+                var splitter = new ImageDataSplitter(seg);
+                returnData.AddRange(splitter.Split(address, size));
             }
             return returnData;
         }
