@@ -113,7 +113,7 @@ namespace Customizer.ViewModels.Control
 
                     // Activation logic moved here so it happens on the main thread
 
-                    var itemSub = InitActionItems(actionTypeKey, actionTypeMap, sectionData, displayData)
+                    InitActionItems(actionTypeKey, actionTypeMap, sectionData, displayData)
                     .ObserveOn(MainThreadScheduler)
                     .Subscribe(x =>
                     {

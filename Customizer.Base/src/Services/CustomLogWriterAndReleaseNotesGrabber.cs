@@ -117,8 +117,7 @@ internal class CustomReleaseNotesGrabber : ReleaseNotesGrabber
     {
         Color color = ((SolidColorBrush)Application.Current.FindResource(Application.Current.RequestedThemeVariant, brushKey)).Color;
         Color2 colorConverter  = new(color);
-        var result = colorConverter.ToHTML(true);
-        return result;
+        return colorConverter.ToHTML(true);
     }
 
     protected override HttpClient CreateHttpClient()

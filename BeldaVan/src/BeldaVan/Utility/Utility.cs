@@ -25,7 +25,7 @@ public static class Utility
         switch (reader.PeekState())
         {
             case CborReaderState.StartMap:
-                var count = reader.ReadStartMap();
+                reader.ReadStartMap();
                 writer.WriteStartObject();
                 while (reader.PeekState() != CborReaderState.EndMap)
                 {

@@ -291,7 +291,7 @@ namespace Customizer.ViewModels
                 })
                 .DisposeWith(disposables);
 
-                var deviceSelectedSimulating = this.WhenAnyValue(
+                this.WhenAnyValue(
                     x => x.IsSimulating)
                     .Subscribe(simulating =>
                     {

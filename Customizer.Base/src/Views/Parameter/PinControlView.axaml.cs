@@ -77,9 +77,9 @@ public partial class PinControlView : ViewBase<PinControlViewModel>
                         return;
                     }
 
-                    var newValue = Math.Round(ThouInput.Value.Value,0, MidpointRounding.AwayFromZero) * (decimal)1000
-                                   + Math.Round(HunInput.Value.Value,0, MidpointRounding.AwayFromZero) * (decimal)100
-                    + Math.Round(TenInput.Value.Value,0, MidpointRounding.AwayFromZero) * (decimal)10
+                    var newValue = Math.Round(ThouInput.Value.Value,0, MidpointRounding.AwayFromZero) * 1000m
+                                   + Math.Round(HunInput.Value.Value,0, MidpointRounding.AwayFromZero) * 100m
+                    + Math.Round(TenInput.Value.Value,0, MidpointRounding.AwayFromZero) * 10m
                     + Math.Round(OneInput.Value.Value,0, MidpointRounding.AwayFromZero);
                     ViewModel.ViewInputValue = newValue;
 

@@ -426,7 +426,7 @@ namespace Customizer.ViewModels.Control.ActionItem
                 Generated.ViewType.TransducerUpDown => Convert.ToDecimal(
                     TransducerPercentToScaledUnit(
                         (double)target.ToScaled(
-                           (double)Convert.ChangeType((object)target.Default, typeof(double))))),
+                           (double)Convert.ChangeType(target.Default, typeof(double))))),
                 _ => (decimal?)Minimum,
             };
 
@@ -437,7 +437,7 @@ namespace Customizer.ViewModels.Control.ActionItem
                     case Generated.ParameterType.Int:
                         {
                             defaultValue = Convert.ToDecimal((double)Host.ConvertForDisplay(target, target.ToScaled(
-                                (uint)Convert.ChangeType((object)target.Default, typeof(uint)))));
+                                (uint)Convert.ChangeType(target.Default, typeof(uint)))));
                         }
 
                         break;
@@ -445,7 +445,7 @@ namespace Customizer.ViewModels.Control.ActionItem
                     case Generated.ParameterType.Float:
                         {
                             defaultValue = Convert.ToDecimal((double)Host.ConvertForDisplay(target, target.ToScaled(
-                                (double)Convert.ChangeType((object)target.Default, typeof(double)))));
+                                (double)Convert.ChangeType(target.Default, typeof(double)))));
                         }
 
                         break;

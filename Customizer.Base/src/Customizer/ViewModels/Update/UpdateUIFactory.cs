@@ -35,8 +35,7 @@ public class UpdateUIFactory : IUIFactory
 
     public ICheckingForUpdates CreateCheckingForUpdatesWindow()
     {
-        var window = new CheckingForUpdatesView(_icon);
-        return window;
+        return new CheckingForUpdatesView(_icon);
     }
 
     public void ShowVersionIsUpToDate() =>

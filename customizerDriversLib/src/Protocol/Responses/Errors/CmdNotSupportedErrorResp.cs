@@ -55,7 +55,7 @@ namespace customizerDriversLib.Protocol.Responses.Errors
                     string
                     .Format("{{\"error\": {0}{1}}}",
                             Error.ToInt(),
-                            CmdId.Value == (int)0 ? "" : ", \"cmd\": " + CmdId.Value);
+                            CmdId.Value == 0 ? "" : ", \"cmd\": " + CmdId.Value);
             }
         }
 
