@@ -103,7 +103,7 @@ namespace Customizer.ViewModels.Control
 
         private void ActivationCtor(CompositeDisposable d)
         {
-            // Constructor logic moved here so it's always executed on main thread
+            // Runs on activation so it always executes on the main thread
 
             // Command Constructors
             RemoveCommand = ReactiveCommand.Create(() =>

@@ -111,7 +111,7 @@ namespace Customizer.ViewModels.Control
                     IsLoading = true;
                     Items.Clear();
 
-                    // Activation logic moved here so it happens on the main thread
+                    // Loaded on activation so it happens on the main thread
 
                     InitActionItems(actionTypeKey, actionTypeMap, sectionData, displayData)
                     .ObserveOn(MainThreadScheduler)
