@@ -6,6 +6,9 @@ namespace BeldaVan;
 
 public static class ConditionalExpressionParser
 {
+    // Text with balanced parentheses, captured as "inner"
+    private const string BalancedInner = @"(?<inner>(?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!)))";
+
     /// <summary>
     /// Parses a complete conditional expression string into a ConditionalExpression object
     /// </summary>
@@ -51,7 +54,7 @@ public static class ConditionalExpressionParser
         }
         
         // Handle nested parentheses
-        var regNested = new Regex(@"\(\((?<inner>(?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!)))\)\)");
+        var regNested = new Regex(@"\(\(" + BalancedInner + @"\)\)");
         if (regNested.IsMatch(conditionalString))
         {
             conditionalString = regNested.Replace(conditionalString, "(${inner})");
@@ -60,7 +63,7 @@ public static class ConditionalExpressionParser
         }
 
         // A pair of parentheses around the whole part only groups it
-        var regOuter = new Regex(@"^\s*\((?<inner>(?>[^()]+|\((?<d>)|\)(?<-d>))*(?(d)(?!)))\)\s*$");
+        var regOuter = new Regex(@"^\s*\(" + BalancedInner + @"\)\s*$");
         var outer = regOuter.Match(conditionalString);
         if (outer.Success)
         {
