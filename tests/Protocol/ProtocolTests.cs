@@ -51,6 +51,16 @@ public class ProtocolTests
         Assert.Equal((status, error), (((DeviceErrorResp)resp).DeviceErrorCode, resp.Error));
     }
 
+    [Fact]
+    public async Task NoiseByteThatStartsAMapOfHugeCount_IsSkippedAndTheReplyRead()
+    {
+        var device = FakeDevice.Attach(new FakeDevice(FakeDevice.Protocol(_ => new byte[] { 0xBA }.Concat(FakeDevice.Reply(-1, 0)).ToArray())), new Version(2, 0));
+
+        var resp = await device.ExecuteCommand(null, 0, CmdFactory.FromJson("{\"cmd\":0,\"ids\":[1]}"));
+
+        Assert.IsType<GeneralDeviceErrorResp>(resp);
+    }
+
     [Theory]
     [InlineData(8646, true)]
     [InlineData(1234, false)]

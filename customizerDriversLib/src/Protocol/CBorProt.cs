@@ -18,6 +18,9 @@ namespace customizerDriversLib.Protocol
     /// </summary>
     public class CBorProt
     {
+        // A frame answers one command (ten parameters or one matrix at most); a longer declared length is noise.
+        private const ulong MaxFrame = 0x8000;
+
         private readonly IObservable<DeviceMode> _modeObs;
         private readonly List<byte> _pending;
         private DeviceMode _mode;
@@ -109,7 +112,7 @@ namespace customizerDriversLib.Protocol
 
         /// <summary>
         /// The end (exclusive) of the CBOR item starting at pos: -1 when more bytes are needed, -2 when the
-        /// item uses a form the protocol does not (indefinite lengths, reserved values).
+        /// item uses a form the protocol does not (indefinite lengths, reserved values) or declares more than a frame holds.
         /// </summary>
         private static int ItemEnd(List<byte> buf, int pos)
         {
@@ -137,6 +140,9 @@ namespace customizerDriversLib.Protocol
             {
                 return -2;
             }
+
+            if (major is >= 2 and <= 5 && val > MaxFrame)
+                return -2;
 
             switch (major)
             {
